@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace Sellaren.Dragon
+{
+    /// <summary>
+    /// Shared LevelBounds kept as an asset.
+    /// </summary>
+    [CreateAssetMenu(menuName = "Dragon/Scriptable Variables/Level Bounds")]
+    public class LevelBoundsVariable : ScriptableVariable<LevelBounds> { }
+
+    /// <summary>
+    /// Lets a field switch between a constant LevelBounds value and the shared variable.
+    /// </summary>
+    [System.Serializable]
+    public class LevelBoundsReference : ScriptableReference<LevelBounds, LevelBoundsVariable> { }
+}

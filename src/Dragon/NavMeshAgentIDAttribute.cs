@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sellaren.Dragon
+{
+    /// <summary>
+    /// Marker attribute with no members.
+    /// </summary>
+    public class NavMeshAgentIDAttribute : PropertyAttribute
+    {
+    }
+}
