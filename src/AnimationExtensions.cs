@@ -5,7 +5,7 @@ namespace Sellaren {
 		/// <summary>
 		/// Matches by name. A null parameters array returns false.
 		/// </summary>
-		public static bool HasParameter(AnimatorControllerParameter[] parameters, string paramName) {
+		public static bool HasParameter(this AnimatorControllerParameter[] parameters, string paramName) {
 			if(parameters == null) {
 				return false;
 			}
@@ -18,7 +18,7 @@ namespace Sellaren {
 		/// <summary>
 		/// Similar to HasParameter(AnimatorControllerParameter[] parameters, string paramName), but allows to use an hash id rather than a string
 		/// </summary>
-		public static bool HasParameter(AnimatorControllerParameter[] parameters, int paramHash) {
+		public static bool HasParameter(this AnimatorControllerParameter[] parameters, int paramHash) {
 			if(parameters == null) {
 				return false;
 			}

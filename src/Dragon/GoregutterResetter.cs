@@ -22,7 +22,7 @@ public class GoregutterResetter : MonoBehaviour
     [SerializeField]
     private EventTrigger m_retryDialogueTrigger = null;
     [SerializeField]
-    private Sellaren.Dragon.AISpawner m_bossSpawner = null;
+    private AISpawner m_bossSpawner = null;
 
     [Header("Puzzles")]
     [SerializeField]

@@ -1,0 +1,10 @@
+namespace Sellaren.Dragon
+{
+    /// <summary>
+    /// Combat states that matter to the dragon's airstrikes, as CombatState values.
+    /// </summary>
+    public static class DragonCombatState
+    {
+        public const CombatState WeakenedCombat = CombatState.WeakenedCombat;
+    }
+}

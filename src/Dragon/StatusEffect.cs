@@ -1,0 +1,12 @@
+namespace Sellaren.Dragon
+{
+    public enum StatusEffect
+    {
+        None,
+        OnFire,
+        Frozen,
+        Static,
+        Poisoned,
+        Stunned
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives animation events forwarded by an AnimationEventForwarder.
+/// </summary>
+public interface IAnimationEventListener
+{
+    void HandleAnimationEvent(string eventID);
+}
