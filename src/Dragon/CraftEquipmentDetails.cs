@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static LootSystem;
+using static Sellaren.Dragon.LootSystem;
 
 namespace Sellaren.Dragon
 {

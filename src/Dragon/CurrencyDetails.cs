@@ -1,6 +1,6 @@
 using UnityEngine;
 using TMPro;
-using static LootSystem;
+using static Sellaren.Dragon.LootSystem;
 
 namespace Sellaren.Dragon
 {

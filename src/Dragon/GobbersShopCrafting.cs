@@ -1,4 +1,4 @@
-using Sellaren.LootSystem;
+using static Sellaren.Dragon.LootSystem;
 using System;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Sellaren.Dragon.LootSystem;
+using static Sellaren.Dragon.LootSystem;
 
 namespace Sellaren.Dragon
 {

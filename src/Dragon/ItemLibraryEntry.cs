@@ -1,5 +1,5 @@
 using UnityEngine;
-using Sellaren.Dragon.LootSystem;
+using static Sellaren.Dragon.LootSystem;
 
 namespace Sellaren.Dragon
 {

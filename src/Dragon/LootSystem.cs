@@ -32,7 +32,14 @@ public class LootSystem : Singleton<LootSystem>
         Ore2,
         Ore3,
         Herb2,
-        Herb3
+        Herb3,
+        Ore = Ore1,
+        Ore_Cyan = Ore1,
+        Ore_Copper = Ore2,
+        Ore_Rainbow = Ore3,
+        Herb_Grey = Herb1,
+        Herb_Green = Herb2,
+        Herb_Purple = Herb3
     }
 
     public enum ResourceGroupType
@@ -125,7 +132,11 @@ public class LootSystem : Singleton<LootSystem>
         ElectricElement = 42,
         FireElement = 43,
         NoItem,
-        Heart = 49
+        Heart = 49,
+        DustItem = SmallHeal,
+        AirItem = Yaknog,
+        Leggings = ScholarTunic,
+        Robes = PatchScaleCuirass
     }
 
     public enum AwardType

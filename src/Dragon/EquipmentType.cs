@@ -1,0 +1,13 @@
+namespace Sellaren.Dragon
+{
+	public enum EquipmentType
+	{
+		Weapon,
+		Shield,
+		Armour,
+		Headgear,
+		DragonAttack,
+		DragonArmour,
+		Airstrike
+	}
+}
