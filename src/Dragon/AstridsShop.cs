@@ -25,7 +25,7 @@ namespace Sellaren.Dragon
 
 		private int m_selectedIndex;
 
-		public ItemType SelectedItem { get { return m_itemsForSale[m_selectedIndex]; } }
+		private ItemType SelectedItem { get { return m_itemsForSale[m_selectedIndex]; } }
 
 		Type IMenuActionDefiner.GetActionIndexType()
 		{
@@ -84,7 +84,7 @@ namespace Sellaren.Dragon
 			PlaySound(m_sndHiglight);
 		}
 
-		public bool BuySelectedItem()
+		private bool BuySelectedItem()
 		{
 			if (m_itemsForSale.Length == 0)
 			{
