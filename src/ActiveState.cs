@@ -1,0 +1,8 @@
+namespace Sellaren
+{
+	public enum ActiveState
+	{
+		Active,
+		Inactive
+	}
+}

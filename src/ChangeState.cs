@@ -1,0 +1,9 @@
+namespace Sellaren
+{
+	public enum ChangeState
+	{
+		Enable,
+		Disable,
+		Toggle
+	}
+}

@@ -1,0 +1,4 @@
+namespace Sellaren
+{
+	public delegate void DeSpawnHandler(Pawn pawn);
+}

@@ -1,0 +1,4 @@
+namespace Sellaren
+{
+	public delegate void GamePauseHandler(bool changingPauseMenu);
+}

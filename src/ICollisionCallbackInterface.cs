@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sellaren
+{
+	public interface ICollisionCallbackInterface
+	{
+		void OnCollisionEnter(Collision collision);
+
+		void OnCollisionExit(Collision collision);
+	}
+}

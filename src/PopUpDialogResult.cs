@@ -1,0 +1,11 @@
+namespace Sellaren
+{
+	public enum PopUpDialogResult
+	{
+		None,
+		Confirm,
+		Cancel,
+		Yes,
+		No
+	}
+}

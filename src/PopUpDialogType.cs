@@ -1,0 +1,8 @@
+namespace Sellaren
+{
+	public enum PopUpDialogType
+	{
+		Ok,
+		YesNo
+	}
+}

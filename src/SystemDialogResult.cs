@@ -1,0 +1,9 @@
+namespace Sellaren
+{
+	public enum SystemDialogResult
+	{
+		Undefined,
+		Yes,
+		No
+	}
+}

@@ -1,0 +1,7 @@
+namespace Sellaren.UIEvent
+{
+	public interface IUIEventHandler
+	{
+		void HandleEvent(UIEventBase uiEvent);
+	}
+}

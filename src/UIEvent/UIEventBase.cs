@@ -1,0 +1,15 @@
+namespace Sellaren.UIEvent
+{
+	/// <summary>
+	/// A message sent through the UI event bus; handlers switch on eventType.
+	/// </summary>
+	public abstract class UIEventBase
+	{
+		public readonly UIEventType eventType;
+
+		protected UIEventBase(UIEventType eventType)
+		{
+			this.eventType = eventType;
+		}
+	}
+}

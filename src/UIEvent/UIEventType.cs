@@ -1,0 +1,9 @@
+namespace Sellaren.UIEvent
+{
+	public enum UIEventType
+	{
+		SetInputBarVisibility,
+		NotifyCurrentInputActions,
+		ShowPopupDialog
+	}
+}
