@@ -6,7 +6,7 @@ namespace Sellaren
 {
 	/// <summary>
 	/// Base of every menu that MenuManager stacks. The manager opens a menu when it is pushed, gives
-	/// and takes focus as menus go on and off above it, and ticks DoUpdate on the top menu.
+	/// and takes focus as menus go on and off above it, and closing a menu takes it off the stack.
 	/// </summary>
 	public class FrontendMenu : BaseObject, IUIEventHandler, IInputActionHandler
 	{

@@ -7,7 +7,7 @@ namespace Sellaren
 {
 	/// <summary>
 	/// Owns every menu and the menu stack. The last menu in the stack is the current one: it has
-	/// the focus, drives the input bar and is the only menu ticked each frame.
+	/// the focus and drives the input bar.
 	/// </summary>
 	public class MenuManager : Singleton<MenuManager>
 	{
@@ -47,15 +47,6 @@ namespace Sellaren
 				FrontendMenu menu = Instantiate(m_menuPrefabs[i], container, false);
 				menu.name = m_menuPrefabs[i].name;
 				RegisterMenu(menu);
-			}
-		}
-
-		private void Update()
-		{
-			FrontendMenu currentMenu = CurrentMenu;
-			if (currentMenu != null && currentMenu.gameObject.activeInHierarchy)
-			{
-				currentMenu.DoUpdate();
 			}
 		}
 
