@@ -1,4 +1,3 @@
-using Fabric;
 using UnityEngine;
 
 namespace Sellaren.Dragon
@@ -21,11 +20,11 @@ namespace Sellaren.Dragon
 
         public void PlayAnimationSndEvent(string sndAnimEvent)
         {
-            if (EventManager.Instance == null || string.IsNullOrEmpty(sndAnimEvent))
+            if (Fabric.EventManager.Instance == null || string.IsNullOrEmpty(sndAnimEvent))
             {
                 return;
             }
-            EventManager.Instance.PostEvent(sndAnimEvent, EventAction.PlaySound, null, m_soundSource);
+            Fabric.EventManager.Instance.PostEvent(sndAnimEvent, Fabric.EventAction.PlaySound, null, m_soundSource);
         }
     }
 }
