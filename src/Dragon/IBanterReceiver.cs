@@ -1,0 +1,10 @@
+namespace Sellaren.Dragon
+{
+	/// <summary>
+	/// A character that plays the actions of a banter sequence.
+	/// </summary>
+	public interface IBanterReceiver
+	{
+		void PerformAction(string actionID);
+	}
+}
