@@ -1,0 +1,31 @@
+namespace Sellaren
+{
+	/// <summary>
+	/// Camera controller that is set up once, by InitCamera.
+	/// </summary>
+	public class SimpleCameraController : CameraController
+	{
+		protected bool m_isInitialised = false;
+
+		public bool IsInitialized
+		{
+			get { return m_isInitialised; }
+		}
+
+		protected override void Awake()
+		{
+			base.Awake();
+			m_isInitialised = false;
+		}
+
+		protected override void Start()
+		{
+			base.Start();
+		}
+
+		public virtual void InitCamera()
+		{
+			m_isInitialised = true;
+		}
+	}
+}
