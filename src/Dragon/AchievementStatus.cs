@@ -1,0 +1,9 @@
+namespace Sellaren.Dragon
+{
+	public enum AchievementStatus
+	{
+		NotStarted,
+		PartialCompletion,
+		Complete
+	}
+}

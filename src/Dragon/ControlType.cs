@@ -1,0 +1,8 @@
+namespace Sellaren.Dragon
+{
+	public enum ControlType
+	{
+		Stationary,
+		Strafing
+	}
+}

@@ -1,0 +1,367 @@
+using System;
+using Rewired;
+using UnityEngine;
+
+namespace Sellaren.Dragon
+{
+    /// <summary>
+    /// The dragon game's input: named reads of the Rewired actions, the controller maps each game
+    /// state uses, and press-and-hold buttons that fill while held and complete or cancel.
+    /// </summary>
+    public class DragonInputManager : SellarenInputManager
+    {
+        public const int ConfirmActionId = 3;
+        public const int CancelActionId = 4;
+        public const int AttackActionId = 5;
+        public const int BlockActionId = 6;
+        public const int SprintActionId = 7;
+        public const int InteractActionId = 8;
+        public const int PauseActionId = 9;
+        public const int MapMenuActionId = 10;
+        public const int SwitchPlayerActionId = 11;
+        public const int RollLeftActionId = 12;
+        public const int RollRightActionId = 13;
+        public const int CallAirstrikeActionId = 14;
+        public const int SwitchElementActionId = 15;
+        public const int ReviveActionId = 16;
+        public const int TakeOffActionId = 19;
+        public const int ReturnToEntranceActionId = 22;
+        public const int EquipNowActionId = 23;
+        public const int EquipLaterActionId = 24;
+        public const int MapRecenterActionId = 25;
+        public const int MapToggleFastTravelActionId = 26;
+        public const int MapZoomInActionId = 27;
+        public const int MapZoomOutActionId = 30;
+        public const int BoostActionId = 31;
+        public const int LandDragonDungeonActionId = 32;
+        public const int LandDragonSafeAreaActionId = 33;
+        public const int SlowDownActionId = 34;
+        public const int ScrollTerrorMailActionId = 37;
+        public const int MapMoveHorizontalActionId = 38;
+        public const int MapMoveVerticalActionId = 39;
+        public const int QuickHealActionId = 54;
+
+        public delegate void ButtonPressHoldFillingHandler(int actionId, float progress);
+        public delegate void ButtonPressHoldHandler(int actionId);
+
+        public event ButtonPressHoldFillingHandler OnButtonPressHoldFillingEvent;
+        public event ButtonPressHoldHandler OnButtonPressHoldCanceledEvent;
+        public event ButtonPressHoldHandler OnButtonPressHoldCompleteEvent;
+
+        [SerializeField]
+        private float m_buttonHoldDuration = 1.0f;
+
+        [SerializeField]
+        private ControlType m_blockControlType = ControlType.Strafing;
+
+        [SerializeField]
+        private ControlType m_chargeAttackControlType = ControlType.Strafing;
+
+        [NonSerialized]
+        public bool canSwitchPlayer = true;
+
+        private int m_holdActionId = -1;
+        private float m_holdTime;
+        private Action<int> m_onHoldComplete;
+        private Action<int> m_onHoldCancel;
+
+        public ControlType CurrentBlockControlType
+        {
+            get { return m_blockControlType; }
+        }
+
+        public ControlType CurrentChargeAttackControlType
+        {
+            get { return m_chargeAttackControlType; }
+        }
+
+        public bool attackPressed { get { return IsActionPressed(AttackActionId); } }
+        public bool attackWasPressed { get { return WasActionPressed(AttackActionId); } }
+        public bool attackWasReleased { get { return IsActionReleased(AttackActionId); } }
+        public bool blockPressed { get { return IsActionPressed(BlockActionId); } }
+        public bool blockWasPressed { get { return WasActionPressed(BlockActionId); } }
+        public bool sprintPressed { get { return IsActionPressed(SprintActionId); } }
+        public bool sprintWasPressed { get { return WasActionPressed(SprintActionId); } }
+        public bool sprintWasReleased { get { return IsActionReleased(SprintActionId); } }
+        public bool interactWasPressed { get { return WasActionPressed(InteractActionId); } }
+        public bool pausePressed { get { return IsActionPressed(PauseActionId); } }
+        public bool pauseWasPressed { get { return WasActionPressed(PauseActionId); } }
+        public bool mapMenuWasPressed { get { return WasActionPressed(MapMenuActionId); } }
+        public bool switchPlayerWasPressed { get { return WasActionPressed(SwitchPlayerActionId); } }
+        public bool rollLeftWasPressed { get { return WasActionPressed(RollLeftActionId); } }
+        public bool rollRightWasPressed { get { return WasActionPressed(RollRightActionId); } }
+        public bool callAirstrikeWasPressed { get { return WasActionPressed(CallAirstrikeActionId); } }
+        public bool switchElementWasPressed { get { return WasActionPressed(SwitchElementActionId); } }
+        public bool reviveWasPressed { get { return WasActionPressed(ReviveActionId); } }
+        public bool quickHealWasPressed { get { return WasActionPressed(QuickHealActionId); } }
+        public bool takeOffWasPressed { get { return WasActionPressed(TakeOffActionId); } }
+        public bool returnToEntranceWasPressed { get { return WasActionPressed(ReturnToEntranceActionId); } }
+        public bool landDragonDungeonWasPressed { get { return WasActionPressed(LandDragonDungeonActionId); } }
+        public bool landDragonSafeAreaWasPressed { get { return WasActionPressed(LandDragonSafeAreaActionId); } }
+        public bool equipNowWasPressed { get { return WasActionPressed(EquipNowActionId); } }
+        public bool equipLaterWasPressed { get { return WasActionPressed(EquipLaterActionId); } }
+        public bool mapRecenterWasPressed { get { return WasActionPressed(MapRecenterActionId); } }
+        public bool mapToggleFastTravelWasPressed { get { return WasActionPressed(MapToggleFastTravelActionId); } }
+        public bool mapZoomInPressed { get { return IsActionPressed(MapZoomInActionId); } }
+        public bool mapZoomOutPressed { get { return IsActionPressed(MapZoomOutActionId); } }
+        public bool boostPressed { get { return IsActionPressed(BoostActionId); } }
+        public bool boostWasPressed { get { return WasActionPressed(BoostActionId); } }
+        public bool slowDownPressed { get { return IsActionPressed(SlowDownActionId); } }
+        public bool slowDownWasPressed { get { return WasActionPressed(SlowDownActionId); } }
+
+        public bool anyButtonPressed
+        {
+            get { return IsAnyActionPressed(); }
+        }
+
+        public float scrollTerrorMail
+        {
+            get
+            {
+                if (!inputEnabled || m_mainPlayer == null)
+                {
+                    return 0.0f;
+                }
+                return m_mainPlayer.GetAxis(ScrollTerrorMailActionId);
+            }
+        }
+
+        public Vector2 moveMap
+        {
+            get
+            {
+                if (!inputEnabled || m_mainPlayer == null)
+                {
+                    return Vector2.zero;
+                }
+                return m_mainPlayer.GetAxis2D(MapMoveHorizontalActionId, MapMoveVerticalActionId);
+            }
+        }
+
+        public bool inDeadZoneMap
+        {
+            get
+            {
+                Vector2 map = moveMap;
+                return Mathf.Abs(map.x) == AxisCalibrationData.Default.deadZone && Mathf.Abs(map.y) == AxisCalibrationData.Default.deadZone;
+            }
+        }
+
+        /// <summary>
+        /// Gameplay states use every map; loading, menus, the intro and the credits use only the
+        /// menu maps.
+        /// </summary>
+        public void SetGameStateMapsActive(GameState gameState, bool active)
+        {
+            if (!IsReady)
+            {
+                return;
+            }
+
+            switch (gameState)
+            {
+                case GameState.Exploration:
+                case GameState.ExplorationDungeon:
+                case GameState.Flying:
+                    SetAllMapsEnabled(active);
+                    break;
+                default:
+                    if (active)
+                    {
+                        SetOnlyMenuMapEnabled();
+                    }
+                    else
+                    {
+                        SetAllMapsEnabled(false);
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A dialogue takes the input: gameplay maps are off and any hold is cancelled until the
+        /// game state's maps are restored.
+        /// </summary>
+        public void BeginDialouge()
+        {
+            CancelAllHoldButtons();
+            canSwitchPlayer = false;
+            if (IsReady)
+            {
+                SetOnlyMenuMapEnabled();
+            }
+        }
+
+        public void DisableInputEndCredits()
+        {
+            CancelAllHoldButtons();
+            StopRumble();
+            DisableInput();
+            if (IsReady)
+            {
+                SetOnlyMenuMapEnabled();
+            }
+        }
+
+        public void ForceEnableInputSkyHub()
+        {
+            ForceEnableInput();
+            SetGameStateMapsActive(GameState.Flying, true);
+        }
+
+        /// <summary>
+        /// The dragon can take off from exploration once it is old enough to carry the rider.
+        /// With checkInput the input must also be enabled.
+        /// </summary>
+        public bool CanTakeOff(bool checkInput)
+        {
+            if (checkInput && !inputEnabled)
+            {
+                return false;
+            }
+
+            DragonGame game = DragonGlobalAccessor.DragonGame;
+            PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
+            if (game == null || progress == null || !game.IsInExplorationState() || game.IsInBossScene())
+            {
+                return false;
+            }
+
+            DragonStage stage = progress.GetCurrentDragonStage();
+            return stage != DragonStage.Egg && stage != DragonStage.Baby;
+        }
+
+        /// <summary>
+        /// Inside a dungeon the players can always go back to its entrance.
+        /// </summary>
+        public bool CanReturnToEntrance(bool checkInput)
+        {
+            if (checkInput && !inputEnabled)
+            {
+                return false;
+            }
+
+            DragonGame game = DragonGlobalAccessor.DragonGame;
+            return game != null && game.GameState == GameState.ExplorationDungeon && !game.IsInBossScene();
+        }
+
+        /// <summary>
+        /// Starts a hold on the action. Refused while another hold is running or the action is not
+        /// held down.
+        /// </summary>
+        public bool RegisterForButtonHold(int actionId)
+        {
+            if (m_holdActionId != -1 || !IsActionPressed(actionId))
+            {
+                return false;
+            }
+
+            m_holdActionId = actionId;
+            m_holdTime = 0.0f;
+            return true;
+        }
+
+        public void UnregisterForButtonHold(int actionId)
+        {
+            if (m_holdActionId == actionId)
+            {
+                m_holdActionId = -1;
+                m_holdTime = 0.0f;
+            }
+        }
+
+        public void RegisterForDelegates(Action<int> onComplete, Action<int> onCancel = null)
+        {
+            if (onComplete != null)
+            {
+                m_onHoldComplete -= onComplete;
+                m_onHoldComplete += onComplete;
+            }
+            if (onCancel != null)
+            {
+                m_onHoldCancel -= onCancel;
+                m_onHoldCancel += onCancel;
+            }
+        }
+
+        public void UnregisterForDelegates(Action<int> onComplete, Action<int> onCancel = null)
+        {
+            if (onComplete != null)
+            {
+                m_onHoldComplete -= onComplete;
+            }
+            if (onCancel != null)
+            {
+                m_onHoldCancel -= onCancel;
+            }
+        }
+
+        /// <summary>
+        /// Cancels the running hold, if any, telling the listeners.
+        /// </summary>
+        public void CancelAllHoldButtons()
+        {
+            if (m_holdActionId != -1)
+            {
+                CancelHold();
+            }
+        }
+
+        protected override void Update()
+        {
+            base.Update();
+
+            if (m_holdActionId == -1)
+            {
+                return;
+            }
+
+            if (!IsActionPressed(m_holdActionId))
+            {
+                CancelHold();
+                return;
+            }
+
+            // Real time, so holds in menus fill while the game is paused.
+            m_holdTime += Time.unscaledDeltaTime;
+            float progress = m_buttonHoldDuration > 0.0f ? Mathf.Clamp01(m_holdTime / m_buttonHoldDuration) : 1.0f;
+
+            if (OnButtonPressHoldFillingEvent != null)
+            {
+                OnButtonPressHoldFillingEvent(m_holdActionId, progress);
+            }
+
+            if (progress >= 1.0f)
+            {
+                int actionId = m_holdActionId;
+                m_holdActionId = -1;
+                m_holdTime = 0.0f;
+
+                if (OnButtonPressHoldCompleteEvent != null)
+                {
+                    OnButtonPressHoldCompleteEvent(actionId);
+                }
+                if (m_onHoldComplete != null)
+                {
+                    m_onHoldComplete(actionId);
+                }
+            }
+        }
+
+        private void CancelHold()
+        {
+            int actionId = m_holdActionId;
+            m_holdActionId = -1;
+            m_holdTime = 0.0f;
+
+            if (OnButtonPressHoldCanceledEvent != null)
+            {
+                OnButtonPressHoldCanceledEvent(actionId);
+            }
+            if (m_onHoldCancel != null)
+            {
+                m_onHoldCancel(actionId);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sellaren.Dragon
+{
+	public enum RumbleProfileTriggerType
+	{
+		Profile,
+		Simple,
+		Stop
+	}
+}

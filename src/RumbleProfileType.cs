@@ -1,0 +1,11 @@
+namespace Sellaren
+{
+	public enum RumbleProfileType
+	{
+		NONE,
+		Simple,
+		SimpleLoop,
+		Curve,
+		CurveKeep
+	}
+}
