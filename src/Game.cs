@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Sellaren.Dragon;
-using Sellaren.UIEvent;
 using UnityEngine;
 
 namespace Sellaren

@@ -1,5 +1,3 @@
-using Sellaren.UIEvent;
-
 namespace Sellaren.Dragon
 {
 	/// <summary>

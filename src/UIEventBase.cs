@@ -1,4 +1,4 @@
-namespace Sellaren.UIEvent
+namespace Sellaren
 {
 	/// <summary>
 	/// A message sent through the UI event bus; handlers switch on eventType.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Sellaren.UIEvent
+namespace Sellaren
 {
 	/// <summary>
 	/// Delivers UI events to the handlers registered for the event's class, at once and in

@@ -1,4 +1,4 @@
-namespace Sellaren.UIEvent
+namespace Sellaren
 {
 	public interface IUIEventHandler
 	{
