@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: UnityEngine.Canvas.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+        public bool overrideSorting { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: UnityEngine.EventSystems.AxisEventData.
+namespace UnityEngine.EventSystems
+{
+    public class AxisEventData : BaseEventData
+    {
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem (holds the selected object).
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : UIBehaviour
+    {
+        private static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+
+        private GameObject m_CurrentSelected;
+        private bool m_SelectionGuard;
+
+        public static EventSystem current
+        {
+            get { return s_Systems.Count > 0 ? s_Systems[0] : null; }
+            set
+            {
+                if (value != null)
+                {
+                    s_Systems.Remove(value);
+                    s_Systems.Insert(0, value);
+                }
+            }
+        }
+
+        public GameObject currentSelectedGameObject
+        {
+            get { return m_CurrentSelected; }
+        }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            SetSelectedGameObject(selected, new BaseEventData(this));
+        }
+
+        // Sends OnDeselect to the object that had the selection and OnSelect to the new one.
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (m_SelectionGuard)
+            {
+                Debug.LogError("Attempting to select " + selected + "while already selecting an object.");
+                return;
+            }
+            m_SelectionGuard = true;
+            if (selected == m_CurrentSelected)
+            {
+                m_SelectionGuard = false;
+                return;
+            }
+            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+            m_CurrentSelected = selected;
+            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+            m_SelectionGuard = false;
+        }
+
+        protected virtual void OnEnable()
+        {
+            s_Systems.Add(this);
+        }
+
+        protected virtual void OnDisable()
+        {
+            s_Systems.Remove(this);
+        }
+
+        internal static void ClearAll()
+        {
+            s_Systems.Clear();
+        }
+    }
+}

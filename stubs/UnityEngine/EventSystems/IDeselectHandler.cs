@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: UnityEngine.EventSystems.IDeselectHandler.
+namespace UnityEngine.EventSystems
+{
+    public interface IDeselectHandler : IEventSystemHandler
+    {
+        void OnDeselect(BaseEventData eventData);
+    }
+}

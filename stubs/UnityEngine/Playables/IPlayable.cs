@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: UnityEngine.Playables.IPlayable.
+namespace UnityEngine.Playables
+{
+    public interface IPlayable
+    {
+        PlayableHandle GetHandle();
+    }
+}

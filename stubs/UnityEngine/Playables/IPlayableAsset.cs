@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: UnityEngine.Playables.IPlayableAsset.
+namespace UnityEngine.Playables
+{
+    public interface IPlayableAsset
+    {
+        Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: UnityEngine.Playables.PlayableAsset.
+namespace UnityEngine.Playables
+{
+    public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
+    {
+        public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine: UnityEngine.Playables.PlayableExtensions.
+namespace UnityEngine.Playables
+{
+    public static class PlayableExtensions
+    {
+        public static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
+        {
+            PlayableHandle handle = playable.GetHandle();
+            if (handle != null)
+            {
+                handle.m_InputCount = value;
+            }
+        }
+
+        public static int GetInputCount<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableHandle handle = playable.GetHandle();
+            return handle != null ? handle.m_InputCount : 0;
+        }
+    }
+}

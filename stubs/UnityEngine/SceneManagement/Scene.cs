@@ -1,0 +1,58 @@
+// Stand-in for the Unity engine: UnityEngine.SceneManagement.Scene (a handle to a scene the SceneManager keeps).
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        private int m_Handle;
+
+        internal Scene(int handle)
+        {
+            m_Handle = handle;
+        }
+
+        public int handle
+        {
+            get { return m_Handle; }
+        }
+
+        public string name
+        {
+            get { return SceneManager.NameOf(m_Handle); }
+        }
+
+        public int buildIndex
+        {
+            get { return SceneManager.BuildIndexOf(m_Handle); }
+        }
+
+        public bool isLoaded
+        {
+            get { return SceneManager.IsLoaded(m_Handle); }
+        }
+
+        public bool IsValid()
+        {
+            return SceneManager.Exists(m_Handle);
+        }
+
+        public static bool operator ==(Scene lhs, Scene rhs)
+        {
+            return lhs.m_Handle == rhs.m_Handle;
+        }
+
+        public static bool operator !=(Scene lhs, Scene rhs)
+        {
+            return lhs.m_Handle != rhs.m_Handle;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Scene && ((Scene)other).m_Handle == m_Handle;
+        }
+
+        public override int GetHashCode()
+        {
+            return m_Handle;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine: UnityEngine.SkinnedMeshRenderer (keeps its mesh and blend shape weights).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class SkinnedMeshRenderer : Renderer
+    {
+        private readonly Dictionary<int, float> m_BlendShapeWeights = new Dictionary<int, float>();
+
+        public Mesh sharedMesh { get; set; }
+
+        public void SetBlendShapeWeight(int index, float value)
+        {
+            m_BlendShapeWeights[index] = value;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the Unity engine: UnityEngine.Timeline.TrackAsset (a list of clips and the mixer that plays them).
+using System.Collections.Generic;
+using UnityEngine.Playables;
+
+namespace UnityEngine.Timeline
+{
+    public abstract class TrackAsset : PlayableAsset
+    {
+        private readonly List<TimelineClip> m_Clips = new List<TimelineClip>();
+
+        public IEnumerable<TimelineClip> GetClips()
+        {
+            return m_Clips.ToArray();
+        }
+
+        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
+        {
+            TimelineClip clip = new TimelineClip();
+            clip.asset = ScriptableObject.CreateInstance<T>();
+            clip.displayName = typeof(T).Name;
+            m_Clips.Add(clip);
+            return clip;
+        }
+
+        public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
+        {
+            return Playable.Create(graph, inputCount);
+        }
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
+        {
+            return CreateTrackMixer(graph, go, m_Clips.Count);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine: UnityEngine.Timeline.TrackMediaTypeAttribute.
+using System;
+
+namespace UnityEngine.Timeline
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TrackMediaTypeAttribute : Attribute
+    {
+        public readonly TimelineAsset.MediaType m_MediaType;
+
+        public TrackMediaTypeAttribute(TimelineAsset.MediaType mt)
+        {
+            m_MediaType = mt;
+        }
+    }
+}
