@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Playables;
-using UnityEngine.Video;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using Sellaren.Constants;
 
 namespace Sellaren.Dragon
