@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Sellaren
+{
+	/// <summary>
+	/// A trigger volume: a collider entering it triggers the handlers, and one leaving it
+	/// triggers the exit handlers.
+	/// </summary>
+	[RequireComponent(typeof(Collider))]
+	public class EventTrigger : EventTriggerBase
+	{
+		public List<TriggerEvent> exitHandlers = new List<TriggerEvent>();
+
+		protected virtual void OnTriggerEnter(Collider collider)
+		{
+			Trigger(collider, gameObject);
+		}
+
+		protected virtual void OnTriggerExit(Collider collider)
+		{
+			if (enabled && exitHandlers.Count > 0)
+			{
+				CallTriggers(m_handlersCallDelay, exitHandlers, collider);
+			}
+		}
+	}
+}
