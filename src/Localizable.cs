@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModestTree.Zenject;
 using TMPro;
 using Sellaren.Dragon.UI;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModestTree.Zenject;
 
 namespace Sellaren {
     /// <summary>

@@ -40,7 +40,7 @@ namespace Sellaren
             if (m_hasValidAudioEvent)
             {
                 // Resolved once, so changing m_musicEvent after Awake has no effect.
-                m_musicEventID = EventManager.GetIDFromEventName(m_musicEvent);
+                m_musicEventID = Fabric.EventManager.GetIDFromEventName(m_musicEvent);
             }
         }
 

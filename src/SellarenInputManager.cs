@@ -5,6 +5,7 @@ namespace Sellaren
     using System.Reflection;
     using Sellaren.Dragon;
     using Rewired;
+    using Player = Rewired.Player;
     using Rewired.Data;
     using TMPro;
     using UnityEngine;

@@ -37,7 +37,7 @@ namespace Sellaren
 			m_uiEventIDs = new List<int>();
 			for (int i = 0; i < m_uiEvents.Count; i++)
 			{
-				m_uiEventIDs.Add(EventManager.GetIDFromEventName(m_uiEvents[i]));
+				m_uiEventIDs.Add(Fabric.EventManager.GetIDFromEventName(m_uiEvents[i]));
 			}
 		}
 	}

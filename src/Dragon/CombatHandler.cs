@@ -5,6 +5,7 @@ using Fabric;
 
 namespace Sellaren.Dragon
 {
+    using EventManager = Fabric.EventManager;
     /// <summary>
     /// Base combat component for characters. Subclasses supply the damage info, heavy-attack rule
     /// and resistances. Knock-out disables this component until a revive re-enables it.

@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace Sellaren.Dragon
 {
+    using EventManager = Fabric.EventManager;
     /// <summary>
     /// Plays sound from animation events: voice lines prefixed with the character's voice
     /// identifier, and footsteps chosen by the surface underfoot.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using DG.DemiLib;
-using DG.DemiLib.Attributes;
 
 using Sellaren.Achievements;
 using Sellaren.Dragon.Cinematic;

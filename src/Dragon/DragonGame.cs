@@ -1,5 +1,4 @@
 using Cinemachine;
-using ConfigData;
 using Rewired;
 using System;
 using System.Collections;
@@ -8,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 
-using UserUI;
 
 namespace Sellaren.Dragon 
 {

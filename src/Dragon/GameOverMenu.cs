@@ -3,7 +3,6 @@ namespace Sellaren.Dragon
     using UnityEngine;
     using UnityEngine.Playables;
     using UnityEngine.Timeline;
-    using plyLib;
     using System.Collections;
 
     [RequireComponent(typeof(Animator))]

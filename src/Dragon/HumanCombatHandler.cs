@@ -3,6 +3,7 @@ using Fabric;
 
 namespace Sellaren.Dragon
 {
+    using EventManager = Fabric.EventManager;
     /// <summary>
     /// Combat handler for human fighters: weapon, shield, armour and headgear drive damage dealt,
     /// resistances and blocking, and an optional set of ranged attacks spawns pooled VFX

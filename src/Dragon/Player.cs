@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Sellaren.Dragon;
-using CXResources;
 
 namespace Sellaren.Dragon
 {

@@ -6,6 +6,7 @@ using Fabric;
 
 namespace Sellaren.Dragon
 {
+    using EventManager = Fabric.EventManager;
     /// <summary>
     /// Posts one named sound event, a stop, or parameter changes on a chosen object, which defaults
     /// to this one.

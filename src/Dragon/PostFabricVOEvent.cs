@@ -4,6 +4,7 @@ using UnityEngine.Serialization;
 
 namespace Sellaren.Dragon
 {
+    using EventManager = Fabric.EventManager;
     public class PostFabricVOEvent : MonoBehaviour
     {
         public string                   description;

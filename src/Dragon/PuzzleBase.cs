@@ -3,6 +3,7 @@ using Fabric;
 
 namespace Sellaren.Dragon
 {
+	using EventManager = Fabric.EventManager;
 	/// <summary>
 	/// Base for all puzzles: tracks complete or incomplete state, plays the matching audio and
 	/// fires the completed or uncompleted events.

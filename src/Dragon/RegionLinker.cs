@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WinterFramework;
 using UnityEngine.AI;
 namespace Sellaren.Dragon
 {

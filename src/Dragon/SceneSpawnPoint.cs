@@ -1,5 +1,4 @@
 using UnityEngine;
-using WinterFramework;
 
 namespace Sellaren.Dragon
 {

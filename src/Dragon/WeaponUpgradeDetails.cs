@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using Sellaren.Constants;
-using DG.Tweening;
 
 namespace Sellaren.Dragon
 {

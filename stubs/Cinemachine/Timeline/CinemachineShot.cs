@@ -1,0 +1,16 @@
+// Stand-in for Unity Cinemachine: Cinemachine.Timeline.CinemachineShot, a timeline clip naming the virtual camera of one shot.
+using UnityEngine;
+using UnityEngine.Playables;
+
+namespace Cinemachine.Timeline
+{
+    public sealed class CinemachineShot : PlayableAsset
+    {
+        public ExposedReference<CinemachineVirtualCameraBase> VirtualCamera;
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+        {
+            return Playable.Create(graph);
+        }
+    }
+}
