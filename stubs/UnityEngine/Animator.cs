@@ -93,8 +93,9 @@ namespace UnityEngine
         {
             Layer l = Layers[layer];
             State state = new State(stateName, l.Name, length);
-            l.States.Add(state);
-            if (!l.Played && l.States.Count == 1)
+            l.States.Insert(l.Declared, state);
+            l.Declared++;
+            if (!l.Played && l.Declared == 1)
             {
                 l.Current = state;
             }
@@ -246,6 +247,22 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             Play(StringToHash(stateName), layer, normalizedTime);
+        }
+
+        // Back to the starting state of every layer with every parameter at its default, as after the controller was bound.
+        public void Rebind()
+        {
+            m_Floats.Clear();
+            m_Ints.Clear();
+            m_Bools.Clear();
+            foreach (Layer l in Layers)
+            {
+                l.Current = l.Declared > 0 ? l.States[0] : null;
+                l.Pending = null;
+                l.Time = 0f;
+                l.Played = false;
+                l.Entered = false;
+            }
         }
 
         // The stand-in records nothing, so there is no playback mode to leave.
@@ -439,6 +456,7 @@ namespace UnityEngine
             public float Time;
             public bool Played;
             public bool Entered;
+            public int Declared;
 
             public Layer(string name)
             {

@@ -9,6 +9,7 @@ namespace UnityEngine
 
         private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         private readonly Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
+        private readonly Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
         private readonly Dictionary<int, Texture> m_Textures = new Dictionary<int, Texture>();
 
         public Material(Shader shader)
@@ -28,6 +29,10 @@ namespace UnityEngine
             {
                 m_Colors[p.Key] = p.Value;
             }
+            foreach (KeyValuePair<int, Vector4> p in source.m_Vectors)
+            {
+                m_Vectors[p.Key] = p.Value;
+            }
             foreach (KeyValuePair<int, Texture> p in source.m_Textures)
             {
                 m_Textures[p.Key] = p.Value;
@@ -45,7 +50,7 @@ namespace UnityEngine
         // A property exists once something has set it (there is no shader source to list them).
         public bool HasProperty(int nameID)
         {
-            return m_Floats.ContainsKey(nameID) || m_Colors.ContainsKey(nameID) || m_Textures.ContainsKey(nameID);
+            return m_Floats.ContainsKey(nameID) || m_Colors.ContainsKey(nameID) || m_Vectors.ContainsKey(nameID) || m_Textures.ContainsKey(nameID);
         }
 
         public bool HasProperty(string name)
@@ -82,6 +87,11 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value)
         {
             m_Colors[nameID] = value;
+        }
+
+        public void SetVector(int nameID, Vector4 value)
+        {
+            m_Vectors[nameID] = value;
         }
 
         public void SetTexture(string name, Texture value)

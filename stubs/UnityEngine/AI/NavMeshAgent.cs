@@ -25,6 +25,9 @@ namespace UnityEngine.AI
 
         public bool autoTraverseOffMeshLink { get; set; } = true;
 
+        // Every agent is of Unity's default (humanoid) type.
+        public int agentTypeID { get; set; }
+
         public int areaMask { get; set; } = NavMesh.AllAreas;
 
         public Vector3 velocity
