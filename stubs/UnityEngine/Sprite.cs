@@ -3,11 +3,7 @@ namespace UnityEngine
 {
     public class Sprite : Object
     {
-        private Rect m_Rect;
-
-        public Rect rect
-        {
-            get { return m_Rect; }
-        }
+        // Settable here so that a host or test can give the imported sprite its rectangle.
+        public Rect rect { get; set; }
     }
 }
