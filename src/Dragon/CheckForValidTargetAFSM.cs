@@ -1,5 +1,4 @@
 using UnityEngine;
-using Sellaren.Dragon.Companion;
 
 namespace Sellaren.Dragon
 {

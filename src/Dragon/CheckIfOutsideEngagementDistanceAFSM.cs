@@ -1,4 +1,3 @@
-using Sellaren.Dragon.Companion;
 using UnityEngine;
 
 namespace Sellaren.Dragon

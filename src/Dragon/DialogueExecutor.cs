@@ -1,5 +1,4 @@
 using Cinemachine;
-using Sellaren.CameraExtensions;
 using Fabric;
 using Rewired;
 using System;

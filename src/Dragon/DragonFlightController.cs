@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 
 using Sellaren.Achievements;
-using Sellaren.Dragon.Cinematic;
-using Sellaren.LoadingScreen;
 using System;
 
 namespace Sellaren.Dragon
