@@ -59,6 +59,11 @@ namespace UnityEngine
             EngineLoop.QuitRequested = true;
         }
 
+        internal static void ClearLogHandlers()
+        {
+            logMessageReceived = null;
+        }
+
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;

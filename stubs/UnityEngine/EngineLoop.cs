@@ -114,6 +114,7 @@ namespace UnityEngine
             Time.ResetClock();
             QuitRequested = false;
             Application.isQuitting = false;
+            Application.ClearLogHandlers();
             CurrentSceneHandle = 0;
             Action onReset = OnReset;
             if (onReset != null)

@@ -13,6 +13,12 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
 
+        // The player loop's clock, unaffected by timeScale, as the stand-in has no wall clock of its own.
+        public static float realtimeSinceStartup
+        {
+            get { return (float)EngineLoop.s_UnscaledTime; }
+        }
+
         public static float timeScale
         {
             get { return s_TimeScale; }
