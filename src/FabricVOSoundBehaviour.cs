@@ -12,11 +12,11 @@ namespace Sellaren
         {
             if (m_hasEnterAudioEvent)
             {
-                m_sfxEnterEventID = EventManager.GetIDFromEventName(voIdentifier + m_sfxEnterEvent);
+                m_sfxEnterEventID = Fabric.EventManager.GetIDFromEventName(voIdentifier + m_sfxEnterEvent);
             }
             if (m_hasExitAudioEvent)
             {
-                m_sfxExitEventID = EventManager.GetIDFromEventName(voIdentifier + m_sfxExitEvent);
+                m_sfxExitEventID = Fabric.EventManager.GetIDFromEventName(voIdentifier + m_sfxExitEvent);
             }
         }
     }

@@ -70,7 +70,7 @@ namespace Sellaren
       }
       else
       {
-        EventManager.Instance.PostEvent( musEventToPlay, EventAction.PlaySound );
+        Fabric.EventManager.Instance.PostEvent( musEventToPlay, EventAction.PlaySound );
         m_musicCurrentEvent = musEventToPlay;
         m_musicIsPlaying = true;
       }
@@ -79,7 +79,7 @@ namespace Sellaren
     private void ResetMusic()
     {
       // Stops whatever was tracked as current, then marks nothing as playing.
-      EventManager.Instance.PostEvent( m_musicCurrentEvent, EventAction.StopSound );
+      Fabric.EventManager.Instance.PostEvent( m_musicCurrentEvent, EventAction.StopSound );
       m_musicCurrentEvent = 0;
       m_musicIsPlaying = false;
     }
@@ -92,7 +92,7 @@ namespace Sellaren
     {
       // Stops the given ID and clears the tracked state even when that ID is not the current
       // track.
-      EventManager.Instance.PostEvent( musicEventToStop, EventAction.StopSound );
+      Fabric.EventManager.Instance.PostEvent( musicEventToStop, EventAction.StopSound );
       m_musicCurrentEvent = 0;
       m_musicIsPlaying = false;
     }
@@ -104,16 +104,16 @@ namespace Sellaren
     private void ChangeMusicEvent( int musicTrackToChangeTo )
     {
       /// Stop the old event, start the new one!
-      EventManager.Instance.PostEvent( m_musicCurrentEvent, EventAction.StopSound );
+      Fabric.EventManager.Instance.PostEvent( m_musicCurrentEvent, EventAction.StopSound );
       // The old track is stopped before the new one starts. The playing flag stays true.
-      EventManager.Instance.PostEvent( musicTrackToChangeTo, EventAction.PlaySound );
+      Fabric.EventManager.Instance.PostEvent( musicTrackToChangeTo, EventAction.PlaySound );
       m_musicCurrentEvent = musicTrackToChangeTo;
     }
 
     private void SwitchMusicComponent( int musicEventToPlay, string musicComponentToSwitchTo )
     {
       // Only switches a component inside the event. The tracked current event is not changed.
-      EventManager.Instance.PostEvent( musicEventToPlay, EventAction.MusicSwitch, musicComponentToSwitchTo );
+      Fabric.EventManager.Instance.PostEvent( musicEventToPlay, EventAction.MusicSwitch, musicComponentToSwitchTo );
     }
   }
 }

@@ -62,7 +62,7 @@ namespace Sellaren
 
         private string m_noControllerText = "TID_UI_CONTROLLER_DISCONNECTED_RECONNECT_GENERIC";
 
-        private Controller m_currentController;
+        private Rewired.Controller m_currentController;
 
         private ControllerType m_currentControllerType = ControllerType.Custom;
 
@@ -364,7 +364,7 @@ namespace Sellaren
             }
         }
 
-        private void RefreshCurrentButtonsDB(Controller controller)
+        private void RefreshCurrentButtonsDB(Rewired.Controller controller)
         {
             if (controller != null)
             {
@@ -496,7 +496,7 @@ namespace Sellaren
             }
         }
 
-        private void OnPlayerActiveControllerChanged(Player player, Controller controller)
+        private void OnPlayerActiveControllerChanged(Player player, Rewired.Controller controller)
         {
             if (controller != null)
             {
