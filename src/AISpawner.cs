@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using Sellaren.Dragon;
 
 namespace Sellaren
 {
@@ -32,8 +34,63 @@ namespace Sellaren
 
 	public class AISpawner : Spawner
 	{
+		public delegate void OnCanRespawnHandler(ISpawnable spawnable, AIPool.SpawnableType spawnableType);
+		public delegate void OnSpawnableHandler(ISpawnable spawnable);
+		public delegate void OnReviveBossHandler();
+
+		/// <summary>
+		/// What starts the spawner. Trigger volumes (and region restarts, once started) call
+		/// Trigger; the other kinds wait for their own moment through TriggerSpawn.
+		/// </summary>
+		public enum SpawnTrigger
+		{
+			OnEnable,
+			OnTriggerEvent,
+			OnDialogueActivated,
+		}
+
+		/// <summary>
+		/// Raised when a restart finds a boss of a spawner still alive, so the boss and its room
+		/// reset instead of a second boss being spawned.
+		/// </summary>
+		public static event OnReviveBossHandler OnReviveBoss;
+
+		public event OnSpawnableHandler OnSpawnedInstance;
+		public event OnSpawnableHandler OnDespawnedInstance;
+
 		[SerializeField]
 		private AISpawnSettings m_spawnSettings;
+
+		[Header("Pool Settings")]
+		[SerializeField]
+		private AIPool.SpawnableType m_spawnType;
+
+		/// <summary>
+		/// Handed to the spawned instances in turn: the n-th spawn gets entry n, wrapping around.
+		/// Without entries the instances spawn with no profile.
+		/// </summary>
+		[SerializeField]
+		private SpawnProfileEntry[] m_spawnProfile;
+
+		[SerializeField]
+		private SpawnTrigger m_spawnTrigger;
+
+		/// <summary>
+		/// Spawn a new instance after delayBetweenSpawns in place of one that despawns.
+		/// </summary>
+		[SerializeField]
+		private bool m_respawn;
+
+		private bool m_spawnTriggerReceived;
+
+		private Region m_region;
+
+		private List<ISpawnable> m_instances = new List<ISpawnable>();
+
+		/// <summary>
+		/// The AI bodies of every spawner that are in the world, shared by all spawners.
+		/// </summary>
+		private static List<AIStateMachineBody> m_liveSpawnables = new List<AIStateMachineBody>();
 
 		public Vector3 maxRandomSpawnOffset = Vector3.one;
 
@@ -87,6 +144,32 @@ namespace Sellaren
 		public void ResetSpawnCount()
 		{
 			m_spawnCount = m_deadCount = 0;
+
+			// Instances still in the world stay and count as spawned; a boss among them is
+			// revived rather than spawned again.
+			bool bossAlive = false;
+			for (int i = 0; i < m_instances.Count; i++)
+			{
+				BaseObject baseObject = m_instances[i].GetBaseObject();
+				if (baseObject != null)
+				{
+					m_spawnCount++;
+					if (baseObject.GetComponent<AIStateMachineBodyBossDragon>() != null)
+					{
+						bossAlive = true;
+					}
+				}
+			}
+
+			if (bossAlive && OnReviveBoss != null)
+			{
+				OnReviveBoss();
+			}
+		}
+
+		public static List<AIStateMachineBody> GetLiveSpawnables()
+		{
+			return m_liveSpawnables;
 		}
 
 		public int NumberOfLivingEnemies
@@ -125,6 +208,14 @@ namespace Sellaren
 
 			// Post-increment across all instances spreads the update slots evenly in spawn order.
 			m_updateFrame = m_uniqueCounter++ % FRAME_SPREAD;
+
+			m_region = GetComponentInParent<Region>();
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			TriggerSpawn(SpawnTrigger.OnEnable);
 		}
 
 		private void SetupSpawnSettings()
@@ -163,11 +254,31 @@ namespace Sellaren
 
 		public override void Trigger(Collider collider, GameObject sender)
 		{
+			// A spawner waiting for its enabling or its dialogue is not started by trigger volumes
+			// or region restarts before that.
+			if (m_spawnTrigger != SpawnTrigger.OnTriggerEvent && !m_spawnTriggerReceived)
+			{
+				return;
+			}
+
 			// Retriggering while active does not restart the start delay.
 			if (!m_active)
 			{
 				m_active = true;
 				m_countdown = m_spawnSettings.startDelay;
+			}
+		}
+
+		/// <summary>
+		/// Starts the spawner when the given moment is the one it waits for; other moments are
+		/// ignored.
+		/// </summary>
+		public void TriggerSpawn(SpawnTrigger spawnTrigger)
+		{
+			if (spawnTrigger == m_spawnTrigger)
+			{
+				m_spawnTriggerReceived = true;
+				Trigger(null, gameObject);
 			}
 		}
 
@@ -205,7 +316,7 @@ namespace Sellaren
 			}
 			
 			// update timers and sense
-			if (doSpawn && m_player != null)
+			if (doSpawn)
 			{
 				// spawn the enemy if the timers allow it
 
@@ -213,6 +324,7 @@ namespace Sellaren
 				m_countdown -= Time.deltaTime;
 				if (m_countdown < 0)
 				{
+					Spawn();
 				}
 			}
 			
@@ -226,10 +338,99 @@ namespace Sellaren
 		private void Spawn(bool isFiller = false)
 		{
 			// --- spawn enemy
+			SpawnInstance(isFiller ? fillerPosition : spawnPosition, m_spawnCount);
 			m_spawnCount++;
 
 			// --- reset countdown
 			m_countdown = m_spawnSettings.delayBetweenSpawns;
+		}
+
+		private ISpawnable SpawnInstance(Vector3 position, int spawnIndex)
+		{
+			if (!Singleton<AIPool>.HasInstance)
+			{
+				return null;
+			}
+
+			// Taken inactive so it is set up for its profile before its first OnEnable.
+			BaseObject fromPool = Singleton<AIPool>.Instance.GetFromPool(m_spawnType, position, false);
+			if (fromPool == null)
+			{
+				return null;
+			}
+			fromPool.transform.rotation = cachedTransform.rotation;
+
+			SpawnProfileEntry profileEntry = null;
+			if (m_spawnProfile != null && m_spawnProfile.Length > 0)
+			{
+				profileEntry = m_spawnProfile[spawnIndex % m_spawnProfile.Length];
+			}
+
+			ISpawnable spawnable = fromPool.GetComponent<ISpawnable>();
+			if (spawnable == null)
+			{
+				Debug.LogError("[" + fullName + "] " + m_spawnType + " from the pool is not spawnable.");
+				Singleton<AIPool>.Instance.ReturnToPool(m_spawnType, fromPool);
+				return null;
+			}
+
+			spawnable.OnCanRespawn += OnSpawnableCanRespawn;
+			spawnable.OnBeforeSpawn(profileEntry);
+			fromPool.gameObject.SetActive(true);
+			spawnable.OnSpawn(profileEntry);
+			spawnable.Affiliate(m_region);
+
+			m_instances.Add(spawnable);
+			AIStateMachineBody body = fromPool.GetComponent<AIStateMachineBody>();
+			if (body != null)
+			{
+				m_liveSpawnables.Add(body);
+			}
+
+			ActivateVFX(position);
+
+			if (OnSpawnedInstance != null)
+			{
+				OnSpawnedInstance(spawnable);
+			}
+			return spawnable;
+		}
+
+		private void Despawn(ISpawnable spawnable, AIPool.SpawnableType spawnableType)
+		{
+			spawnable.OnCanRespawn -= OnSpawnableCanRespawn;
+			spawnable.OnDespawn();
+
+			BaseObject baseObject = spawnable.GetBaseObject();
+			m_instances.Remove(spawnable);
+			RemoveLiveSpawnable(baseObject);
+
+			if (Singleton<AIPool>.HasInstance)
+			{
+				Singleton<AIPool>.Instance.ReturnToPool(spawnableType, baseObject);
+			}
+
+			if (OnDespawnedInstance != null)
+			{
+				OnDespawnedInstance(spawnable);
+			}
+		}
+
+		private void OnSpawnableCanRespawn(ISpawnable spawnable, AIPool.SpawnableType spawnableType)
+		{
+			Despawn(spawnable, spawnableType);
+
+			if (m_respawn)
+			{
+				// Freeing its slot lets DoUpdate spawn a replacement once the countdown runs out.
+				m_spawnCount--;
+				m_active = true;
+				m_countdown = m_spawnSettings.delayBetweenSpawns;
+			}
+			else
+			{
+				OnDeath();
+			}
 		}
 
 		public void UnQueue(AISpawnSettings spawnSettings)
@@ -250,6 +451,23 @@ namespace Sellaren
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
+
+			// Instances left in the world no longer report to this spawner or count as live.
+			for (int i = 0; i < m_instances.Count; i++)
+			{
+				m_instances[i].OnCanRespawn -= OnSpawnableCanRespawn;
+				RemoveLiveSpawnable(m_instances[i].GetBaseObject());
+			}
+			m_instances.Clear();
+		}
+
+		private static void RemoveLiveSpawnable(BaseObject baseObject)
+		{
+			AIStateMachineBody body = baseObject != null ? baseObject.GetComponent<AIStateMachineBody>() : null;
+			if (body != null)
+			{
+				m_liveSpawnables.Remove(body);
+			}
 		}
 	}
 }

@@ -4,6 +4,8 @@ namespace Sellaren.Dragon
 	{
 		event AISpawner.OnCanRespawnHandler OnCanRespawn;
 
+		void OnBeforeSpawn(SpawnProfileEntry profileEntry);
+
 		void OnSpawn(SpawnProfileEntry profileEntry);
 
 		void OnDespawn();
