@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Dragon.Tests
+{
+    /// <summary>
+    /// Base of the tests that run the game's code on the engine stand-in: each test starts on a clean engine
+    /// with its own data folder, and builds the objects a scene would hold.
+    /// </summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected readonly string DataPath;
+
+        protected EngineTest()
+        {
+            EngineLoop.Reset();
+            DataPath = Path.Combine(Path.GetTempPath(), "dragon-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataPath);
+            Environment.SetEnvironmentVariable("DRAGON_DATA", DataPath);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("DRAGON_DATA", null);
+            try { Directory.Delete(DataPath, true); } catch (IOException) { }
+        }
+
+        protected static void Run(int frames, float deltaTime = 1f / 60f)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                EngineLoop.Frame(deltaTime);
+            }
+        }
+
+        protected static bool RunUntil(Func<bool> done, int maxFrames, float deltaTime = 1f / 60f)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (done())
+                {
+                    return true;
+                }
+                EngineLoop.Frame(deltaTime);
+            }
+            return done();
+        }
+
+        /// <summary>A new game object holding a new component of type T, as a scene would.</summary>
+        protected static T Make<T>(string name = null, bool active = true) where T : Component
+        {
+            var go = new GameObject(name ?? typeof(T).Name);
+            go.SetActive(active);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>Sets a serialized field (public or private, on the type or a base) as the inspector would.</summary>
+        protected static void Set(object target, string field, object value)
+        {
+            FindField(target.GetType(), field).SetValue(target, value);
+        }
+
+        protected static TValue Get<TValue>(object target, string field)
+        {
+            return (TValue)FindField(target.GetType(), field).GetValue(target);
+        }
+
+        private static FieldInfo FindField(Type type, string field)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    return info;
+                }
+            }
+            throw new MissingFieldException(type.Name, field);
+        }
+    }
+}
