@@ -12,7 +12,7 @@ namespace Sellaren
 		/// A delay of zero or less runs the handlers synchronously; ignorePause only matters for
 		/// delayed calls.
 		/// </summary>
-		public void CallTriggers(float delay, List<TriggerEvent> eventHandlers, Collider collider, GameObject sender, bool ignorePause)
+		public void CallTriggers(float delay, List<TriggerEvent> eventHandlers, Collider collider = null, GameObject sender = null, bool ignorePause = false)
 		{
 			if ( delay > 0)
 			{

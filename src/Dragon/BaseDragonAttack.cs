@@ -35,7 +35,7 @@ public class BaseDragonAttack : VFXObject
         m_duration = m_attackDuration;
     }
 
-    public virtual void Setup(Transform spawnPoint, Transform owner, Vector3 offsetAngle, Transform target, bool useOwnerForward = false)
+    public virtual void Setup(Transform spawnPoint, Transform owner, Vector3 offsetAngle, Transform target = null, bool useOwnerForward = false)
     {
         transform.position = spawnPoint.position;
         transform.rotation = spawnPoint.rotation;

@@ -620,7 +620,7 @@ namespace Sellaren.Dragon
         /// The heavy flag, block state and direction are written before the Hit trigger, so the
         /// reaction transition sees this hit's values. Only the block state parameter is checked.
         /// </summary>
-        public void TakeHit( float xHitDirection, float zHitDirection, bool isHeavyHit, BlockAnimState blockedState )
+        public void TakeHit( float xHitDirection = 0f, float zHitDirection = 0f, bool isHeavyHit = false, BlockAnimState blockedState = BlockAnimState.None )
         {
             if( m_animatorParameters.HasParameter( m_animBlockedHitStateID ) )
             {
@@ -635,7 +635,7 @@ namespace Sellaren.Dragon
         /// <summary>
         /// Same parameters as TakeHit but fires Flinch. Only Flinch is checked.
         /// </summary>
-        public void TakeHitFlinch(float xHitDirection, float zHitDirection, bool isHeavyHit, BlockAnimState blockedState)
+        public void TakeHitFlinch(float xHitDirection = 0f, float zHitDirection = 0f, bool isHeavyHit = false, BlockAnimState blockedState = BlockAnimState.None)
         {
             if(m_animatorParameters.HasParameter(m_animFlinchID))
             {
@@ -730,7 +730,7 @@ namespace Sellaren.Dragon
         /// Vial indices are 0 to 2 and map to parameters 1 to 3. The trigger fires whatever the
         /// bool value is. Any other index only logs an error.
         /// </summary>
-        public void SetVialBroken(int vial, bool value)
+        public void SetVialBroken(int vial, bool value = true)
         {
             if(vial == 0)
             {

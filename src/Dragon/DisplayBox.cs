@@ -28,7 +28,7 @@ namespace Sellaren.Dragon
             HideAllImages();
         }
 
-        public void SetText(ItemLibraryEntry item, bool shopDescription)
+        public void SetText(ItemLibraryEntry item, bool shopDescription = true)
         {
             m_title.text = TextUtils.Translate(item.NameTID, LocalizationType.Items);
             m_description.text = TextUtils.Translate(shopDescription ? item.ShopDescriptionTID : item.InventoryDescriptionTID, LocalizationType.Items);

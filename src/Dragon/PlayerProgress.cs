@@ -449,7 +449,7 @@ namespace Sellaren.Dragon
 			return (groupType == LootSystem.ResourceGroupType.OreType) ? new int[3]{resources[0], resources[2], resources[3]} : new int[3]{resources[1], resources[4], resources[5]};
 		}
 
-		public bool CanBuyItem(int[] itemCost, bool isOreType) {
+		public bool CanBuyItem(int[] itemCost, bool isOreType = true) {
 			// The cost is indexed by position within the group, in the same order as
 			// GetResourcesInGroup.
 			return (isOreType) ? (itemCost[0] <= resources[0] && itemCost[1] <= resources[2] && itemCost[2] <= resources[3]) :
@@ -461,7 +461,7 @@ namespace Sellaren.Dragon
 		/// goes through AddResource as a negative amount, so listeners get one event per resource.
 		/// There is no check against going below zero, so call CanBuyItem first.
 		/// </summary>
-		public void SpendResources(int[] itemCost, bool isOreType, bool forceSave = false) {
+		public void SpendResources(int[] itemCost, bool isOreType = true, bool forceSave = false) {
 			for (int i = 0; i < NUMBER_OF_WEAPONS; ++i) {
 				AddResource((isOreType) ? LootSystem.ResourceGroupType.OreType : LootSystem.ResourceGroupType.HerbType, i, -itemCost[i]);
 			}

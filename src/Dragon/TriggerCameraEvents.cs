@@ -169,7 +169,7 @@ namespace Sellaren.Dragon
             }
         }
 
-        public override void Trigger(Collider collider, GameObject sender)
+        public override void Trigger(Collider collider = null, GameObject sender = null)
         {
             if (m_triggerOnlyOnce && m_hasTriggered)
             {
