@@ -73,11 +73,11 @@ namespace Sellaren.Dragon
         private static Action<CameraZoomSettings> setCameraZoom;
 
 		/// <summary>
-		/// Defaults to forcing the transition unless the caller passes false.
+		/// Defaults to snapping, which forces the transition, unless the caller passes false.
 		/// </summary>
-		public static void TransitionToCamera(CinemachineVirtualCamera camera, CinemachineBlendDefinition blend, bool forceTransition = true)
+		public static void TransitionToCamera(CinemachineVirtualCamera camera, CinemachineBlendDefinition blendDefinition, bool snap = true)
         {
-			if(onTransitionToCamera != null) onTransitionToCamera(camera, blend, forceTransition);
+			if(onTransitionToCamera != null) onTransitionToCamera(camera, blendDefinition, snap);
 		}
 
         public static void TransitionToPlayerCamera(CinemachineBlendDefinition blend)

@@ -330,9 +330,9 @@ namespace Sellaren.Dragon
         /// <summary>
         /// The spawn point argument is not passed on to the loader.
         /// </summary>
-        public IEnumerator LoadSceneFromSpawner(string sceneName, SceneLoader.SpawnPoint point, bool userInterScene = false, bool reinitializePlayerProgress = false)
+        public IEnumerator LoadSceneFromSpawner(string sceneName, SceneLoader.SpawnPoint point, bool blockSceneAutoLoading = false, bool reinitializePlayerProgress = false)
         {
-            yield return LoadSceneFromAB(sceneName, userInterScene, reinitializePlayerProgress);
+            yield return LoadSceneFromAB(sceneName, blockSceneAutoLoading, reinitializePlayerProgress);
         }
 
         private IEnumerator LoadSceneFromAB(string sceneName, bool userInterScene = false, bool reinitializePlayerProgress = false)
