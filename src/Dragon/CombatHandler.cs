@@ -1312,7 +1312,7 @@ namespace Sellaren.Dragon
                 CharacterAnimatorController.BlockAnimState blockAnimState = CharacterAnimatorController.BlockAnimState.None;
                 if (m_isBlocking)
                 {
-                    blockAnimState = hitIsUnblockable ? CharacterAnimatorController.BlockAnimState.UnblockedHit : CharacterAnimatorController.BlockAnimState.BlockedHit;
+                    blockAnimState = hitIsUnblockable ? CharacterAnimatorController.BlockAnimState.Broken : CharacterAnimatorController.BlockAnimState.Blocked;
                 }
 
                 if (ShowHitAnimation)

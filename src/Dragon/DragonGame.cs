@@ -389,7 +389,7 @@ namespace Sellaren.Dragon
 
             playerConfig.Load((resultConfig) =>
             {
-                if (resultConfig.type != StorageResult.Type.Success)
+                if (resultConfig.type != StorageResult.Type.Loaded)
                 {
                     if (resultConfig.type == StorageResult.Type.LoadNotFound)
                         Debug.LogWarning("DragonGame.InitAndLoadProgressAndConfig PlayerConfig LoadNotFound with result: " + resultConfig.type + " " + resultConfig.info);
@@ -404,7 +404,7 @@ namespace Sellaren.Dragon
                 {                    
                     playerProgressManager.LoadAllSlots((resultProgress) =>                    
                     {
-                        if (resultProgress.type != StorageResult.Type.Success && resultProgress.type != StorageResult.Type.LoadNotFound)
+                        if (resultProgress.type != StorageResult.Type.Loaded && resultProgress.type != StorageResult.Type.LoadNotFound)
                         {
                             if (resultConfig.type == StorageResult.Type.LoadNotFound)
                                 Debug.LogWarning("DragonGame.InitAndLoadProgressAndConfig PlayerProgressManager LoadNotFound with result: " + resultConfig.type + " " + resultConfig.info);
@@ -416,7 +416,7 @@ namespace Sellaren.Dragon
                         // config was missing) and the manager reports a first run; any other
                         // result except LoadError falls through to finishing the load, so a
                         // LoadError leaves onComplete and OnPlayerProgressLoadComplete uninvoked.
-                        if ((resultProgress.type == StorageResult.Type.Success || resultConfig.type == StorageResult.Type.LoadNotFound ) && playerProgressManager.isFirstTime)
+                        if ((resultProgress.type == StorageResult.Type.Loaded || resultConfig.type == StorageResult.Type.LoadNotFound ) && playerProgressManager.isFirstTime)
                         {
                             SaveAllInitialFiles(onComplete);
                         }
@@ -469,7 +469,7 @@ namespace Sellaren.Dragon
 
                     playerProgressManager.OnBeforeSave += HandleOnPlayerProgressBeforeSave;
                     
-                    if (resultProgress.type != StorageResult.Type.Success && resultProgress.type != StorageResult.Type.LoadNotFound)
+                    if (resultProgress.type != StorageResult.Type.Loaded && resultProgress.type != StorageResult.Type.LoadNotFound)
                     {
                         Debug.LogWarning("DragonGame.ReloadPlayerProgress PlayerProgress load failed with result: " + resultProgress.type + " " + resultProgress.info);
                     }
@@ -613,11 +613,11 @@ namespace Sellaren.Dragon
                 if (IsInBossScene())
                     return false;
                 else
-                    return DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveType.Human;
+                    return DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveCompleted.Tutorial;
             }
             else if (IsInFlightState())
             {
-                return DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveType.First;
+                return DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveCompleted.HavenholmeCampsiteFirstReturn;
             }
 
             return false;
@@ -1341,7 +1341,7 @@ namespace Sellaren.Dragon
             Singleton<TransitionHUD>.Instance.ClearSpecialTipOptions();
             if (nextScene == SceneLoader.Scene.Havenholm_Exploration)
             {
-                if (DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() <= PlayerProgress.ObjectiveType.Dragon)
+                if (DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() <= PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss)
                 {
                     Singleton<TransitionHUD>.Instance.ShowSpecialIntroTip();
                     return LoadingScreenType.HAVENHOLME_FIRE;
@@ -1812,7 +1812,7 @@ namespace Sellaren.Dragon
                 
                 // Before the Dragon objective is complete, the dragon is hidden right after
                 // spawning. Here playerProgress must not be null.
-                if (m_dragonPlayer != null && playerProgress.GetLastObjectiveCompleted() < PlayerProgress.ObjectiveType.Dragon)
+                if (m_dragonPlayer != null && playerProgress.GetLastObjectiveCompleted() < PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss)
                 {
                     HidePatch();
                 }
@@ -2017,7 +2017,7 @@ namespace Sellaren.Dragon
 
         private void HandlePlayerProgressLoaded(StorageResult result)
         {
-            if (result.type == StorageResult.Type.Success)
+            if (result.type == StorageResult.Type.Loaded)
             {
             }
             else if (result.type != StorageResult.Type.LoadNotFound)
@@ -2027,7 +2027,7 @@ namespace Sellaren.Dragon
 
         private void HandlePlayerConfigLoaded(StorageResult result)
         {
-            if (result.type == StorageResult.Type.Success || result.type == StorageResult.Type.LoadNotFound)
+            if (result.type == StorageResult.Type.Loaded || result.type == StorageResult.Type.LoadNotFound)
             {
                 playerConfig.OnConfigLoaded();
             }

@@ -10,8 +10,6 @@ namespace Sellaren.Dragon
         BroadWing = 1,
         TitanWing = 2,
 
-        DragonWhelp = Baby,
-        DroghmAdvisor = BroadWing,
-        BloodBriarHunting = TitanWing
+        DragonWhelp = Baby
     }
 }

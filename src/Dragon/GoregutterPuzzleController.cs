@@ -127,7 +127,7 @@ namespace Sellaren.Dragon
 
             // Objective values are treated as ordered; any objective at or past guardian defeat
             // counts as the boss being beaten.
-            bool bossDefeated = DragonGlobalAccessor.PlayerProgress != null && DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() >= Objective.eGUARDIAN_DEFEATED;
+            bool bossDefeated = DragonGlobalAccessor.PlayerProgress != null && DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveCompleted.BloodBriarDungeonBoss1;
             if (m_goregutterSpawner != null)
             {
                 m_goregutterSpawner.enabled = !bossDefeated;

@@ -79,7 +79,7 @@ public class GoregutterResetter : MonoBehaviour
 	    PlayerProgress playerProgress = DragonGlobalAccessor.PlayerProgress;
 	    // Relies on objective values being ordered, so any later objective also counts as the boss
 	    // being beaten.
-	    bool defeatedGoregutter = playerProgress != null && playerProgress.GetLastObjectiveCompleted() >= ObjectiveType.DEFEATED_GOREGUTTER;
+	    bool defeatedGoregutter = playerProgress != null && playerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveCompleted.BloodBriarDungeonBoss1;
 		if (defeatedGoregutter )
             SetupPassThrough();
         else

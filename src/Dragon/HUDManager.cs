@@ -194,7 +194,7 @@ namespace Sellaren.Dragon
                         // Level 1 upgrades need only money; later ones also need the special
                         // craftable for that weapon type.
                         if(weapon.Stats.weaponLevel == 1 || playerProgress.HasSpecialWeaponCraftable(weapon.Stats.weaponType)) {
-                            if(playerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveCompleted.ArriveHaven) {
+                            if(playerProgress.GetLastObjectiveCompleted() >= PlayerProgress.ObjectiveCompleted.HavenholmeCampsiteFirstReturn) {
                                 Debug.Log("Can Upgrade Weapon");
                                 GameObject dragon = DragonGlobalAccessor.DragonGame.GetCurrentExplorationPlayer().gameObject;
                                 SceneLoader.Scene activeScene = SceneLoader.GetSceneFromSceneName(SceneManager.GetActiveScene().name);
@@ -239,7 +239,7 @@ namespace Sellaren.Dragon
         {
             if(m_swapElementButtonPrompt != null)
             {
-                m_swapElementButtonPrompt.SetActive(DragonGlobalAccessor.PlayerProgress.GetCurrentDragonStage() > PlayerProgress.DragonStage.DragonWhelp);
+                m_swapElementButtonPrompt.SetActive(DragonGlobalAccessor.PlayerProgress.GetCurrentDragonStage() > DragonStage.DragonWhelp);
             }
         }
 

@@ -25,18 +25,18 @@ namespace Sellaren.Dragon
 						break;
 
 					case MapKeyOptions.Shop:
-						DragonStage currentOBJ = DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted();
-						// Compares DragonStage by its numeric order, so the shop key appears from
-						// DroghmAdvisor onward. Reordering that enum changes which stages pass.
-						if ((int)currentOBJ >= (int)(DragonStage.DroghmAdvisor))
+						PlayerProgress.ObjectiveCompleted currentOBJ = DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted();
+						// Compares objectives by their numeric order, so the shop key appears from
+						// the first return to the campsite onward.
+						if ((int)currentOBJ >= (int)(PlayerProgress.ObjectiveCompleted.HavenholmeCampsiteFirstReturn))
 						{
 							m_shopKey.SetActive(true);
 						}
 						break;
 
                     case MapKeyOptions.ShopGobber:
-                        DragonStage currentOBJGobber = DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted();
-                        if ((int)currentOBJGobber >= (int)(DragonStage.BloodBriarHunting))
+                        PlayerProgress.ObjectiveCompleted currentOBJGobber = DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted();
+                        if ((int)currentOBJGobber >= (int)(PlayerProgress.ObjectiveCompleted.BloodBriarFlight))
                         {
                             m_shopGobberKey.SetActive(true);
                         }
