@@ -23,9 +23,35 @@ namespace Sellaren
 		[SerializeField]
 		private int m_triggerCount = -1;
 
+		private int m_initialTriggerCount;
+
+		/// <summary>
+		/// The colliders whose triggers went through, oldest first.
+		/// </summary>
+		private List<Collider> m_triggerHistory = new List<Collider>();
+
+		protected override void Awake()
+		{
+			base.Awake();
+			m_initialTriggerCount = m_triggerCount;
+		}
+
 		public void SetTriggerCount(int count)
 		{
 			m_triggerCount = count;
+		}
+
+		/// <summary>
+		/// Gives back the count set in the inspector.
+		/// </summary>
+		public void ResetTriggerCount()
+		{
+			m_triggerCount = m_initialTriggerCount;
+		}
+
+		public void ResetTriggerHistory()
+		{
+			m_triggerHistory.Clear();
 		}
 
 		/// <summary>
@@ -44,6 +70,7 @@ namespace Sellaren
 				m_triggerCount--;
 			}
 
+			m_triggerHistory.Add(collider);
 			return true;
 		}
 

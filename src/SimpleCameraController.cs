@@ -7,9 +7,9 @@ namespace Sellaren
 	{
 		protected bool m_isInitialised = false;
 
-		public bool IsInitialized
+		public bool IsInitialized()
 		{
-			get { return m_isInitialised; }
+			return m_isInitialised;
 		}
 
 		protected override void Awake()
