@@ -354,7 +354,7 @@ namespace Sellaren.Dragon
         /// Leaving resetAttackTrigger false keeps a pending attack trigger, so a normal attack can
         /// follow the cancelled charge.
         /// </summary>
-        public void CancelChargeAttack( bool resetAttackTrigger )
+        public void CancelChargeAttack( bool resetAttackTrigger = false )
         {
             if( m_animatorParameters.HasParameter( m_animAttackID ) &&
                 m_animatorParameters.HasParameter( m_animChargeAttackID ) )

@@ -713,7 +713,7 @@ namespace Sellaren.Dragon
                 m_animatorController.ComboAttack(comboLevel);
         }
 
-        protected void StartChargeAttack(bool setAttackTrigger)
+        protected void StartChargeAttack(bool setAttackTrigger = true)
         {
             if (m_animatorController != null)
                 m_animatorController.BeginChargeAttack(setAttackTrigger);

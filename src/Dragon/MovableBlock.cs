@@ -229,7 +229,7 @@ namespace Sellaren.Dragon
             base.OnHit(sender, damage, damageInfo);
 
             Player player = null;
-            if (DragonGlobalAccessor.DragonGame.IsCurrentExplorationPlayer(sender.gameObject, out player))
+            if (DragonGlobalAccessor.DragonGame.IsCurrentExplorationPlayer(sender.gameObject, ref player))
             {
                 // Only the human character can push, and only when the block is unlocked and idle.
                 // Hits while moving or falling are ignored.

@@ -125,7 +125,7 @@ namespace Sellaren.Dragon
 		private bool ValidatePlayer(Transform sender, ExplorationCharacterType type)
 		{
 			Player player = null;
-			if (DragonGlobalAccessor.DragonGame.IsValidExplorationPlayer(sender.gameObject, out player))
+			if (DragonGlobalAccessor.DragonGame.IsValidExplorationPlayer(sender.gameObject, ref player))
 			{
 				return player.CharacterType == type;
 			}

@@ -93,7 +93,7 @@ namespace Sellaren.Dragon
 				// both.
 				DragonGlobalAccessor.DragonGameUIManager.EnemyHealthBarManager.Unregister(this);
 				SetActive(active: false);
-				m_patchCombat.TrapDestroyed(getLoot: true);
+				m_patchCombat.TrapDestroyed(revive: true);
 			}
 			else
 			{
