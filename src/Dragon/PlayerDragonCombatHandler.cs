@@ -94,7 +94,7 @@ namespace Sellaren.Dragon
            {
                 // The revive timer only advances during exploration, so it is frozen in combat but
                 // not reset.
-                if(DragonGlobalAccessor.DragonGame.CurrentCombatState == Game.CombatState.Exploration)
+                if(DragonGlobalAccessor.DragonGame.CurrentCombatState == CombatState.Exploration)
                 {
                     m_currentReviveTime += Time.deltaTime;
                     // The timer resets after each heal, so if ReviveHealth does not end the knock

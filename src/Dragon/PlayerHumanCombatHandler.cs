@@ -115,7 +115,7 @@ public class PlayerHumanCombatHandler : HumanCombatHandler
                 m_animatorController.CancelChargeAttack(true);
             }
         }
-        else if (m_attackType == AttackType.Each)
+        else if (m_attackType == AttackType.Combo)
         {
             if (m_inputManager.attackWasPressed)
             {

@@ -81,7 +81,7 @@ namespace Sellaren.Dragon
                 // handlers and their auto timers.
                 if (m_damagerState != newState || force)
                 {
-                    SetPuzzleState(newState == DamagerState.Extended ? PuzzleBase.PuzzleState.Active : PuzzleBase.PuzzleState.Inactive);
+                    SetPuzzleState(newState == DamagerState.Extended ? PuzzleBase.PuzzleState.PuzzleComplete : PuzzleBase.PuzzleState.PuzzleIncomplete);
 
                     DamagerState oldState = m_damagerState;
                     m_damagerState = newState;
