@@ -51,6 +51,12 @@ namespace Sellaren
             CheckParameter(paramNameHash);
         }
 
+        public void ResetTrigger(int paramNameHash)
+        {
+            Animator.ResetTrigger(paramNameHash);
+            CheckParameter(paramNameHash);
+        }
+
         public void AddParameterListener(int paramNameHash, ParameterChangedHandler handler)
         {
             ParameterListeners listeners;
