@@ -250,7 +250,7 @@ namespace Sellaren
 			return option;
 		}
 
-		protected OptionSlider AddSliderOption(FrontendMenuOption sliderOptionPrefab, string textId, SliderValueChangedHandler OnSliderValueChanged, TwoStepOptionActiveStatusChangedHandler OnSliderActiveStatusChanged, float defaultValue)
+		protected OptionSlider AddSliderOption(FrontendMenuOption sliderOptionPrefab, string textId, OptionSlider.SliderValueChangedHandler OnSliderValueChanged, OptionSlider.TwoStepOptionActiveStatusChangedHandler OnSliderActiveStatusChanged, float defaultValue)
 		{			
 			// A null from CreateOption, or a prefab that is not an OptionSlider, makes this a null
 			// reference on the next line.
@@ -263,7 +263,7 @@ namespace Sellaren
 			return optionSlider;
 		}
 		
-		protected OptionSlider AddSliderOption(FrontendMenuOption sliderOptionPrefab, string textId, SliderValueChangedHandler OnSliderValueChanged, TwoStepOptionActiveStatusChangedHandler OnSliderActiveStatusChanged, float defaultValue, Transform optionContainer)
+		protected OptionSlider AddSliderOption(FrontendMenuOption sliderOptionPrefab, string textId, OptionSlider.SliderValueChangedHandler OnSliderValueChanged, OptionSlider.TwoStepOptionActiveStatusChangedHandler OnSliderActiveStatusChanged, float defaultValue, Transform optionContainer)
 		{
 			OptionSlider optionSlider = CreateOption(sliderOptionPrefab, null, textId, optionContainer) as OptionSlider;
 			optionSlider.SetValue( defaultValue );

@@ -1,4 +1,0 @@
-namespace Sellaren
-{
-	public delegate void SliderValueChangedHandler(float value);
-}
