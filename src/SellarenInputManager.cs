@@ -795,7 +795,7 @@ namespace Sellaren
 
         protected bool IsAnyActionPressed()
         {
-            Controller currentController = this.m_mainPlayer.controllers.GetLastActiveController();
+            Rewired.Controller currentController = this.m_mainPlayer.controllers.GetLastActiveController();
             if (currentController != null)
             {
                 return currentController.GetAnyButtonDown() && this.inputEnabled;
