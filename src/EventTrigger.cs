@@ -12,6 +12,20 @@ namespace Sellaren
 	{
 		public List<TriggerEvent> exitHandlers = new List<TriggerEvent>();
 
+		protected override void Start()
+		{
+			base.Start();
+
+			// Each handler learns of this volume, so a logic gate counts it as one of its inputs.
+			for (int i = 0; i < handlers.Count; i++)
+			{
+				if (handlers[i] != null)
+				{
+					handlers[i].RegisterEventTrigger(gameObject);
+				}
+			}
+		}
+
 		protected virtual void OnTriggerEnter(Collider collider)
 		{
 			Trigger(collider, gameObject);
