@@ -1,5 +1,4 @@
 using UnityEngine;
-using Sellaren.Constants;
 
 namespace Sellaren.Dragon
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Sellaren.Constants;
 
 namespace Sellaren.Dragon
 {
