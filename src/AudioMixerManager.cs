@@ -164,7 +164,8 @@ namespace Sellaren
           return;
         }
 
-        AudioMixerSnapshot snapshot = m_snapshotStack.Peek();
+        // Taken off and pushed back by PushMixerSnapshot, so the stack does not hold it twice.
+        AudioMixerSnapshot snapshot = m_snapshotStack.Pop();
 
         PushMixerSnapshot( snapshot, transTime );
       }
