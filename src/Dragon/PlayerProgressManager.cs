@@ -88,6 +88,7 @@ namespace Sellaren.Dragon
         {
             // Marks the manager loaded with default values without reading storage.
             isLoaded = true;
+            m_currentPlayerProgressSlot = 0;
 
             InitValues();
 
