@@ -1,0 +1,82 @@
+using Cinemachine;
+using Sellaren;
+using Sellaren.Dragon;
+using UnityEngine;
+using Xunit;
+
+namespace Dragon.Tests
+{
+    public class CameraTests : EngineTest
+    {
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        private static CinemachineVirtualCamera VirtualCamera(GameObject parent, string name, Vector3 offset)
+        {
+            GameObject go = Child(parent, name);
+            CinemachineVirtualCamera vcam = go.AddComponent<CinemachineVirtualCamera>();
+            go.AddComponent<CinemachineTransposer>().m_FollowOffset = offset;
+            return vcam;
+        }
+
+        [Fact]
+        public void TheControllerPicksTheExplorationCameraWhoseZoomEventTweensTheFollowDistance()
+        {
+            Rig.Input();
+            DragonGame game = Rig.Game();
+            Set(game, "m_gameState", GameState.Exploration);
+
+            // The boot prefab's camera rig.
+            var rig = new GameObject("[DragonCamera]");
+            rig.SetActive(false);
+            DragonCameraController controller = rig.AddComponent<DragonCameraController>();
+            GameObject explorationObject = Child(rig, "ExplorationCamera");
+            explorationObject.AddComponent<CinemachineBrain>();
+            ExplorationCamera exploration = explorationObject.AddComponent<ExplorationCamera>();
+            CinemachineVirtualCamera human = VirtualCamera(explorationObject, "HumanCam", new Vector3(0f, 6f, -8f));
+            CinemachineVirtualCamera dragon = VirtualCamera(explorationObject, "DragonCam", new Vector3(0f, 3f, -4f));
+            Set(exploration, "m_humanCamera", human);
+            Set(exploration, "m_dragonCamera", dragon);
+            Set(exploration, "m_humanConfiner", human.gameObject.AddComponent<CinemachineConfiner>());
+            Set(exploration, "m_dragonConfiner", dragon.gameObject.AddComponent<CinemachineConfiner>());
+            Set(exploration, "m_takeOffCamera", VirtualCamera(explorationObject, "TakeOffCam", Vector3.back));
+            Set(exploration, "m_levelBoundsVar", ScriptableObject.CreateInstance<ColliderVariable>());
+            Set(exploration, "m_audioListener", Child(explorationObject, "AudioListener").AddComponent<DragonAudioListener>());
+            FlightCamera flight = Child(rig, "FlightCamera").AddComponent<FlightCamera>();
+            GameObject uiObject = Child(rig, "UICamera");
+            uiObject.AddComponent<Camera>();
+            UICamera ui = uiObject.AddComponent<UICamera>();
+            Set(controller, "m_explorationCamera", exploration);
+            Set(controller, "m_flightCamera", flight);
+            Set(controller, "m_uiCamera", ui);
+            rig.SetActive(true);
+            Run(1);
+            Assert.False(explorationObject.activeSelf);
+
+            controller.InitCamera();
+            Assert.True(explorationObject.activeSelf);
+            Assert.False(flight.gameObject.activeSelf);
+            Assert.False(uiObject.activeSelf);
+
+            var zoom = new CameraZoomSettings();
+            Set(zoom, "m_distance", 20f);
+            Set(zoom, "m_duration", 0.5f);
+            DragonCameraEvents.SetCameraZoom(zoom);
+            Run(10);
+            float mid = human.GetCinemachineComponent<CinemachineTransposer>().m_FollowOffset.magnitude;
+            Assert.InRange(mid, 10.5f, 19.5f);
+            Run(40);
+            Vector3 offset = human.GetCinemachineComponent<CinemachineTransposer>().m_FollowOffset;
+            Assert.Equal(20f, offset.magnitude, 3);
+            Assert.Equal(0.6f, offset.normalized.y, 3);
+            Assert.Equal(20f, dragon.GetCinemachineComponent<CinemachineTransposer>().m_FollowOffset.magnitude, 3);
+
+            exploration.ResetCamera();
+            Assert.Equal(10f, human.GetCinemachineComponent<CinemachineTransposer>().m_FollowOffset.magnitude, 3);
+        }
+    }
+}
