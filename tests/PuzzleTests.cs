@@ -74,5 +74,55 @@ namespace Dragon.Tests
             Assert.Equal(PuzzleBase.PuzzleState.PuzzleIncomplete, master.PuzzleStatus);
             Assert.False(gate.activeSelf);
         }
+
+        private static EventSet Lamp(GameObject lamp)
+        {
+            var on = Make<ActivateEvent>(lamp.name + "On");
+            Set(on, "m_targets", new List<GameObject> { lamp });
+            Set(on, "m_newState", ChangeState.Enable);
+            var off = Make<ActivateEvent>(lamp.name + "Off");
+            Set(off, "m_targets", new List<GameObject> { lamp });
+            Set(off, "m_newState", ChangeState.Disable);
+            var set = Make<EventSet>(lamp.name + "Set");
+            Set(set, "m_eventsComplete", new List<TriggerEvent> { on });
+            Set(set, "m_eventsUncomplete", new List<TriggerEvent> { off });
+            return set;
+        }
+
+        [Fact]
+        public void SequentialMasterHandsOutEventSetsInListOrderAndTakesOneBackWhenItsPlateIsReleased()
+        {
+            Make<EventManager>();
+            var lamp1 = new GameObject("Lamp1");
+            var lamp2 = new GameObject("Lamp2");
+            lamp1.SetActive(false);
+            lamp2.SetActive(false);
+            PuzzlePressurePlateBlock left = Plate("PlateLeft", new Vector3(0, 0, 0));
+            PuzzlePressurePlateBlock right = Plate("PlateRight", new Vector3(10, 0, 0));
+            var masterGo = new GameObject("Sequence");
+            masterGo.SetActive(false);
+            var master = masterGo.AddComponent<SequentialPuzzleMaster>();
+            Set(master, "m_puzzles", new List<PuzzleBase> { left, right });
+            Set(master, "m_events", new List<EventSet> { Lamp(lamp1), Lamp(lamp2) });
+            masterGo.SetActive(true);
+            DestructableBlock block = Block("Block", new Vector3(10, 20, 0));
+            Run(2);
+
+            // The right plate is listed second but pressed first: it takes the first set.
+            block.transform.position = new Vector3(10, 0, 0);
+            Run(3);
+            Assert.True(lamp1.activeSelf);
+            Assert.False(lamp2.activeSelf);
+
+            block.transform.position = new Vector3(10, 20, 0);
+            Run(3);
+            Assert.False(lamp1.activeSelf);
+
+            // The set given back is the next one handed out.
+            block.transform.position = new Vector3(0, 0, 0);
+            Run(3);
+            Assert.True(lamp1.activeSelf);
+            Assert.False(lamp2.activeSelf);
+        }
     }
 }
