@@ -309,6 +309,7 @@ namespace Sellaren
             this.inputMapCategoryMenuPlatformID = ReInput.mapping.GetMapCategoryId("MenuPlatform");
             this.inputMapCategoryMenuCheatsID = ReInput.mapping.GetMapCategoryId("DebugMenu");
             this.inputMapCategoryMenuCheatsPlatformID = ReInput.mapping.GetMapCategoryId("DebugMenuPlatform");
+            this.InitControllerMapCategoriesStatus();
 
             // InitFirstControllers refreshes the prompts and reapplies map states, so it must run
             // after the map category ids above are resolved.
