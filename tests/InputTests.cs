@@ -11,13 +11,13 @@ namespace Dragon.Tests
 {
     public class InputTests : EngineTest
     {
-        private static readonly Guid PadGuid = new Guid("d74a350e-fe8b-4e9e-bbcd-efff16d34115");
+        internal static readonly Guid PadGuid = new Guid("d74a350e-fe8b-4e9e-bbcd-efff16d34115");
 
         /// <summary>
         /// The input manager with the pad's button database, the player's pad maps (gameplay and menu) and a pad
         /// plugged in, initialised as the game does on start.
         /// </summary>
-        private static (DragonInputManager input, Joystick pad) InputWithPad()
+        internal static (DragonInputManager input, Joystick pad) InputWithPad(RumbleLibrary rumble = null)
         {
             TMP_SpriteAsset sprites = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
             sprites.name = "PadSprites";
@@ -34,7 +34,7 @@ namespace Dragon.Tests
                 new ControllerButtonEntry { buttonId = 3, buttonName = "Y", spriteName = "ButtonY" },
             };
 
-            DragonInputManager input = Rig.Input(null, padButtons);
+            DragonInputManager input = Rig.Input(rumble, padButtons);
             Rewired.Player player = ReInput.players.GetPlayers(false)[0];
             ControllerMap gameplay = new ControllerMap(ControllerType.Joystick, -1, RewiredConsts.Category.Default);
             gameplay.CreateElementMap(RewiredConsts.Action.Interact, 2);

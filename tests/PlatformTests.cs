@@ -1,0 +1,184 @@
+using System.Collections.Generic;
+using System.IO;
+using Rewired;
+using Sellaren;
+using Sellaren.Dragon;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Dragon.Tests
+{
+    public class PlatformTests : EngineTest
+    {
+        private static RumbleProfile Profile(string id, RumbleProfileType type, float left, float right, float time, AnimationCurve curve = null)
+        {
+            RumbleProfile profile = new RumbleProfile();
+            Rig.Set(profile, "m_identifier", id);
+            Rig.Set(profile, "m_type", type);
+            Rig.Set(profile, "m_leftMotorIntensity", left);
+            Rig.Set(profile, "m_rightMotorIntensity", right);
+            Rig.Set(profile, "m_leftMotorTime", time);
+            Rig.Set(profile, "m_rightMotorTime", time);
+            Rig.Set(profile, "m_intensityCurve", curve);
+            return profile;
+        }
+
+        private static TriggerRumbleEvent RumbleEvent(RumbleProfileTriggerType type, string profileId)
+        {
+            TriggerRumbleEvent rumble = Make<TriggerRumbleEvent>("Rumble " + profileId, false);
+            Set(rumble, "m_type", type);
+            Set(rumble, "m_profileID", profileId);
+            rumble.gameObject.SetActive(true);
+            return rumble;
+        }
+
+        [Fact]
+        public void RumbleEventsDriveThePadMotorsAttenuatedAndTimedByTheirProfiles()
+        {
+            RumbleLibrary library = Rig.Library(
+                Profile("Hit", RumbleProfileType.Simple, 0.8f, 0.4f, 0.5f),
+                Profile("Quake", RumbleProfileType.Curve, 0f, 0f, 0f, new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0.2f))));
+            var (input, pad) = InputTests.InputWithPad(library);
+            DragonGame game = Rig.Game();
+            TriggerRumbleEvent hit = RumbleEvent(RumbleProfileTriggerType.Profile, "Hit");
+            TriggerRumbleEvent quake = RumbleEvent(RumbleProfileTriggerType.Profile, "Quake");
+            TriggerRumbleEvent stop = RumbleEvent(RumbleProfileTriggerType.Stop, null);
+            Run(1);
+
+            hit.Trigger();
+            Assert.Equal(0.2f, pad.vibrationLeftMotor, 3);
+            Assert.Equal(0.1f, pad.vibrationRightMotor, 3);
+            Run(36);
+            Assert.Equal(0f, pad.vibrationLeftMotor);
+
+            // A curve rumble follows its curve and stops after its last key.
+            quake.Trigger();
+            Assert.Equal(0.25f, pad.vibrationLeftMotor, 3);
+            Run(15);
+            Assert.InRange(pad.vibrationLeftMotor, 0.1f, 0.2f);
+            Run(20);
+            Assert.Equal(0f, pad.vibrationLeftMotor);
+
+            quake.Trigger();
+            stop.Trigger();
+            Assert.Equal(0f, pad.vibrationLeftMotor);
+
+            // Rumble switched off in the options keeps the pad still.
+            game.playerConfig.rumbleActive = false;
+            hit.Trigger();
+            Assert.Equal(0f, pad.vibrationLeftMotor);
+        }
+
+        [Fact]
+        public void AchievementEventsCountProgressIntoTheSaveAndPresencesStack()
+        {
+            Rig.Input();
+            DragonGame game = Rig.Game();
+            Rig.LoadProgress(game);
+
+            AchievementUpdateEvent stone = Make<AchievementUpdateEvent>("StoneAchievement", false);
+            Set(stone, "m_Achievement", DragonAchievementType.NoStoneLeftUnturned);
+            stone.gameObject.SetActive(true);
+            UnlockCompleteGameAchievement complete = Make<UnlockCompleteGameAchievement>();
+
+            for (int i = 0; i < 3; i++)
+            {
+                stone.Trigger(null, null);
+            }
+            complete.Trigger(null, null);
+            complete.Trigger(null, null);
+            Run(10);
+
+            AchievementData[] achievements = Get<AchievementData[]>(game.playerProgressManager, "m_Achievements");
+            AchievementData stones = achievements[(int)DragonAchievementType.NoStoneLeftUnturned];
+            Assert.Equal(3, stones.CurrentValue);
+            Assert.Equal(AchievementStatus.PartialCompletion, stones.Status);
+            AchievementData beginning = achievements[(int)DragonAchievementType.ANewBeginning];
+            Assert.Equal(AchievementStatus.Complete, beginning.Status);
+            Assert.Equal(1, beginning.CurrentValue);
+
+            // The progress is in the manager's record, so the next launch has it.
+            EngineLoop.Reset();
+            Rig.Input();
+            DragonGame next = Rig.Game();
+            Rig.LoadProgress(next);
+            AchievementData[] reloaded = Get<AchievementData[]>(next.playerProgressManager, "m_Achievements");
+            Assert.Equal(3, reloaded[(int)DragonAchievementType.NoStoneLeftUnturned].CurrentValue);
+            Assert.Equal(AchievementStatus.Complete, reloaded[(int)DragonAchievementType.ANewBeginning].Status);
+
+            // Rich presence: the latest place shown is the current one; leaving it goes back to the one before.
+            PresenceInstance region = Make<PresenceInstance>("RegionPresence");
+            region.m_IDString = "TID_NAME_HAVENHOLME";
+            PresenceInstance dungeon = Make<PresenceInstance>("DungeonPresence");
+            dungeon.m_IDString = "TID_NAME_BLOOD_BRIAR";
+            Run(1);
+            Assert.Same(dungeon, next.presenceManager.GetCurrentPresence());
+            Object.Destroy(dungeon.gameObject);
+            Run(1);
+            Assert.Same(region, next.presenceManager.GetCurrentPresence());
+        }
+
+        [Fact]
+        public void AFailedSaveShowsOneSystemDialogAtATimeUntilThePlayerConfirms()
+        {
+            Rig.Input();
+            DragonGame game = Rig.Game();
+            Rig.LoadProgress(game);
+
+            // The pop-up menu of the UI prefab, under the menu manager.
+            GameObject menus = new GameObject("[Menus]");
+            menus.SetActive(false);
+            menus.AddComponent<EventSystem>();
+            GameObject popupObject = new GameObject("PopupDialog");
+            popupObject.transform.SetParent(menus.transform, false);
+            PopupDialog popup = popupObject.AddComponent<PopupDialog>();
+            Localizable body = Localized(popupObject, "Body");
+            Set(popup, "m_bodyText", body);
+            Set(popup, "m_titleText", Localized(popupObject, "Title"));
+            Set(popup, "m_okActions", new List<PopUpMenuActionDef>
+            {
+                new PopUpMenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Confirm), popUpResult = PopUpDialogResult.Confirm },
+            });
+            MenuManager manager = menus.AddComponent<MenuManager>();
+            menus.SetActive(true);
+            Run(1);
+
+            // The slot's file cannot be written: the save fails as corrupted, twice.
+            File.Delete(Path.Combine(DataPath, "storageslot0.dat"));
+            Directory.CreateDirectory(Path.Combine(DataPath, "storageslot0.dat"));
+            DragonGlobalAccessor.PlayerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, "Checkpoint_A");
+            DragonGlobalAccessor.PlayerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, "Checkpoint_B");
+            Assert.True(RunUntil(() => manager.CurrentMenu == popup, 10), Rig.Errors);
+            Assert.Equal("The progress data is corrupted.", Get<TextMeshProUGUI>(body, "m_text").text);
+
+            // The second dialog waits for the first to be confirmed.
+            Run(5);
+            Confirm(popup);
+            Assert.Null(manager.CurrentMenu);
+            Assert.True(RunUntil(() => manager.CurrentMenu == popup, 10));
+            Confirm(popup);
+            Run(5);
+            Assert.Null(manager.CurrentMenu);
+        }
+
+        private static Localizable Localized(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent.transform, false);
+            TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
+            Localizable localizable = go.AddComponent<Localizable>();
+            Rig.Set(localizable, "m_text", text);
+            Rig.Set(localizable, "m_translateAutomatically", false);
+            go.SetActive(true);
+            return localizable;
+        }
+
+        private static void Confirm(PopupDialog popup)
+        {
+            ExecuteEvents.Execute<IInputActionHandler>(popup.gameObject, new InputActionEventData(EventSystem.current, RewiredConsts.Action.Confirm), InputActionEventData.Execute);
+        }
+    }
+}
