@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -13,6 +14,23 @@ namespace Dragon.Tests
     /// </summary>
     internal static class Fighters
     {
+        /// <summary>The boot prefab's game object with DragonGame and the status effect library beside it.</summary>
+        public static DragonGame Game(params StatusEffectData[] effects)
+        {
+            var go = new GameObject("DragonGame");
+            go.SetActive(false);
+            go.AddComponent<TimerExecutor>();
+            StatusEffectLibrary library = go.AddComponent<StatusEffectLibrary>();
+            var data = new List<StatusEffectData> { null };
+            data.AddRange(effects);
+            Set(library, "m_dataLibrary", data);
+            DragonGame game = go.AddComponent<DragonGame>();
+            Set(game, "m_attackSlowdownCurve", new AnimationCurve());
+            go.AddComponent<MusicCombatController>();
+            go.SetActive(true);
+            return game;
+        }
+
         public static CharacterStats Stats(int hearts = 5, float heavyHitThreshold = 0.5f)
         {
             CharacterStats stats = ScriptableObject.CreateInstance<CharacterStats>();

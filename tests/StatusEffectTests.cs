@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
@@ -8,22 +7,6 @@ namespace Dragon.Tests
 {
     public class StatusEffectTests : EngineTest
     {
-        /// <summary>The boot prefab's game object with DragonGame and the status effect library beside it.</summary>
-        private static DragonGame Game(params StatusEffectData[] effects)
-        {
-            var go = new GameObject("DragonGame");
-            go.SetActive(false);
-            go.AddComponent<TimerExecutor>();
-            StatusEffectLibrary library = go.AddComponent<StatusEffectLibrary>();
-            var data = new List<StatusEffectData> { null };
-            data.AddRange(effects);
-            Set(library, "m_dataLibrary", data);
-            DragonGame game = go.AddComponent<DragonGame>();
-            Set(game, "m_attackSlowdownCurve", new AnimationCurve());
-            go.SetActive(true);
-            return game;
-        }
-
         private static T Effect<T>(float time) where T : StatusEffectData
         {
             T effect = ScriptableObject.CreateInstance<T>();
@@ -44,7 +27,7 @@ namespace Dragon.Tests
             FrozenStatusEffect frozen = Effect<FrozenStatusEffect>(2f);
             Set(frozen, "m_movementSpeedModifier", new ItemBonusEffect());
             Set(frozen, "m_dodgeSpeedModifier", new ItemBonusEffect());
-            Game(fire, frozen, Effect<StaticStatusEffect>(2f), Effect<PoisonedStatusEffect>(2f), Effect<StunnedStatusEffect>(2f));
+            Fighters.Game(fire, frozen, Effect<StaticStatusEffect>(2f), Effect<PoisonedStatusEffect>(2f), Effect<StunnedStatusEffect>(2f));
 
             GameObject attackerGo = Fighters.Body("Attacker", Vector3.zero);
             var attacker = attackerGo.AddComponent<HumanCombatHandler>();
