@@ -11,7 +11,7 @@ namespace Dragon.Host
     {
         public static int Main(string[] args)
         {
-            int frames = 600;
+            int frames = 1500;
             if (args.Length > 0 && !int.TryParse(args[0], out frames))
             {
                 Console.Error.WriteLine("usage: Host [frames]");
@@ -22,12 +22,15 @@ namespace Dragon.Host
             int frame = 0;
             while (frame < frames && !EngineLoop.QuitRequested)
             {
+                BootScene.PressKeyAtTitle();
                 EngineLoop.Frame(1f / 60f);
                 frame++;
             }
 
             DragonGame game = DragonGlobalAccessor.DragonGame;
-            Console.WriteLine("[Host] " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game state " + (game != null ? game.GameState.ToString() : "(no game)"));
+            Console.WriteLine("[Host] " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game state " +
+                (game != null ? game.GameState.ToString() : "(no game)") + ", progress " + (DragonGlobalAccessor.PlayerProgress != null ? "loaded" : "not loaded") +
+                ", data in " + Application.persistentDataPath);
             return 0;
         }
     }

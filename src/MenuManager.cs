@@ -15,6 +15,8 @@ namespace Sellaren
 		private List<FrontendMenu> m_menuPrefabs = new List<FrontendMenu>();
 		[SerializeField]
 		private Transform m_menusContainer = null;
+		[SerializeField]
+		private FrontendMenu m_firstMenu = null;
 
 		private Dictionary<Type, FrontendMenu> m_menus = new Dictionary<Type, FrontendMenu>();
 		private List<FrontendMenu> m_menuStack = new List<FrontendMenu>();
@@ -47,6 +49,19 @@ namespace Sellaren
 				FrontendMenu menu = Instantiate(m_menuPrefabs[i], container, false);
 				menu.name = m_menuPrefabs[i].name;
 				RegisterMenu(menu);
+			}
+		}
+
+		/// <summary>
+		/// The scene's first menu, such as the title screen, is opened once every menu has woken.
+		/// </summary>
+		protected override void Start()
+		{
+			base.Start();
+
+			if (m_firstMenu != null)
+			{
+				PushMenu(m_firstMenu.GetType());
 			}
 		}
 
