@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.IO;
+using Dragon.Host;
+using Sellaren.Dragon;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Dragon.Tests
+{
+    /// <summary>
+    /// J1, the boot: the launch as the host does it (the Intro scene, the boot prefab from the asset bundle and the
+    /// core manager prefabs), run through the player loop with a key pressed at the title.
+    /// </summary>
+    public class BootTests : EngineTest
+    {
+        [Fact]
+        public void TheIntroRunsToTheFrontendAndTheFirstLaunchWritesConfigAndSaveSlots()
+        {
+            List<string> errors = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception)
+                {
+                    errors.Add(condition);
+                }
+            };
+
+            BootScene.Build();
+            int frame = 0;
+            while (frame < 3000 && !(DragonGlobalAccessor.DragonGame != null && DragonGlobalAccessor.DragonGame.GameState == GameState.Frontend && DragonGlobalAccessor.PlayerProgress != null))
+            {
+                BootScene.PressKeyAtTitle();
+                EngineLoop.Frame(1f / 60f);
+                frame++;
+            }
+
+            DragonGame game = DragonGlobalAccessor.DragonGame;
+            Assert.NotNull(game);
+            Assert.Equal(GameState.Frontend, game.GameState);
+            Assert.Equal("FrontEnd", SceneManager.GetActiveScene().name);
+            Assert.True(game.HasInitializedPlatform);
+            Assert.NotNull(DragonGlobalAccessor.PlayerProgress);
+
+            // The first launch finds no config, so the game writes the config, the slot index and every slot.
+            Assert.True(File.Exists(Path.Combine(DataPath, "settings.dat")));
+            Assert.True(File.Exists(Path.Combine(DataPath, "progressmanager.dat")));
+            for (int slot = 0; slot < 3; slot++)
+            {
+                Assert.True(File.Exists(Path.Combine(DataPath, "storageslot" + slot + ".dat")));
+            }
+            Assert.Empty(errors);
+        }
+    }
+}
