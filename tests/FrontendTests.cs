@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using Sellaren;
+using Sellaren.Dragon;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Dragon.Tests
+{
+    public class FrontendTests : EngineTest
+    {
+        private static GameObject SliderPrefab()
+        {
+            GameObject prefabs = new GameObject("[Prefabs]");
+            prefabs.SetActive(false);
+            GameObject slider = new GameObject("OptionSlider");
+            slider.transform.SetParent(prefabs.transform, false);
+            slider.AddComponent<Selectable>();
+            OptionSlider option = slider.AddComponent<OptionSlider>();
+            GameObject label = new GameObject("Label");
+            label.transform.SetParent(slider.transform, false);
+            Set(option, "m_text", label.AddComponent<TextMeshProUGUI>());
+            GameObject value = new GameObject("Value");
+            value.transform.SetParent(slider.transform, false);
+            Set(option, "m_valueText", value.AddComponent<TextMeshProUGUI>());
+            GameObject fill = new GameObject("Fill");
+            fill.transform.SetParent(slider.transform, false);
+            Set(option, "m_fillImage", fill.AddComponent<Image>());
+            Set(option, "m_actionDefinitions", new List<MenuActionDef>());
+            return slider;
+        }
+
+        [Fact]
+        public void TheOptionsPageShowsASliderPerVolumeFromTheSettingsAndSavesThemOnClose()
+        {
+            Rig.Input();
+            DragonGame game = Rig.Game();
+            Rig.LoadProgress(game);
+            game.playerConfig.SetAudioVolume(VolumeTypes.Music, 0.3f);
+
+            GameObject root = new GameObject("[Menus]");
+            root.SetActive(false);
+            root.AddComponent<EventSystem>();
+            GameObject pageObject = new GameObject("OptionsPage");
+            pageObject.transform.SetParent(root.transform, false);
+            PauseOptionsMenu page = pageObject.AddComponent<PauseOptionsMenu>();
+            Set(page, "optionDefinitions", new List<MenuOptionDef>());
+            Set(page, "m_sliderPrefab", SliderPrefab().GetComponent<OptionSlider>());
+            pageObject.SetActive(false);
+            MenuManager menus = root.AddComponent<MenuManager>();
+            root.SetActive(true);
+
+            menus.PushMenu(typeof(PauseOptionsMenu));
+            Run(2);
+            Assert.Same(page, menus.CurrentMenu);
+            OptionSlider[] sliders = pageObject.GetComponentsInChildren<OptionSlider>();
+            Assert.Equal(3, sliders.Length);
+            Assert.Equal(new[] { "30", "100", "100" }, System.Array.ConvertAll(sliders, s => Get<TextMeshProUGUI>(s, "m_valueText").text));
+            Assert.Equal(0.3f, Get<Image>(sliders[0], "m_fillImage").fillAmount, 3);
+            Assert.Same(sliders[0].gameObject, EventSystem.current.currentSelectedGameObject);
+
+            // Moving the music slider writes the setting; closing the page saves it for the next launch.
+            sliders[0].SetValue(0.7f);
+            page.CloseMenu();
+            Run(10);
+            Assert.Null(menus.CurrentMenu);
+
+            EngineLoop.Reset();
+            Rig.Input();
+            DragonGame next = Rig.Game();
+            Rig.LoadProgress(next);
+            Assert.Equal(0.7f, next.playerConfig.GetAudioVolume(VolumeTypes.Music), 3);
+        }
+    }
+}
