@@ -67,6 +67,7 @@ namespace Dragon.Tests
             AIMovement movement = go.AddComponent<AIMovement>();
             MovementProperties moves = ScriptableObject.CreateInstance<MovementProperties>();
             moves.runSpeed = 3f;
+            moves.sprintSpeed = 5f;
             Set(movement, "m_movementProperties", moves);
             return go;
         }

@@ -10,6 +10,11 @@ namespace Dragon.Tests
         /// <summary>An enemy as its prefab holds it: body, combat handler, random-walk patrol and a sight box child.</summary>
         internal static AIStateMachineBodyEnemy Enemy(string name, Vector3 position)
         {
+            return Enemy<AIStateMachineBodyEnemy, BaseAISight>(name, position);
+        }
+
+        internal static TBody Enemy<TBody, TSight>(string name, Vector3 position) where TBody : AIStateMachineBodyEnemy where TSight : BaseAISight
+        {
             GameObject go = Fighters.Body(name, position, "Idle");
             go.GetComponent<Animator>().AddParameter("Attack", AnimatorControllerParameterType.Trigger);
             var handler = go.AddComponent<HumanCombatHandler>();
@@ -22,11 +27,11 @@ namespace Dragon.Tests
             sightGo.transform.SetParent(go.transform, false);
             var box = sightGo.AddComponent<BoxCollider>();
             box.isTrigger = true;
-            var sight = sightGo.AddComponent<BaseAISight>();
+            var sight = sightGo.AddComponent<TSight>();
             Set(sight, "m_ignoreTags", new string[0]);
             Set(sight, "m_PriorityTags", new string[0]);
 
-            var body = go.AddComponent<AIStateMachineBodyEnemy>();
+            var body = go.AddComponent<TBody>();
             Set(sight, "m_AIBody", body);
             Set(body, "m_animator", go.GetComponent<Animator>());
             Set(body, "m_movementSystem", go.GetComponent<AIMovement>());
