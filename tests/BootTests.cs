@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Dragon.Host;
+using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,6 +27,9 @@ namespace Dragon.Tests
                     errors.Add(condition);
                 }
             };
+
+            // The launch reads its data folder once, as a fresh process does.
+            typeof(StandaloneStorage).GetField("dataFolderPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Application.persistentDataPath);
 
             BootScene.Build();
             int frame = 0;
