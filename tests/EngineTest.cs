@@ -22,6 +22,8 @@ namespace Dragon.Tests
             DataPath = Path.Combine(Path.GetTempPath(), "dragon-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("DRAGON_DATA", DataPath);
+            // The storage reads the data folder once per process; each test has its own.
+            typeof(Sellaren.StandaloneStorage).GetField("dataFolderPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DataPath);
         }
 
         public void Dispose()
