@@ -17,6 +17,12 @@ namespace Dragon.Tests
         /// <summary>The boot prefab's game object with DragonGame and the status effect library beside it.</summary>
         public static DragonGame Game(params StatusEffectData[] effects)
         {
+            return Game(null, effects);
+        }
+
+        /// <summary>As above, with more of the boot prefab's components added before it wakes.</summary>
+        public static DragonGame Game(Action<GameObject> siblings, params StatusEffectData[] effects)
+        {
             var go = new GameObject("DragonGame");
             go.SetActive(false);
             go.AddComponent<TimerExecutor>();
@@ -27,6 +33,10 @@ namespace Dragon.Tests
             DragonGame game = go.AddComponent<DragonGame>();
             Set(game, "m_attackSlowdownCurve", new AnimationCurve());
             go.AddComponent<MusicCombatController>();
+            if (siblings != null)
+            {
+                siblings(go);
+            }
             go.SetActive(true);
             return game;
         }
