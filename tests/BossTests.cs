@@ -35,7 +35,7 @@ namespace Dragon.Tests
             hero.SetEquipment(EquipmentType.Weapon, sword, true);
             Run(2);
 
-            Strike(hero);
+            Fighters.Strike(hero);
             Assert.True(left.IsBroken);
             Assert.False(right.IsBroken);
             Assert.False(boss.IsFree);
@@ -43,7 +43,7 @@ namespace Dragon.Tests
 
             heroGo.transform.position = new Vector3(20f, 0f, 0f);
             Run(30);
-            Strike(hero);
+            Fighters.Strike(hero);
             Assert.True(right.IsBroken);
             Assert.True(boss.IsFree);
             Assert.True(bossAnimator.GetBool("Free"));
@@ -51,7 +51,7 @@ namespace Dragon.Tests
             int health = boss.CurrentHealth;
             heroGo.transform.position = new Vector3(10f, 0f, -1.5f);
             Run(30);
-            Strike(hero);
+            Fighters.Strike(hero);
             Assert.Equal(health, boss.CurrentHealth);
         }
 
@@ -68,15 +68,6 @@ namespace Dragon.Tests
             Set(vial, "m_combatHandler", boss);
             go.SetActive(true);
             return vial;
-        }
-
-        private static void Strike(CombatHandler attacker)
-        {
-            attacker.BeginAttacking();
-            attacker.SendMessage("BeginStrike");
-            Run(2);
-            attacker.EndAttacking();
-            Run(1);
         }
     }
 }

@@ -114,6 +114,17 @@ namespace Dragon.Tests
             return weapon;
         }
 
+        /// <summary>The attack as the animation runs it: begin, the strike event opens the blade, then the end.</summary>
+        public static void Strike(CombatHandler attacker)
+        {
+            attacker.BeginAttacking();
+            attacker.SendMessage("BeginStrike");
+            EngineLoop.Frame(1f / 60f);
+            EngineLoop.Frame(1f / 60f);
+            attacker.EndAttacking();
+            EngineLoop.Frame(1f / 60f);
+        }
+
         public static void Set(object target, string field, object value)
         {
             Field(target.GetType(), field).SetValue(target, value);
@@ -221,6 +232,45 @@ namespace Dragon.Tests
             Run(1);
             Assert.True(defender.enabled);
             Assert.True(defender.CanTakeDamage);
+        }
+
+        /// <summary>
+        /// A shield block holds only within the blocking angle of the facing and not against a heavy attack,
+        /// which breaks the block.
+        /// </summary>
+        [Fact]
+        public void BlockFailsFromBehindAndAgainstHeavyHits()
+        {
+            GameObject attackerGo = Fighters.Body("Attacker", Vector3.zero, "Idle");
+            var attacker = attackerGo.AddComponent<HumanCombatHandler>();
+            Set(attacker, "m_stats", Fighters.Stats());
+            Set(attacker, "m_showHeavyAttackVFX", false);
+            GameObject defenderGo = Fighters.Body("Defender", new Vector3(0f, 0f, 1.5f), "Idle");
+            var defender = defenderGo.AddComponent<HumanCombatHandler>();
+            Set(defender, "m_stats", Fighters.Stats(hearts: 10, heavyHitThreshold: 0.9f));
+            attackerGo.SetActive(true);
+            defenderGo.SetActive(true);
+            Weapon sword = Fighters.Weapon(attackerGo.transform, 2f);
+            attacker.SetEquipment(EquipmentType.Weapon, sword, true);
+            ShieldStats shieldStats = ScriptableObject.CreateInstance<ShieldStats>();
+            shieldStats.blockAllDamageFromPhysicalAttacks = true;
+            var shield = new GameObject("Shield").AddComponent<Shield>();
+            Set(shield, "m_stats", shieldStats);
+            defender.SetEquipment(EquipmentType.Shield, shield, true);
+            defender.BeginBlocking();
+            Run(2);
+
+            // Facing away from the attacker: the block does not hold.
+            Fighters.Strike(attacker);
+            Assert.Equal(8, defender.CurrentHealth);
+
+            // Facing the attacker against a heavy swing: the block breaks and the hit lands.
+            defenderGo.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            sword.Stats.GetComboDamageInfo(1).isHeavyAttack = true;
+            Run(20);
+            Fighters.Strike(attacker);
+            Assert.Equal(6, defender.CurrentHealth);
+            Assert.Equal((int)CharacterAnimatorController.BlockAnimState.Broken, defenderGo.GetComponent<Animator>().GetInteger("Blocked Hit State"));
         }
 
         /// <summary>The attack state begins the attack; the animation's strike event opens the blade, its end closes it.</summary>

@@ -42,7 +42,7 @@ namespace Dragon.Tests
             Run(2);
 
             CharacterStatus status = targetGo.GetComponent<CharacterStatus>();
-            Strike(attacker, torch);
+            Fighters.Strike(attacker);
             Assert.True(status.IsOnFire);
             Assert.Equal(18, target.CurrentHealth);
 
@@ -51,7 +51,7 @@ namespace Dragon.Tests
             torch.gameObject.SetActive(false);
             attacker.SetEquipment(EquipmentType.Weapon, ice, true);
             Run(12);
-            Strike(attacker, ice);
+            Fighters.Strike(attacker);
             Assert.True(status.IsOnFire);
             Assert.False(status.IsFrozen);
 
@@ -59,16 +59,6 @@ namespace Dragon.Tests
             Run(150);
             Assert.False(status.IsOnFire);
             Assert.Equal(15, target.CurrentHealth);
-        }
-
-        /// <summary>The attack as the animation runs it: begin, the strike event opens the blade, then the end.</summary>
-        private static void Strike(CombatHandler attacker, Weapon weapon)
-        {
-            attacker.BeginAttacking();
-            attacker.SendMessage("BeginStrike");
-            Run(2);
-            attacker.EndAttacking();
-            Run(1);
         }
 
         /// <summary>
