@@ -28,6 +28,12 @@ namespace UnityEngine.EventSystems
             get { return m_CurrentSelected; }
         }
 
+        // True while a selection change is sending its messages; Selectable.Select waits for it, as in Unity.
+        internal bool alreadySelecting
+        {
+            get { return m_SelectionGuard; }
+        }
+
         public void SetSelectedGameObject(GameObject selected)
         {
             SetSelectedGameObject(selected, new BaseEventData(this));

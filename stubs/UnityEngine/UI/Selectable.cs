@@ -23,7 +23,7 @@ namespace UnityEngine.UI
         public virtual void Select()
         {
             EventSystem system = EventSystem.current;
-            if (system == null)
+            if (system == null || system.alreadySelecting)
             {
                 return;
             }
