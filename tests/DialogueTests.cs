@@ -1,11 +1,155 @@
 using System.Collections.Generic;
+using Sellaren;
 using Sellaren.Dragon;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Dragon.Tests
 {
     public class DialogueTests : EngineTest
     {
+        /// <summary>A dialogue box prefab: the box, the speaker's name, the typed text and the portraits.</summary>
+        private static GameObject BoxPrefab(string name, params Sprite[] portraits)
+        {
+            // Prefabs sit under an inactive root, so they never run themselves; their copies do.
+            var root = new GameObject("[Prefabs]");
+            root.SetActive(false);
+            var go = new GameObject(name);
+            go.transform.SetParent(root.transform, false);
+            var box = new GameObject("Box");
+            box.transform.SetParent(go.transform, false);
+            var nameText = new GameObject("Name").AddComponent<TextMeshProUGUI>();
+            nameText.transform.SetParent(box.transform, false);
+            var textObject = new GameObject("Text");
+            textObject.transform.SetParent(box.transform, false);
+            DialogueTextTyper typer = textObject.AddComponent<DialogueTextTyper>();
+            Set(typer, "m_text", textObject.AddComponent<TextMeshProUGUI>());
+            DialogueUI ui = go.AddComponent<DialogueUI>();
+            Set(ui, "m_box", box);
+            Set(ui, "m_nameText", nameText);
+            Set(ui, "m_typer", typer);
+            if (portraits.Length > 0)
+            {
+                DialogueFaceController faces = box.AddComponent<DialogueFaceController>();
+                Set(faces, "m_leftPortrait", new GameObject("Left").AddComponent<Image>());
+                Set(faces, "m_rightPortrait", new GameObject("Right").AddComponent<Image>());
+                System.Type portraitsType = typeof(DialogueFaceController).GetNestedType("ParticipantPortraits", System.Reflection.BindingFlags.NonPublic);
+                System.Array entries = System.Array.CreateInstance(portraitsType, portraits.Length);
+                for (int i = 0; i < portraits.Length; i++)
+                {
+                    object entry = System.Activator.CreateInstance(portraitsType);
+                    Set(entry, "participantID", portraits[i].name);
+                    Set(entry, "companionID", portraits[i].name == "HUMAN_PLAYER" ? "DRAGON_PLAYER" : null);
+                    Set(entry, "defaultPortrait", portraits[i]);
+                    entries.SetValue(entry, i);
+                }
+                Set(faces, "m_participants", entries);
+                Get<Image>(faces, "m_leftPortrait").transform.SetParent(box.transform, false);
+                Get<Image>(faces, "m_rightPortrait").transform.SetParent(box.transform, false);
+            }
+            return go;
+        }
+
+        /// <summary>
+        /// A dialogue trigger in the scene fires: the executor shows each line in the box, typed out letter by letter
+        /// with the speaker's portrait; the player's confirm goes on (and picks the first option at the branch); the
+        /// AI participant stands in dialogue meanwhile; at the end everything is released and the dialogue is saved
+        /// as seen, so the trigger does not play it again.
+        /// </summary>
+        [Fact]
+        public void ATriggeredDialogueTypesItsLinesGoesOnByConfirmAndIsSavedAsSeenAtTheEnd()
+        {
+            var (input, pad) = InputTests.InputWithPad();
+            DragonGame game = Rig.Game();
+            Rig.LoadProgress(game);
+            game.SetCurrentSaveSlot(0);
+            Set(game, "m_gameState", GameState.Exploration);
+            Make<Sellaren.EventManager>();
+            Make<MusicCombatController>();
+            Make<DragonGameUIManager>();
+            SceneTests.MakeHUD();
+
+            var executorObject = new GameObject("[DialogueExecutor]");
+            executorObject.SetActive(false);
+            var locator = new GameObject("DialogueLocator");
+            locator.transform.SetParent(executorObject.transform, false);
+            var speechLocator = new GameObject("ExplorationDialogueLocator");
+            speechLocator.transform.position = new Vector3(0f, 2f, 5f);
+            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
+            Set(executor, "m_dialogueLocator", locator.transform);
+            Set(executor, "m_staticExplorationDialogueLocator", speechLocator.transform);
+            Set(executor, "m_dialoguePrefab", BoxPrefab("DialogueBox", new Sprite { name = "HUMAN_PLAYER" }, new Sprite { name = "DRAGON_PLAYER" }, new Sprite { name = "ELDER" }));
+            Set(executor, "m_tutorialBoardPrefab", BoxPrefab("TutorialBoard"));
+            Set(executor, "m_audioDialogueCompleteSfx", "UI/DialogueComplete");
+            executorObject.SetActive(true);
+
+            AIStateMachineBodyEnemy elder = EnemyAITests.Enemy("Elder", new Vector3(2f, 0f, 0f));
+            Set(elder.GetComponentInChildren<BaseAISight>(true), "m_ignoreTags", new[] { "Untagged" });
+            elder.gameObject.AddComponent<DialogueParticipant>().ParticipantType = "ELDER";
+            elder.gameObject.SetActive(true);
+            foreach (string hero in new[] { "HUMAN_PLAYER", "DRAGON_PLAYER" })
+            {
+                var heroObject = new GameObject(hero);
+                heroObject.SetActive(false);
+                heroObject.AddComponent<DialogueParticipant>().ParticipantType = hero;
+                heroObject.SetActive(true);
+            }
+
+            var triggerObject = new GameObject("DialogueTrigger_Intro");
+            triggerObject.SetActive(false);
+            TriggerDialogueEvent trigger = triggerObject.AddComponent<TriggerDialogueEvent>();
+            Set(trigger, "m_dialogueID", "DLG_HH_INTRO");
+            Set(trigger, "m_participants", new List<string>());
+            Set(trigger, "m_onDialogueStartedEvents", new List<TriggerEvent>());
+            Set(trigger, "m_onDialogueFinishedEvents", new List<TriggerEvent>());
+            Set(trigger, "m_spawners", new AISpawner[0]);
+            Set(trigger, "m_transitionParameters", new List<DialogueTransitionParameters> { new DialogueTransitionParameters() });
+            triggerObject.SetActive(true);
+            Run(3);
+            Assert.Equal(AIStateMachineBody.AIState.Patrol, elder.GetCurrentState());
+
+            trigger.Trigger(null, null);
+            Assert.True(executor.Executing);
+            DialogueUI ui = locator.GetComponentInChildren<DialogueUI>();
+            GameObject box = Get<GameObject>(ui, "m_box");
+            TextMeshProUGUI text = Get<DialogueTextTyper>(ui, "m_typer").GetComponent<TextMeshProUGUI>();
+            Image left = Get<Image>(box.GetComponent<DialogueFaceController>(), "m_leftPortrait");
+            Image right = Get<Image>(box.GetComponent<DialogueFaceController>(), "m_rightPortrait");
+            Assert.True(box.activeSelf);
+            Assert.Equal(speechLocator.transform.position, ui.transform.position);
+            Assert.Equal("HUMAN_PLAYER", left.sprite.name);
+            Assert.Equal("DRAGON_PLAYER", right.sprite.name);
+
+            Run(10);
+            Assert.StartsWith("Our c<color=#00000000>amp", text.text);
+            Assert.Equal(AIStateMachineBody.AIState.Dialog, elder.GetCurrentState());
+
+            var lines = new List<string>();
+            for (int line = 0; line < 4 && executor.Executing; line++)
+            {
+                Assert.True(RunUntil(() => !text.text.Contains("<color=#00000000>") || text.text.EndsWith("<color=#00000000></color>"), 600), Rig.Errors);
+                lines.Add(text.text.Substring(0, text.text.IndexOf('<')));
+                Run(70);
+                pad.Press(RewiredConsts.Action.Confirm);
+                Run(2);
+                pad.Release(RewiredConsts.Action.Confirm);
+                Run(2);
+            }
+
+            Assert.Equal(new[] { "Our camp is burning! We have to help them.", "Stay close to me, little one.", "Do we go in now?", "Then follow the river to the gate." }, lines);
+            Assert.False(executor.Executing, Rig.Errors);
+            Assert.False(box.activeSelf);
+            Assert.NotEqual(AIStateMachineBody.AIState.Dialog, elder.GetCurrentState());
+            Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/DialogueComplete");
+            Assert.True(DragonGlobalAccessor.PlayerProgress.HaveSeenDialogue("DLG_HH_INTRO"));
+
+            // Seen once, the trigger does not play it again.
+            trigger.Trigger(null, null);
+            Assert.False(executor.Executing);
+        }
+
         [Fact]
         public void ASheetConversationPlaysItsFirstSubDialogueThenTheBranchThePlayerPicks()
         {

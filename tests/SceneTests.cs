@@ -19,7 +19,7 @@ namespace Dragon.Tests
         }
 
         /// <summary>The boot prefab's transition HUD, with the loading UI prefab it instantiates.</summary>
-        private static TransitionHUD MakeHUD(params TransitionProfile[] profiles)
+        internal static TransitionHUD MakeHUD(params TransitionProfile[] profiles)
         {
             var loadingUI = new GameObject("LoadingUI");
             loadingUI.SetActive(false);
