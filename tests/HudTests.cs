@@ -1,0 +1,108 @@
+using Sellaren;
+using Sellaren.Dragon;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Dragon.Tests
+{
+    /// <summary>J19, the HUD of the game UI prefab.</summary>
+    public class HudTests : EngineTest
+    {
+        private static GameObject Child(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>The enemy bar prefab: a human, dragon and turret bar, each a red (damage) and a green (health) fill.</summary>
+        private static GameObject BarPrefab()
+        {
+            GameObject prefabs = new GameObject("[Prefabs]");
+            prefabs.SetActive(false);
+            GameObject bar = Child(prefabs, "EnemyHealthBar");
+            EnemyHealthBar healthBar = bar.AddComponent<EnemyHealthBar>();
+            string[] kinds = { "Human", "Dragon", "Turret" };
+            Image[] red = new Image[3], green = new Image[3];
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject kind = Child(bar, kinds[i]);
+                Set(healthBar, "m_" + kinds[i].ToLowerInvariant() + "HealthBar", kind);
+                red[i] = Child(kind, "Red").AddComponent<Image>();
+                green[i] = Child(kind, "Green").AddComponent<Image>();
+            }
+            Set(healthBar, "m_enemyHealthTakedamageRed", red);
+            Set(healthBar, "m_enemyHealthFilledGreen", green);
+            GameObject trap = Child(prefabs, "PatchTrapHealthBar");
+            trap.AddComponent<PatchTrapHealthBar>();
+            return bar;
+        }
+
+        [Fact]
+        public void AnEnemyOnScreenGetsABarThatFollowsItsHealthDrainsTheDamageAndGoesWhenItDiesOrLeaves()
+        {
+            Fighters.Game();
+            new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+            Make<DragonGameUIManager>("[GameUI]");
+            GameObject managerObject = new GameObject("EnemyHealthBars");
+            managerObject.SetActive(false);
+            EnemyHealthBarManager bars = managerObject.AddComponent<EnemyHealthBarManager>();
+            GameObject barPrefab = BarPrefab();
+            Set(bars, "m_enemyHealthbarPrefab", barPrefab);
+            Set(bars, "m_patchTrapHealthBarPrefab", barPrefab.transform.parent.Find("PatchTrapHealthBar").gameObject);
+            Set(bars, "m_poolSize", 2);
+            Set(bars, "m_canvasGroup", managerObject.AddComponent<CanvasGroup>());
+            managerObject.SetActive(true);
+
+            HumanCombatHandler[] enemies = new HumanCombatHandler[2];
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject body = Fighters.Body("Enemy" + i, new Vector3(i * 4f, 0f, 5f), "Idle");
+                enemies[i] = body.AddComponent<HumanCombatHandler>();
+                Set(enemies[i], "m_stats", Fighters.Stats(hearts: 4));
+                Set(enemies[i], "isObjectVisable", body.AddComponent<CheckVisible>());
+                body.SetActive(true);
+            }
+            Run(2);
+            EnemyHealthBar[] pool = managerObject.GetComponentsInChildren<EnemyHealthBar>(true);
+            Assert.Equal(2, pool.Length);
+            Assert.All(pool, bar => Assert.False(bar.isActive));
+
+            // The renderer comes into a camera's view: the enemy takes a bar, green and red full.
+            enemies[0].SendMessage("OnBecameVisible");
+            EnemyHealthBar bar0 = System.Array.Find(pool, b => b.GetCombatHandler() == enemies[0]);
+            Assert.NotNull(bar0);
+            Assert.True(bar0.gameObject.activeSelf);
+            Image green = Get<Image[]>(bar0, "m_enemyHealthFilledGreen")[0];
+            Image red = Get<Image[]>(bar0, "m_enemyHealthTakedamageRed")[0];
+            Assert.Equal(1f, green.fillAmount);
+            Run(1);
+            Assert.Equal(Camera.main.WorldToScreenPoint(enemies[0].transform.position + Vector3.up * enemies[0].healthBarHeight), bar0.transform.position);
+
+            // A hit drops the green at once; the red drains down behind it and stops there.
+            enemies[0].TakeEffectDamage(2);
+            Assert.Equal(0.5f, green.fillAmount);
+            Run(10);
+            Assert.InRange(red.fillAmount, 0.51f, 0.99f);
+            Run(600);
+            Assert.Equal(0.5f, red.fillAmount);
+            Assert.True(bar0.gameObject.activeSelf);
+
+            // Hiding the HUD fades the bars; the second enemy's bar comes and goes with the view.
+            DragonGlobalAccessor.DragonGameUIManager.HideAllMenus();
+            Assert.Equal(0f, managerObject.GetComponent<CanvasGroup>().alpha);
+            enemies[1].SendMessage("OnBecameVisible");
+            EnemyHealthBar bar1 = System.Array.Find(pool, b => b.GetCombatHandler() == enemies[1]);
+            Assert.True(bar1.isActive);
+            enemies[1].SendMessage("OnBecameInvisible");
+            Assert.False(bar1.isActive);
+            Assert.False(bar1.gameObject.activeSelf);
+
+            // The killing blow hides the bar.
+            enemies[0].TakeEffectDamage(2);
+            Assert.Equal(0f, green.fillAmount);
+            Assert.False(bar0.gameObject.activeSelf);
+        }
+    }
+}
