@@ -104,5 +104,63 @@ namespace Dragon.Tests
             Assert.Equal(0f, green.fillAmount);
             Assert.False(bar0.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void ABannerTriggerShowsItsBannerAfterTheDelayANewOneReplacesAWaitingOneAndHidingTheHudCancels()
+        {
+            Fighters.Game();
+            Make<DragonGameUIManager>("[GameUI]");
+            GameObject bannersObject = new GameObject("Banners");
+            bannersObject.SetActive(false);
+            BannersManager banners = bannersObject.AddComponent<BannersManager>();
+            foreach (string field in new[] { "m_HHExterior", "m_HHCampground", "m_HHDungeon", "m_HHBoss", "m_HHHotburple", "m_VMExterior", "m_VMDungeon",
+                "m_VMBoss", "m_VMStormcutter", "m_BBExterior", "m_BBDungeon", "m_BBBoss", "m_BBCrimsonGoregutter", "m_BossEir", "m_unlockedAirstrike" })
+            {
+                GameObject banner = Child(bannersObject, field.Substring(2));
+                banner.SetActive(false);
+                Set(banners, field, banner);
+            }
+            Animator animator = bannersObject.AddComponent<Animator>();
+            Set(banners, "m_animator", animator);
+            GameObject objectivesBanner = new GameObject("ObjectivesBanner");
+            objectivesBanner.SetActive(false);
+            Set(banners, "m_objectivesManagerBannerPrefab", Child(objectivesBanner, "Banner"));
+            bannersObject.SetActive(true);
+            Run(2);
+            GameObject hhBoss = Get<GameObject>(banners, "m_HHBoss"), vmBoss = Get<GameObject>(banners, "m_VMBoss"), eir = Get<GameObject>(banners, "m_BossEir");
+
+            TriggerBannerEvent Trigger(BannerType type)
+            {
+                TriggerBannerEvent trigger = Make<TriggerBannerEvent>("BannerTrigger");
+                Set(trigger, "m_type", type);
+                Set(trigger, "m_delayToShow", 1f);
+                return trigger;
+            }
+
+            // A boss room's trigger: its banner shows once the delay has passed, alone.
+            Trigger(BannerType.HavenHolmeBoss).Trigger(null, null);
+            Run(30);
+            Assert.False(hhBoss.activeSelf);
+            Run(40);
+            Assert.True(hhBoss.activeSelf);
+            Assert.True(animator.GetBool("Show"));
+
+            // A second request while one waits replaces it; the shown one makes way.
+            Trigger(BannerType.ValkasBoss).Trigger(null, null);
+            Run(30);
+            Trigger(BannerType.BossEir).Trigger(null, null);
+            Run(70);
+            Assert.True(eir.activeSelf);
+            Assert.False(vmBoss.activeSelf);
+            Assert.False(hhBoss.activeSelf);
+
+            // Hiding the HUD with its banners cancels a waiting banner.
+            Trigger(BannerType.ValkasBoss).Trigger(null, null);
+            DragonGlobalAccessor.DragonGameUIManager.HideAllMenus(true);
+            Assert.False(eir.activeSelf);
+            Assert.True(animator.GetBool("ForceHide"));
+            Run(90);
+            Assert.False(vmBoss.activeSelf);
+        }
     }
 }
