@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using Rewired;
+using Sellaren;
+using Sellaren.Dragon;
+using Player = Sellaren.Dragon.Player;
+using UnityEngine;
+using UnityEngine.AI;
+
+namespace Dragon.Tests
+{
+    /// <summary>
+    /// The two exploration heroes as their prefabs hold them, and an exploration scene to spawn them in: the boot
+    /// prefab's game object (in exploration, the hero prefabs set), the input manager with a pad, the scene's floor,
+    /// region manager and a checkpoint. The heroes come in through the game's own spawn: DragonGame creates them from
+    /// the prefabs and the region manager places them at the checkpoint.
+    /// </summary>
+    internal static class Heroes
+    {
+        public const string Checkpoint = "Checkpoint_Camp";
+
+        private static GameObject s_prefabRoot;
+
+        /// <summary>The boot prefab's game object in exploration, with the input manager (and a pad) and slot 0 loaded.</summary>
+        public static (DragonGame game, Joystick pad) Game(PlayerInventoryAsset inventory = null, ItemLibrary items = null)
+        {
+            // Prefabs sit under an inactive root, so they never run themselves; an instance is an active copy.
+            s_prefabRoot = new GameObject("[Prefabs]");
+            s_prefabRoot.SetActive(false);
+            inventory = inventory ?? ScriptableObject.CreateInstance<PlayerInventoryAsset>();
+
+            var (input, pad) = InputTests.InputWithPad();
+            Make<TimeScaleController>();
+            DragonGame game = Fighters.Game(go =>
+            {
+                DragonGame g = go.GetComponent<DragonGame>();
+                Fighters.Set(g, "m_gameState", GameState.Exploration);
+                GameObject human = Prefab(ExplorationCharacterType.Human, inventory);
+                GameObject dragon = Prefab(ExplorationCharacterType.Dragon, inventory);
+                Fighters.Set(g, "m_humanPlayerPrefab", human);
+                Fighters.Set(g, "m_babyDragonPlayerPrefab", dragon);
+                Fighters.Set(g, "m_broadWingDragonPlayerPrefab", dragon);
+                Fighters.Set(g, "m_titanWingDragonPlayerPrefab", dragon);
+                Fighters.Set(g, "m_landingAndTakeOffPrefab", LandingPrefab());
+                if (items != null)
+                {
+                    Fighters.Set(g, "m_itemLibrary", items);
+                }
+            });
+            game.InitStorage();
+            game.SetCurrentSaveSlot(0);
+
+            // The HUD's loot pickup popups, which exploration input waits on.
+            Make<DragonGameUIManager>();
+            GameObject indicator = Child(s_prefabRoot.transform, "LootPickupIndicator");
+            indicator.AddComponent<LootPickupIndicator>();
+            LootPickupIndicatorManager pickups = Make<LootPickupIndicatorManager>();
+            Fighters.Set(pickups, "m_indicatorPrefab", indicator.GetComponent<LootPickupIndicator>());
+            Fighters.Set(pickups, "m_canvasGroup", pickups.gameObject.AddComponent<CanvasGroup>());
+            return (game, pad);
+        }
+
+        /// <summary>
+        /// The exploration scene's floor, region manager and a checkpoint with a spawn point for each hero; then the
+        /// heroes are created and placed at the checkpoint as the game does when it spawns them there.
+        /// </summary>
+        public static (Player human, Player dragon) Spawn(DragonGame game, Vector3 humanAt, Vector3 dragonAt)
+        {
+            var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            floor.size = new Vector3(100f, 1f, 100f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+
+            var regionsGo = new GameObject("RegionManager");
+            regionsGo.SetActive(false);
+            Fighters.Set(regionsGo.AddComponent<RegionLinker>(), "m_regionLinks", new List<RegionLink>());
+            regionsGo.AddComponent<RegionManager>();
+            regionsGo.SetActive(true);
+
+            var checkpointGo = new GameObject(Checkpoint);
+            checkpointGo.SetActive(false);
+            TriggerCheckPointEvent checkpoint = checkpointGo.AddComponent<TriggerCheckPointEvent>();
+            Transform humanSpawn = Child(checkpointGo.transform, "HumanSpawn").transform;
+            humanSpawn.position = humanAt;
+            Transform dragonSpawn = Child(checkpointGo.transform, "DragonSpawn").transform;
+            dragonSpawn.position = dragonAt;
+            Fighters.Set(checkpoint, "m_HumanSpawnCheckpoint", humanSpawn);
+            Fighters.Set(checkpoint, "m_DragonSpawnCheckpoint", dragonSpawn);
+            checkpointGo.SetActive(true);
+
+            game.CheckPlayersForSpawning(false);
+            RegionManager.Instance.SpawnPlayersFromCheckpoint(Checkpoint);
+            EngineLoop.Frame(1f / 60f);
+            return (game.GetExplorationPlayerOfType(ExplorationCharacterType.Human), game.GetExplorationPlayerOfType(ExplorationCharacterType.Dragon));
+        }
+
+        /// <summary>A hero prefab: body, animator, movement (player and AI), combat, status, inventory, interactions, companion AI.</summary>
+        public static GameObject Prefab(ExplorationCharacterType type, PlayerInventoryAsset inventory)
+        {
+            GameObject go = Child(s_prefabRoot.transform, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
+            go.layer = LayerMask.NameToLayer("Player");
+            go.tag = "Player";
+
+            Animator animator = go.AddComponent<Animator>();
+            animator.AddState("Idle");
+            animator.AddState("Swap Player");
+            animator.AddBehaviour(ScriptableObject.CreateInstance<SwitchPlayerStateBehaviour>(), "Swap Player");
+            foreach (string trigger in new[] { "Swap Player", "Open Chest", "Hit", "Knock Out", "Revive", "Attack Deflected" })
+            {
+                animator.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
+            }
+            foreach (string flag in new[] { "Is Player", "Can Swap Player", "Is Moving", "Open Chest Big" })
+            {
+                animator.AddParameter(flag, AnimatorControllerParameterType.Bool);
+            }
+            animator.AddParameter("Move Direction X", AnimatorControllerParameterType.Float);
+            animator.AddParameter("Move Direction Z", AnimatorControllerParameterType.Float);
+            animator.AddParameter("AI State", AnimatorControllerParameterType.Int);
+
+            go.AddComponent<Rigidbody>();
+            CapsuleCollider body = go.AddComponent<CapsuleCollider>();
+            body.center = new Vector3(0f, 1f, 0f);
+            body.height = 2f;
+            body.radius = 0.4f;
+            go.AddComponent<NavMeshAgent>().speed = 3f;
+            go.AddComponent<CharacterStatus>();
+            Fighters.Set(go.AddComponent<SurfaceTracker>(), "m_groundLayers", (LayerMask)(1 << LayerMask.NameToLayer("Default")));
+            go.AddComponent<PlayerAnimatorController>();
+
+            MovementProperties aiMoves = ScriptableObject.CreateInstance<MovementProperties>();
+            aiMoves.runSpeed = 3f;
+            aiMoves.sprintSpeed = 5f;
+            Fighters.Set(go.AddComponent<AIMovement>(), "m_movementProperties", aiMoves);
+            PlayerMovementProperties moves = ScriptableObject.CreateInstance<PlayerMovementProperties>();
+            moves.runSpeed = 4f;
+            moves.sprintSpeed = 6f;
+            Fighters.Set(go.AddComponent<PlayerMovement>(), "m_movementProperties", moves);
+
+            PlayerCharacterStats stats = ScriptableObject.CreateInstance<PlayerCharacterStats>();
+            stats.startingHearts = 3;
+            stats.numberOfSegmentsPerHeart = 4;
+            stats.invincibilityTimeAfterHit = 0.1f;
+            CombatHandler handler = type == ExplorationCharacterType.Human ? go.AddComponent<PlayerHumanCombatHandler>() : (CombatHandler)go.AddComponent<PlayerDragonCombatHandler>();
+            Fighters.Set(handler, "m_stats", stats);
+
+            PlayerInventoryMapper mapper = go.AddComponent<PlayerInventoryMapper>();
+            Fighters.Set(mapper, "m_inventory", inventory);
+            Fighters.Set(mapper, "m_slots", new EquipmentSlot[0]);
+            EnvironmentInteractions interactions = go.AddComponent<EnvironmentInteractions>();
+            Fighters.Set(interactions, "m_inventory", inventory);
+            Fighters.Set(go.AddComponent<PlayerInteractionHandler>(), "m_interactionMask", (LayerMask)(1 << LayerMask.NameToLayer("Default")));
+
+            // The companion AI that runs the hero while the player controls the other one.
+            var patrol = go.AddComponent<AIPatrolCompanion>();
+            GameObject sightGo = Child(go.transform, "Sight");
+            sightGo.AddComponent<BoxCollider>().isTrigger = true;
+            var sight = sightGo.AddComponent<CompanionAISight>();
+            Fighters.Set(sight, "m_ignoreTags", new[] { "Player" });
+            Fighters.Set(sight, "m_PriorityTags", new string[0]);
+            var ai = go.AddComponent<AIStateMachineBodyCompanion>();
+            Fighters.Set(sight, "m_AIBody", ai);
+            Fighters.Set(ai, "m_animator", animator);
+            Fighters.Set(ai, "m_movementSystem", go.GetComponent<AIMovement>());
+            Fighters.Set(ai, "m_patrolSystem", patrol);
+            Fighters.Set(ai, "m_characterAnimatorController", go.GetComponent<PlayerAnimatorController>());
+            Fighters.Set(ai, "m_combatHandler", handler);
+            Fighters.Set(ai, "m_sightSystem", sight);
+            Fighters.Set(ai, "m_characterStatus", go.GetComponent<CharacterStatus>());
+            Fighters.Set(ai, "m_BodyCollider", body);
+            Fighters.Set(ai, "m_ShouldHaveEnemyHealthBar", false);
+
+            Fighters.Set(go.AddComponent<Player>(), "m_playerType", type);
+            return go;
+        }
+
+        private static GameObject LandingPrefab()
+        {
+            GameObject go = Child(s_prefabRoot.transform, "LandingAndTakeOff");
+            DragonLandingAndTakeOffManager landing = go.AddComponent<DragonLandingAndTakeOffManager>();
+            foreach (string clip in new[] { "m_landingAnimation", "m_takeOffAnimation", "m_takeOffFirstAnimation" })
+            {
+                Fighters.Set(landing, clip, new AnimationClip());
+            }
+            return go;
+        }
+
+        private static GameObject Child(Transform parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        private static T Make<T>() where T : Component
+        {
+            return new GameObject(typeof(T).Name).AddComponent<T>();
+        }
+    }
+}
