@@ -19,6 +19,8 @@ namespace Dragon.Tests
         protected EngineTest()
         {
             EngineLoop.Reset();
+            // Random draws (patrol points, chances) repeat from run to run.
+            UnityEngine.Random.InitState(1);
             DataPath = Path.Combine(Path.GetTempPath(), "dragon-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("DRAGON_DATA", DataPath);
