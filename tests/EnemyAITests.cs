@@ -1,3 +1,4 @@
+using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.AI;
@@ -70,6 +71,82 @@ namespace Dragon.Tests
             BoxCollider sightBox = hunter.GetComponentInChildren<BaseAISight>().GetComponent<BoxCollider>();
             Assert.Equal(20f, sightBox.size.x);
             Assert.True(Vector3.Distance(hunter.transform.position, prey.transform.position) < 2.5f);
+        }
+
+        /// <summary>
+        /// The hero walks into a spawner's trigger volume: the spawner takes its count of boars from the AI pool one by
+        /// one at its spot, and they are live; one that despawns goes back to the pool, and the spawner (set to
+        /// respawn) takes it out again after its delay.
+        /// </summary>
+        [Fact]
+        public void ASpawnerOnItsTriggerSpawnsFromThePoolAndRespawnsADespawnedOne()
+        {
+            Fighters.Game();
+            Make<EventManager>();
+            var prefabRoot = new GameObject("[Prefabs]");
+            prefabRoot.SetActive(false);
+            AIStateMachineBodyEnemy boar = Enemy("Boar", Vector3.zero);
+            Set(boar, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
+            boar.transform.SetParent(prefabRoot.transform, false);
+            boar.gameObject.SetActive(true);
+            AIPool pool = Make<AIPool>("[AIPool]");
+            var collectionObject = new GameObject("AIPoolCollection");
+            collectionObject.SetActive(false);
+            collectionObject.AddComponent<AIPoolCollection>().Entries = new[]
+            {
+                new AIPoolObject { type = AIPool.SpawnableType.BoarVariantA, defaultPrefab = boar, startingPoolSize = 2 },
+            };
+            collectionObject.SetActive(true);
+            Assert.Equal(2, pool.transform.childCount);
+
+            var spawnerObject = new GameObject("Spawner_Boars");
+            spawnerObject.SetActive(false);
+            spawnerObject.transform.position = new Vector3(10f, 0f, 0f);
+            AISpawner spawner = spawnerObject.AddComponent<AISpawner>();
+            spawner.snapToGround = false;
+            spawner.maxRandomSpawnOffset = Vector3.zero;
+            Set(spawner, "m_spawnSettings", new AISpawnSettings { count = 2, delayBetweenSpawns = 0.5f });
+            Set(spawner, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
+            Set(spawner, "m_spawnTrigger", AISpawner.SpawnTrigger.OnTriggerEvent);
+            Set(spawner, "m_respawn", true);
+            Set(spawner, "m_spawnProfile", new SpawnProfileEntry[0]);
+            BoxCollider volume = spawnerObject.AddComponent<BoxCollider>();
+            volume.isTrigger = true;
+            volume.size = new Vector3(6f, 4f, 6f);
+            spawnerObject.AddComponent<EventTrigger>().handlers.Add(spawner);
+            spawnerObject.SetActive(true);
+
+            var hero = new GameObject("Hero");
+            hero.AddComponent<BoxCollider>();
+            hero.AddComponent<Rigidbody>().isKinematic = true;
+            hero.transform.position = new Vector3(-20f, 0f, 0f);
+            Run(10);
+            Assert.Empty(AISpawner.GetLiveSpawnables());
+
+            hero.transform.position = new Vector3(10f, 0f, 2f);
+            Run(5);
+            Assert.Single(AISpawner.GetLiveSpawnables());
+            Run(40);
+            var live = AISpawner.GetLiveSpawnables();
+            Assert.Equal(2, live.Count);
+            Assert.Equal(2, spawner.NumberOfLivingEnemies);
+            foreach (AIStateMachineBody spawned in live)
+            {
+                Assert.True(spawned.gameObject.activeSelf);
+                Assert.StartsWith("Boar #", spawned.name);
+                Assert.Same(pool.transform, spawned.transform.parent);
+            }
+            Assert.Equal(spawnerObject.transform.position, live[0].transform.position);
+
+            AIStateMachineBodyEnemy first = (AIStateMachineBodyEnemy)live[0];
+            first.Despawn(false);
+            Assert.False(first.gameObject.activeSelf);
+            Assert.Single(live);
+            Run(40);
+            Assert.Equal(2, live.Count);
+            Assert.Contains(first, live);
+            Assert.True(first.gameObject.activeSelf);
+            Assert.Equal(2, pool.transform.childCount);
         }
     }
 }
