@@ -1,0 +1,100 @@
+using Rewired;
+using Sellaren.Dragon;
+using UnityEngine;
+using Xunit;
+using Player = Sellaren.Dragon.Player;
+
+namespace Dragon.Tests
+{
+    public class InventoryTests : DragonGameTest
+    {
+        /// <summary>The player's inventory asset and its library of item data, in ItemType order.</summary>
+        private static PlayerInventoryAsset Inventory(BuffItem porridge)
+        {
+            var items = new Object[6];
+            for (int i = 0; i < 3; i++)
+            {
+                HealItem heal = ScriptableObject.CreateInstance<HealItem>();
+                heal.healAmount = 4 * (i + 1);
+                items[i] = heal;
+            }
+            for (int i = 3; i < 6; i++)
+            {
+                items[i] = ScriptableObject.CreateInstance<BuffItem>();
+                ((BuffItem)items[i]).bonusEffects = new ItemBonusEffect[0];
+            }
+            items[(int)ItemType.Porridge] = porridge;
+            PlayerInventoryLibrary library = ScriptableObject.CreateInstance<PlayerInventoryLibrary>();
+            Set(library, "m_items", items);
+            PlayerInventoryAsset inventory = ScriptableObject.CreateInstance<PlayerInventoryAsset>();
+            Set(inventory, "m_assetLibrary", library);
+            return inventory;
+        }
+
+        /// <summary>
+        /// A hurt hero holds the quick-heal button: the smallest heal held heals both heroes and is used up, the next
+        /// hold takes the next size. A buff item used from the inventory speeds both heroes for its time, then wears off.
+        /// </summary>
+        [Fact]
+        public void QuickHealUsesTheSmallestHealAndABuffSpeedsTheHeroesForItsTime()
+        {
+            BuffItem porridge = ScriptableObject.CreateInstance<BuffItem>();
+            porridge.bonusEffects = new[] { new ItemBonusEffect { effect = ItemBonusStat.MovementSpeed, modifier = 1.5f } };
+            porridge.effectTime = 2f;
+            PlayerInventoryAsset inventory = Inventory(porridge);
+            var items = ScriptableObject.CreateInstance<ItemLibrary>();
+            Set(items, "m_items", new System.Collections.Generic.List<ItemLibraryEntry>
+            {
+                Item(LootSystem.LootItem.SmallHeal), Item(LootSystem.LootItem.MediumHeal), Item(LootSystem.LootItem.Porridge),
+            });
+            var (game, pad) = Heroes.Game(inventory, items);
+            new GameObject("[VFXPool]").AddComponent<VFXPool>();
+            PlayerProgress progress = game.playerProgress;
+            progress.SetLastObjectiveCompleted(PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss);
+            progress.AddItem(ItemType.SmallHeal, 1, true);
+            progress.AddItem(ItemType.MediumHeal, 1, true);
+            progress.AddItem(ItemType.Porridge, 1, true);
+            var (human, dragon) = Heroes.Spawn(game, Vector3.zero, new Vector3(3f, 0f, 0f));
+            Run(2);
+            CombatHandler humanHealth = human.GetCombatHandler();
+            CombatHandler dragonHealth = dragon.GetCombatHandler();
+            Assert.Equal(12, humanHealth.CurrentHealth);
+
+            humanHealth.TakeEffectDamage(7);
+            dragonHealth.TakeEffectDamage(2);
+            Assert.True(game.IsAnyPlayerDamaged());
+
+            pad.Press(RewiredConsts.Action.QuickHeal);
+            Run(30);
+            Assert.Equal(5, humanHealth.CurrentHealth);
+            Run(40);
+            pad.Release(RewiredConsts.Action.QuickHeal);
+            Run(2);
+            Assert.Equal(9, humanHealth.CurrentHealth);
+            Assert.Equal(12, dragonHealth.CurrentHealth);
+            Assert.Equal(0, progress.GetNumberOfItems(ItemType.SmallHeal));
+            Assert.Equal(1, progress.GetNumberOfItems(ItemType.MediumHeal));
+
+            pad.Press(RewiredConsts.Action.QuickHeal);
+            Run(70);
+            pad.Release(RewiredConsts.Action.QuickHeal);
+            Run(2);
+            Assert.Equal(12, humanHealth.CurrentHealth);
+            Assert.Equal(0, progress.GetNumberOfItems(ItemType.MediumHeal));
+            Assert.False(game.IsAnyPlayerDamaged());
+
+            // The inventory menu uses a buff: both heroes run half as fast again until it wears off.
+            inventory.UseItem(ItemType.Porridge);
+            Assert.Equal(0, progress.GetNumberOfItems(ItemType.Porridge));
+            Assert.Equal(1.5f, dragon.GetComponent<CharacterStatus>().GetModifier(ItemBonusStat.MovementSpeed));
+            Vector3 from = human.transform.position;
+            pad.SetAxis(RewiredConsts.Action.MoveVertical, -1f);
+            Run(30);
+            pad.SetAxis(RewiredConsts.Action.MoveVertical, 0f);
+            Assert.InRange(human.transform.position.z - from.z, 2.6f, 3.4f);
+            Run(100);
+            Assert.Equal(1f, human.GetComponent<CharacterStatus>().GetModifier(ItemBonusStat.MovementSpeed));
+            Assert.Equal(1f, dragon.GetComponent<CharacterStatus>().GetModifier(ItemBonusStat.MovementSpeed));
+        }
+    }
+}
