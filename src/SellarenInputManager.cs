@@ -9,6 +9,7 @@ namespace Sellaren
     using Rewired.Data;
     using TMPro;
     using UnityEngine;
+    using UnityEngine.EventSystems;
 
     public class SellarenInputManager : MonoBehaviour
     {
@@ -1186,6 +1187,19 @@ namespace Sellaren
                 else if (this.m_removeNoControllerConnectedScreen)
                 {
                     this.m_removingNoControllerConnectedScreen = true;
+                }
+
+                // The actions pressed this frame go to the top menu, which has the focus.
+                if (MenuManager.HasInstance && MenuManager.Instance.CurrentMenu != null)
+                {
+                    GameObject menu = MenuManager.Instance.CurrentMenu.gameObject;
+                    for (int i = 0; i < this.m_rewiredActions.Count; i++)
+                    {
+                        if (this.WasActionPressed(this.m_rewiredActions[i]))
+                        {
+                            ExecuteEvents.Execute<IInputActionHandler>(menu, new InputActionEventData(EventSystem.current, this.m_rewiredActions[i]), InputActionEventData.Execute);
+                        }
+                    }
                 }
             }
         }
