@@ -162,6 +162,17 @@ namespace Sellaren
 				// Input action was consumed by the selected menu option
 				return;
 			}
+
+			// Confirm activates the selected option; an active slider or spinner closes itself on it.
+			if (inputEvent != null && m_selectedIndex.IsValid() && inputEvent.actionId == RewiredConsts.Action.Confirm)
+			{
+				ITwoStepMenuOption twoStepOption = m_optionsList[m_selectedIndex] as ITwoStepMenuOption;
+				if (twoStepOption == null || !twoStepOption.IsActive())
+				{
+					SelectCurrentOption();
+				}
+				return;
+			}
 			
 			// Base menu also checks input actions
 			base.OnInputAction( inputEvent );
