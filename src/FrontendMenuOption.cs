@@ -27,6 +27,7 @@ namespace Sellaren
 
 		private List<MenuActionDef> m_optionActions;
 		private bool m_highlighted;
+		private bool m_wasActive;
 
 		private int m_animHashHighlighted = Animator.StringToHash("Highlighted");
 		private int m_animHashSelected = Animator.StringToHash("Selected");
@@ -82,10 +83,13 @@ namespace Sellaren
 		protected virtual void Update()
 		{
 			ITwoStepMenuOption twoStepOption = this as ITwoStepMenuOption;
-			if (m_highlighted && twoStepOption != null && twoStepOption.IsActive())
+			bool active = twoStepOption != null && twoStepOption.IsActive();
+			// The press that activated the option is not read again as the one that closes it.
+			if (m_highlighted && active && m_wasActive)
 			{
 				twoStepOption.MoveSelection();
 			}
+			m_wasActive = active;
 		}
 
 		public void SetText(string textId)
