@@ -118,6 +118,9 @@ namespace Sellaren.Dragon
 
 				PlayMusic();
 
+				// Entering a region records it visited, which unlocks it and its checkpoints on the map.
+				DragonGlobalAccessor.PlayerProgress.SetRegionVisited(new MapRegionStorage { regionName = name, scene = SceneLoader.GetSceneFromSceneName(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name) });
+
 				if (m_isBossRegion)
 				{
 					RegionEvents.EnterBossRegion();
