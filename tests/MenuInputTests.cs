@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Sellaren;
+using Sellaren.Dragon;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Dragon.Tests
+{
+    public class MenuInputTests : EngineTest
+    {
+        /// <summary>The menu manager's object with an event system and one page under it, as the UI prefab holds them.</summary>
+        private static MenuManager Menus<T>(System.Action<T> setFields) where T : FrontendMenu
+        {
+            GameObject root = new GameObject("[Menus]");
+            root.SetActive(false);
+            root.AddComponent<EventSystem>();
+            GameObject page = new GameObject(typeof(T).Name);
+            page.transform.SetParent(root.transform, false);
+            setFields(page.AddComponent<T>());
+            page.SetActive(false);
+            MenuManager menus = root.AddComponent<MenuManager>();
+            root.SetActive(true);
+            menus.PushMenu(typeof(T));
+            Run(2);
+            return menus;
+        }
+
+        [Fact]
+        public void APadPressReachesTheTopMenuAsItsInputAction()
+        {
+            var (input, pad) = InputTests.InputWithPad();
+            Rig.Game();
+            MenuManager menus = Menus<GobbersShop>(shop => Set(shop, "globalActionDefinitions", new List<MenuActionDef>
+            {
+                new MenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Confirm), menuAction = (MenuActionType)GobbersShop.GobbersShopMenuAction.Close },
+            }));
+            Assert.IsType<GobbersShop>(menus.CurrentMenu);
+
+            pad.Press(RewiredConsts.Action.Confirm);
+            Assert.True(RunUntil(() => menus.CurrentMenu == null, 3), Rig.Errors);
+        }
+
+        [Fact]
+        public void ConfirmActivatesTheSelectedSliderAndTheNextConfirmClosesIt()
+        {
+            var (input, pad) = InputTests.InputWithPad();
+            DragonGame game = Rig.Game();
+            Rig.LoadProgress(game);
+            GameObject sliderPrefab = (GameObject)typeof(FrontendTests).GetMethod("SliderPrefab", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            MenuManager menus = Menus<PauseOptionsMenu>(page =>
+            {
+                Set(page, "optionDefinitions", new List<MenuOptionDef>());
+                Set(page, "m_sliderPrefab", sliderPrefab.GetComponent<OptionSlider>());
+            });
+            OptionSlider music = menus.CurrentMenu.GetComponentsInChildren<OptionSlider>()[0];
+            Assert.False(music.IsActive());
+
+            pad.Press(RewiredConsts.Action.Confirm);
+            Run(3);
+            Assert.True(music.IsActive(), Rig.Errors);
+            pad.Release(RewiredConsts.Action.Confirm);
+            Run(2);
+            pad.Press(RewiredConsts.Action.Confirm);
+            Run(3);
+            Assert.False(music.IsActive());
+            Assert.IsType<PauseOptionsMenu>(menus.CurrentMenu);
+        }
+    }
+}
