@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Sellaren;
+using Cinemachine;
 using Sellaren.Dragon;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -107,6 +109,170 @@ namespace Dragon.Tests
             Assert.False(page.IsActive);
             Assert.False(pause.IsActive);
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Unpause");
+        }
+
+        /// <summary>The camera rig of the boot prefab: the controller and the exploration camera with a camera per hero.</summary>
+        private static void CameraRig()
+        {
+            var rig = new GameObject("[DragonCamera]");
+            rig.SetActive(false);
+            DragonCameraController controller = rig.AddComponent<DragonCameraController>();
+            GameObject explorationObject = Child(rig, "ExplorationCamera", typeof(CinemachineBrain));
+            ExplorationCamera exploration = explorationObject.AddComponent<ExplorationCamera>();
+            CinemachineVirtualCamera human = Child(explorationObject, "HumanCam", typeof(CinemachineVirtualCamera), typeof(CinemachineTransposer)).GetComponent<CinemachineVirtualCamera>();
+            CinemachineVirtualCamera dragon = Child(explorationObject, "DragonCam", typeof(CinemachineVirtualCamera), typeof(CinemachineTransposer)).GetComponent<CinemachineVirtualCamera>();
+            human.Priority = 10;
+            dragon.Priority = 5;
+            Set(exploration, "m_humanCamera", human);
+            Set(exploration, "m_dragonCamera", dragon);
+            Set(exploration, "m_humanConfiner", human.gameObject.AddComponent<CinemachineConfiner>());
+            Set(exploration, "m_dragonConfiner", dragon.gameObject.AddComponent<CinemachineConfiner>());
+            Set(exploration, "m_takeOffCamera", Child(explorationObject, "TakeOffCam", typeof(CinemachineVirtualCamera), typeof(CinemachineTransposer)).GetComponent<CinemachineVirtualCamera>());
+            Set(exploration, "m_levelBoundsVar", ScriptableObject.CreateInstance<ColliderVariable>());
+            Set(exploration, "m_audioListener", Child(explorationObject, "AudioListener", typeof(DragonAudioListener)).GetComponent<DragonAudioListener>());
+            Set(controller, "m_explorationCamera", exploration);
+            Set(controller, "m_flightCamera", Child(rig, "FlightCamera", typeof(FlightCamera)).GetComponent<FlightCamera>());
+            Set(controller, "m_uiCamera", Child(rig, "UICamera", typeof(Camera), typeof(UICamera)).GetComponent<UICamera>());
+            rig.SetActive(true);
+        }
+
+        /// <summary>
+        /// The human falls with the dragon still a baby: game over. The death music plays, the game over menu opens
+        /// and, once its retry prompt shows, time stands still until confirm; then the heroes are revived at the last
+        /// checkpoint, the retry events of the scene run, the menu closes and time and input come back.
+        /// </summary>
+        [Fact]
+        public void GameOverOpensTheMenuAndRetryRevivesTheHeroesAtTheCheckpoint()
+        {
+            SceneManager.RegisterBuildScenes("HH_ExplorationZone");
+            var (game, pad) = Heroes.Game();
+            Make<Sellaren.EventManager>();
+            CameraRig();
+            SceneTests.MakeHUD();
+            // The slot was saved at the camp checkpoint, where the heroes spawn.
+            game.playerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, Heroes.Checkpoint);
+            Sellaren.Dragon.Player human = Heroes.Spawn(game, new Vector3(0f, 0f, 0f), new Vector3(3f, 0f, 0f)).human;
+
+            GameObject musicObject = new GameObject("DeathMusic");
+            musicObject.SetActive(false);
+            MusicEventTrigger deathMusic = musicObject.AddComponent<MusicEventTrigger>();
+            Set(deathMusic, "m_musicEvent", "Music/Death");
+            Set(deathMusic, "m_isMusicStart", true);
+            musicObject.SetActive(true);
+            Set(game, "m_deathMusicTrigger", deathMusic);
+            Make<MusicSystemController>();
+
+            // The game over menu of the UI prefab, its animator holding the close clip.
+            GameObject root = new GameObject("[Menus]");
+            root.SetActive(false);
+            GameObject menuObject = Child(root, "GameOverMenu", typeof(Animator));
+            menuObject.SetActive(false);
+            Animator menuAnimator = menuObject.GetComponent<Animator>();
+            menuAnimator.AddParameter("Close", AnimatorControllerParameterType.Trigger);
+            menuAnimator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "gameover_out", length = 0.5f } } };
+            GameOverMenu menu = menuObject.AddComponent<GameOverMenu>();
+            GameObject retryObject = Child(menuObject, "RetryButton");
+            InputBarButton retry = retryObject.AddComponent<InputBarButton>();
+            Localizable retryText = retryObject.AddComponent<Localizable>();
+            Set(retryText, "m_text", retryObject.AddComponent<TextMeshProUGUI>());
+            Set(retry, "buttonNameText", retryText);
+            Set(retry, "buttonImageText", Child(retryObject, "Glyph", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(menu, "m_retryButton", retry);
+            Set(menu, "m_sndRetyBtn", Sound(menuObject, "UI/Retry"));
+            MenuManager menus = root.AddComponent<MenuManager>();
+            root.SetActive(true);
+
+            // A gate of the scene that a retry puts back up.
+            GameObject gate = new GameObject("CampGate");
+            gate.SetActive(false);
+            GameObject retryEvents = new GameObject("OnRetry");
+            retryEvents.SetActive(false);
+            ActivateEvent raiseGate = retryEvents.AddComponent<ActivateEvent>();
+            Set(raiseGate, "m_targets", new List<GameObject> { gate });
+            Set(retryEvents.AddComponent<OnGameOverRetryEventTrigger>(), "m_events", new TriggerEvent[] { raiseGate });
+            retryEvents.SetActive(true);
+
+            Run(3);
+            Assert.True(game.playerProgress.IsCheckpointSet(), Rig.Errors);
+
+            human.transform.position = new Vector3(6f, 0f, 6f);
+            human.GetCombatHandler().TakeEffectDamage(100);
+            Assert.True(human.IsKnockedOut);
+            Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "Music/Death");
+            Run(2);
+            Assert.Same(menu, menus.CurrentMenu);
+
+            // The menu's fade-in clip: its start and the frame that shows the retry prompt.
+            menuObject.SendMessage("OnFadeInAnimationStarted");
+            Run(5);
+            menuObject.SendMessage("OnRetryButtonVisible");
+            Run(5);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(human.IsKnockedOut);
+            Assert.False(gate.activeSelf);
+
+            pad.Press(RewiredConsts.Action.Confirm);
+            Run(2);
+            pad.Release(RewiredConsts.Action.Confirm);
+            Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Retry");
+            Assert.True(RunUntil(() => menus.CurrentMenu == null, 120), Rig.Errors);
+            Assert.False(human.IsKnockedOut);
+            Assert.Equal(new Vector3(0f, 0f, 0f), human.transform.position);
+            Assert.True(gate.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(GlobalAccessor.InputManager.inputEnabled);
+        }
+
+        /// <summary>
+        /// The story's last event rolls the credits: the game takes its credits state with input off, the fade covers
+        /// the screen, the credits appear and the fade opens with input still off; the credits' last state heads
+        /// back to the frontend.
+        /// </summary>
+        [Fact]
+        public void TheEndCreditsFadeInWithInputOffAndTheirEndHeadsToTheFrontend()
+        {
+            TransitionHUD hud = SceneTests.MakeHUD(SceneTests.Profile("Fade"), SceneTests.Profile("Loading"));
+            DragonInputManager input = Rig.Input();
+            DragonGame game = Rig.Game();
+            Rig.LoadProgress(game);
+            game.SetCurrentSaveSlot(0);
+            new GameObject("[GameUI]").AddComponent<DragonGameUIManager>();
+            Make<MenuManager>();
+
+            // The credits prefab: its animator rolls the credits, then enters the end state.
+            GameObject prefabRoot = new GameObject("[Prefabs]");
+            prefabRoot.SetActive(false);
+            GameObject credits = Child(prefabRoot, "EndCredits", typeof(Animator));
+            Animator creditsAnimator = credits.GetComponent<Animator>();
+            Dragon.Host.AnimatorControllerAsset.Create(creditsAnimator).State(creditsAnimator, "Roll", 2f, null, "End").State(creditsAnimator, "End", 1f);
+            creditsAnimator.AddBehaviour(ScriptableObject.CreateInstance<EndCreditsGoToFrontEndBehaviour>(), "End");
+
+            GameObject endObject = new GameObject("TheEnd");
+            endObject.SetActive(false);
+            TriggerEndCreditsEvent end = endObject.AddComponent<TriggerEndCreditsEvent>();
+            Set(end, "m_creditsPrefab", credits);
+            endObject.SetActive(true);
+            Run(2);
+
+            end.Trigger(null, null);
+            Run(1);
+            Assert.True(game.IsInCreditsState());
+            Assert.True(hud.IsTransitioning);
+            Assert.False(input.inputEnabled);
+
+            // The fade's clip events, as its animator sends them.
+            hud.SendMessage("HandleAnimationEvent", "Started");
+            hud.SendMessage("HandleAnimationEvent", "Idle");
+            Run(5);
+            Assert.NotNull(GameObject.Find("EndCredits(Clone)"));
+            hud.SendMessage("HandleAnimationEvent", "Finished");
+            Assert.False(hud.IsTransitioning);
+            Assert.False(input.inputEnabled);
+            Assert.True(game.IsInCreditsState());
+
+            Assert.True(RunUntil(() => game.GameStateNextScene == GameState.Frontend, 240), Rig.Errors);
+            Assert.Equal(GameState.Loading, game.GameState);
+            Assert.True(hud.IsTransitioning);
         }
     }
 }

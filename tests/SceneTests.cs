@@ -10,7 +10,7 @@ namespace Dragon.Tests
 {
     public class SceneTests : EngineTest
     {
-        private static TransitionProfile Profile(string identifier)
+        internal static TransitionProfile Profile(string identifier)
         {
             var profile = new TransitionProfile();
             Set(profile, "m_identifier", identifier);
