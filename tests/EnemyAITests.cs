@@ -60,7 +60,7 @@ namespace Dragon.Tests
             Run(70);
             Assert.Equal(AIStateMachineBody.AIState.Patrol, hunter.GetCurrentState());
 
-            AIStateMachineBodyEnemy prey = Enemy("Prey", new Vector3(0f, 0f, 3f));
+            AIStateMachineBodyEnemy prey = Enemy("Prey", hunter.transform.position + hunter.transform.forward * 3f);
             Set(prey.GetComponentInChildren<BaseAISight>(true), "m_ignoreTags", new[] { "Untagged" });
             prey.gameObject.SetActive(true);
             Run(5);
