@@ -16,7 +16,7 @@ namespace Dragon.Tests
         public void AttackAirstrikeIsCalledTriggeredAndCoolsDown()
         {
             FloatVariable cooldown = ScriptableObject.CreateInstance<FloatVariable>();
-            DragonGame game = Fighters.Game(go =>
+            DragonGame game = GameRig.Game(go =>
             {
                 AirstrikeManager manager = go.AddComponent<AirstrikeManager>();
                 Set(manager, "m_cooldownTimer", cooldown);

@@ -12,19 +12,6 @@ namespace Dragon.Tests
 {
     public class AudioTests : EngineTest
     {
-        public AudioTests()
-        {
-            // The music and mixer relays are static events the engine reset does not reach: a fresh process has none.
-            foreach (Type relay in new[] { typeof(MusicEvents), typeof(MixerEvents) })
-            {
-                foreach (FieldInfo field in relay.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                {
-                    field.SetValue(null, null);
-                }
-            }
-            Fabric.EventManager.PostedEvents.Clear();
-        }
-
         private static MusicEventTrigger MusicTrigger(string musicEvent, bool start)
         {
             var go = new GameObject("Music " + musicEvent);
@@ -44,16 +31,8 @@ namespace Dragon.Tests
         [Fact]
         public void CombatMusicReplacesTheRegionTrackAndHandsItBackAfterTheDelay()
         {
-            var gameGo = new GameObject("[DragonGame]");
-            gameGo.SetActive(false);
-            DragonGame game = gameGo.AddComponent<DragonGame>();
-            Set(game, "m_attackSlowdownCurve", new AnimationCurve(new Keyframe(0f, 0.2f), new Keyframe(0.35f, 1f)));
-            gameGo.SetActive(true);
+            DragonGame game = GameRig.Game(go => Set(go.GetComponent<MusicCombatController>(), "m_combatMusic", "Music/Combat"));
             Make<MusicSystemController>();
-            var combatGo = new GameObject("[MusicCombatController]");
-            combatGo.SetActive(false);
-            Set(combatGo.AddComponent<MusicCombatController>(), "m_combatMusic", "Music/Combat");
-            combatGo.SetActive(true);
             MusicEventTrigger forest = MusicTrigger("Music/Forest", true);
             Run(2);
 

@@ -29,27 +29,15 @@ namespace Dragon.Tests
                 }
             };
 
-            // The launch reads its data folder once, as a fresh process does.
-            typeof(StandaloneStorage).GetField("dataFolderPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Application.persistentDataPath);
-
-            try
+            BootScene.Build();
+            int frame = 0;
+            while (frame < 3000 && !(DragonGlobalAccessor.DragonGame != null && DragonGlobalAccessor.DragonGame.GameState == GameState.Frontend && DragonGlobalAccessor.PlayerProgress != null))
             {
-                BootScene.Build();
-                int frame = 0;
-                while (frame < 3000 && !(DragonGlobalAccessor.DragonGame != null && DragonGlobalAccessor.DragonGame.GameState == GameState.Frontend && DragonGlobalAccessor.PlayerProgress != null))
-                {
-                    BootScene.PressKeyAtTitle();
-                    EngineLoop.Frame(1f / 60f);
-                    frame++;
-                }
-                AssertBooted(errors);
+                BootScene.PressKeyAtTitle();
+                EngineLoop.Frame(1f / 60f);
+                frame++;
             }
-            finally
-            {
-                // The airstrike, music and mixer managers join these static events for the life of the process
-                // and never leave them; the run ends here, so its handlers go with it.
-                ClearStaticEvents(typeof(AirstrikeEvents), typeof(MusicEvents), typeof(MixerEvents));
-            }
+            AssertBooted(errors);
         }
 
         private void AssertBooted(List<string> errors)
@@ -69,20 +57,6 @@ namespace Dragon.Tests
                 Assert.True(File.Exists(Path.Combine(DataPath, "storageslot" + slot + ".dat")));
             }
             Assert.Empty(errors);
-        }
-
-        private static void ClearStaticEvents(params Type[] types)
-        {
-            foreach (Type type in types)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-                    {
-                        field.SetValue(null, null);
-                    }
-                }
-            }
         }
     }
 }

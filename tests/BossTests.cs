@@ -13,7 +13,7 @@ namespace Dragon.Tests
         [Fact]
         public void BreakingEveryVialFreesTheBossDragon()
         {
-            Fighters.Game();
+            GameRig.Game();
             GameObject bossGo = Fighters.Body("BossDragon", new Vector3(10f, 0f, 0f), "Idle");
             Animator bossAnimator = bossGo.GetComponent<Animator>();
             bossAnimator.AddParameter("Vial Destroyed", AnimatorControllerParameterType.Trigger);

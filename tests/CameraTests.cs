@@ -26,8 +26,8 @@ namespace Dragon.Tests
         [Fact]
         public void TheControllerPicksTheExplorationCameraWhoseZoomEventTweensTheFollowDistance()
         {
-            Rig.Input();
-            DragonGame game = Rig.Game();
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
             Set(game, "m_gameState", GameState.Exploration);
 
             // The boot prefab's camera rig.

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Dragon.Tests
 {
-    public class CollectibleTests : DragonGameTest
+    public class CollectibleTests : EngineTest
     {
         private static DestructibleCage MakeCage(FreedDragons dragon, float health, TriggerEvent onBroken = null)
         {
@@ -27,7 +27,7 @@ namespace Dragon.Tests
         [Fact]
         public void BreakingACageFreesItsDragonAndTheCageStaysOpenOnTheNextVisit()
         {
-            DragonGame game = MakeGame();
+            DragonGame game = GameRig.NewGame();
             Make<EventManager>();
             FreeDragonUnlockEvent unlock = Make<FreeDragonUnlockEvent>();
             Set(unlock, "m_dragonsToFree", new List<FreedDragons> { FreedDragons.Stormcutter });

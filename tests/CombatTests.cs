@@ -5,6 +5,7 @@ using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
+using static Dragon.Tests.EngineTest;
 
 namespace Dragon.Tests
 {
@@ -14,33 +15,6 @@ namespace Dragon.Tests
     /// </summary>
     internal static class Fighters
     {
-        /// <summary>The boot prefab's game object with DragonGame and the status effect library beside it.</summary>
-        public static DragonGame Game(params StatusEffectData[] effects)
-        {
-            return Game(null, effects);
-        }
-
-        /// <summary>As above, with more of the boot prefab's components added before it wakes.</summary>
-        public static DragonGame Game(Action<GameObject> siblings, params StatusEffectData[] effects)
-        {
-            var go = new GameObject("DragonGame");
-            go.SetActive(false);
-            go.AddComponent<TimerExecutor>();
-            StatusEffectLibrary library = go.AddComponent<StatusEffectLibrary>();
-            var data = new List<StatusEffectData> { null };
-            data.AddRange(effects);
-            Set(library, "m_dataLibrary", data);
-            DragonGame game = go.AddComponent<DragonGame>();
-            Set(game, "m_attackSlowdownCurve", new AnimationCurve());
-            go.AddComponent<MusicCombatController>();
-            if (siblings != null)
-            {
-                siblings(go);
-            }
-            go.SetActive(true);
-            return game;
-        }
-
         public static CharacterStats Stats(int hearts = 5, float heavyHitThreshold = 0.5f)
         {
             CharacterStats stats = ScriptableObject.CreateInstance<CharacterStats>();
@@ -125,31 +99,13 @@ namespace Dragon.Tests
             EngineLoop.Frame(1f / 60f);
         }
 
-        public static void Set(object target, string field, object value)
-        {
-            Field(target.GetType(), field).SetValue(target, value);
-        }
-
         /// <summary>A serialized class field the inspector would have filled with a default instance.</summary>
         public static object NewField(object target, string field)
         {
-            FieldInfo info = Field(target.GetType(), field);
+            FieldInfo info = FindField(target.GetType(), field);
             object value = Activator.CreateInstance(info.FieldType, true);
             info.SetValue(target, value);
             return value;
-        }
-
-        private static FieldInfo Field(Type type, string field)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    return info;
-                }
-            }
-            throw new MissingFieldException(type.Name, field);
         }
     }
 

@@ -13,7 +13,7 @@ namespace Dragon.Tests
         [Fact]
         public void CompanionFollowsTheHeroAndSeesTheFight()
         {
-            Fighters.Game();
+            GameRig.Game();
             // The hero as the companion sees it: the registered current exploration player.
             var heroGo = new GameObject("Hero");
             heroGo.SetActive(false);

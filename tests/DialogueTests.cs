@@ -61,9 +61,9 @@ namespace Dragon.Tests
         [Fact]
         public void ATriggeredDialogueTypesItsLinesGoesOnByConfirmAndIsSavedAsSeenAtTheEnd()
         {
-            var (input, pad) = InputTests.InputWithPad();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
+            var (input, pad) = GameRig.InputWithPad();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
             game.SetCurrentSaveSlot(0);
             Set(game, "m_gameState", GameState.Exploration);
             Make<Sellaren.EventManager>();
@@ -129,7 +129,7 @@ namespace Dragon.Tests
             var lines = new List<string>();
             for (int line = 0; line < 4 && executor.Executing; line++)
             {
-                Assert.True(RunUntil(() => !text.text.Contains("<color=#00000000>") || text.text.EndsWith("<color=#00000000></color>"), 600), Rig.Errors);
+                Assert.True(RunUntil(() => !text.text.Contains("<color=#00000000>") || text.text.EndsWith("<color=#00000000></color>"), 600), GameRig.Errors);
                 lines.Add(text.text.Substring(0, text.text.IndexOf('<')));
                 Run(70);
                 pad.Press(RewiredConsts.Action.Confirm);
@@ -139,7 +139,7 @@ namespace Dragon.Tests
             }
 
             Assert.Equal(new[] { "Our camp is burning! We have to help them.", "Stay close to me, little one.", "Do we go in now?", "Then follow the river to the gate." }, lines);
-            Assert.False(executor.Executing, Rig.Errors);
+            Assert.False(executor.Executing, GameRig.Errors);
             Assert.False(box.activeSelf);
             Assert.NotEqual(AIStateMachineBody.AIState.Dialog, elder.GetCurrentState());
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/DialogueComplete");

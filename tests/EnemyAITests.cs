@@ -54,7 +54,7 @@ namespace Dragon.Tests
         [Fact]
         public void EnemySeesABodyTargetsItAndCloses()
         {
-            Fighters.Game();
+            GameRig.Game();
             AIStateMachineBodyEnemy hunter = Enemy("Hunter", Vector3.zero);
             hunter.gameObject.SetActive(true);
             Run(70);
@@ -81,7 +81,7 @@ namespace Dragon.Tests
         [Fact]
         public void ASpawnerOnItsTriggerSpawnsFromThePoolAndRespawnsADespawnedOne()
         {
-            Fighters.Game();
+            GameRig.Game();
             Make<EventManager>();
             var prefabRoot = new GameObject("[Prefabs]");
             prefabRoot.SetActive(false);

@@ -19,6 +19,8 @@ namespace Dragon.Tests
         protected EngineTest()
         {
             EngineLoop.Reset();
+            ClearStaticEvents();
+            Fabric.EventManager.PostedEvents.Clear();
             // Random draws (patrol points, chances) repeat from run to run.
             UnityEngine.Random.InitState(1);
             DataPath = Path.Combine(Path.GetTempPath(), "dragon-test-" + Guid.NewGuid().ToString("N"));
@@ -31,11 +33,34 @@ namespace Dragon.Tests
         public void Dispose()
         {
             EngineLoop.Reset();
+            ClearStaticEvents();
             Environment.SetEnvironmentVariable("DRAGON_DATA", null);
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }
 
-        protected static void Run(int frames, float deltaTime = 1f / 60f)
+        /// <summary>
+        /// The game's static events (airstrike, music, mixer, transition relays...) are joined by managers for the life of
+        /// the process and outlive the engine reset: a fresh process has none.
+        /// </summary>
+        private static void ClearStaticEvents()
+        {
+            foreach (Type type in typeof(Sellaren.Dragon.DragonGame).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters || type.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+                {
+                    continue;
+                }
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+        }
+
+        internal static void Run(int frames, float deltaTime = 1f / 60f)
         {
             for (int i = 0; i < frames; i++)
             {
@@ -43,7 +68,7 @@ namespace Dragon.Tests
             }
         }
 
-        protected static bool RunUntil(Func<bool> done, int maxFrames, float deltaTime = 1f / 60f)
+        internal static bool RunUntil(Func<bool> done, int maxFrames, float deltaTime = 1f / 60f)
         {
             for (int i = 0; i < maxFrames; i++)
             {
@@ -57,7 +82,7 @@ namespace Dragon.Tests
         }
 
         /// <summary>A new game object holding a new component of type T, as a scene would.</summary>
-        protected static T Make<T>(string name = null, bool active = true) where T : Component
+        internal static T Make<T>(string name = null, bool active = true) where T : Component
         {
             var go = new GameObject(name ?? typeof(T).Name);
             go.SetActive(active);
@@ -65,17 +90,17 @@ namespace Dragon.Tests
         }
 
         /// <summary>Sets a serialized field (public or private, on the type or a base) as the inspector would.</summary>
-        protected static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             FindField(target.GetType(), field).SetValue(target, value);
         }
 
-        protected static TValue Get<TValue>(object target, string field)
+        internal static TValue Get<TValue>(object target, string field)
         {
             return (TValue)FindField(target.GetType(), field).GetValue(target);
         }
 
-        private static FieldInfo FindField(Type type, string field)
+        internal static FieldInfo FindField(Type type, string field)
         {
             for (Type t = type; t != null; t = t.BaseType)
             {

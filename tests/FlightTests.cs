@@ -20,8 +20,8 @@ namespace Dragon.Tests
         [Fact]
         public void AnIslandOffersItsBossLandingOnlyInTheBossObjectiveRangeAndOnlyUnlockedAreas()
         {
-            Rig.Input();
-            DragonGame game = Rig.Game();
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
             game.InitStorage();
             game.SetCurrentSaveSlot(0);
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;

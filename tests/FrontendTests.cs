@@ -11,7 +11,7 @@ namespace Dragon.Tests
 {
     public class FrontendTests : EngineTest
     {
-        private static GameObject SliderPrefab()
+        internal static GameObject SliderPrefab()
         {
             GameObject prefabs = new GameObject("[Prefabs]");
             prefabs.SetActive(false);
@@ -35,9 +35,9 @@ namespace Dragon.Tests
         [Fact]
         public void TheOptionsPageShowsASliderPerVolumeFromTheSettingsAndSavesThemOnClose()
         {
-            Rig.Input();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
             game.playerConfig.SetAudioVolume(VolumeTypes.Music, 0.3f);
 
             GameObject root = new GameObject("[Menus]");
@@ -68,9 +68,9 @@ namespace Dragon.Tests
             Assert.Null(menus.CurrentMenu);
 
             EngineLoop.Reset();
-            Rig.Input();
-            DragonGame next = Rig.Game();
-            Rig.LoadProgress(next);
+            GameRig.Input();
+            DragonGame next = GameRig.Game();
+            GameRig.LoadProgress(next);
             Assert.Equal(0.7f, next.playerConfig.GetAudioVolume(VolumeTypes.Music), 3);
         }
     }

@@ -5,6 +5,7 @@ using Sellaren.Dragon;
 using Player = Sellaren.Dragon.Player;
 using UnityEngine;
 using UnityEngine.AI;
+using static Dragon.Tests.EngineTest;
 
 namespace Dragon.Tests
 {
@@ -21,41 +22,35 @@ namespace Dragon.Tests
         private static GameObject s_prefabRoot;
 
         /// <summary>The boot prefab's game object in exploration, with the input manager (and a pad) and slot 0 loaded.</summary>
-        public static (DragonGame game, Joystick pad) Game(PlayerInventoryAsset inventory = null, ItemLibrary items = null)
+        public static (DragonGame game, Joystick pad) Game(PlayerInventoryAsset inventory = null, params ItemLibraryEntry[] items)
         {
             // Prefabs sit under an inactive root, so they never run themselves; an instance is an active copy.
             s_prefabRoot = new GameObject("[Prefabs]");
             s_prefabRoot.SetActive(false);
             inventory = inventory ?? ScriptableObject.CreateInstance<PlayerInventoryAsset>();
 
-            var (input, pad) = InputTests.InputWithPad();
+            var (input, pad) = GameRig.InputWithPad();
             Make<TimeScaleController>();
-            DragonGame game = Fighters.Game(go =>
+            DragonGame game = GameRig.NewGame(go =>
             {
                 DragonGame g = go.GetComponent<DragonGame>();
-                Fighters.Set(g, "m_gameState", GameState.Exploration);
+                Set(g, "m_gameState", GameState.Exploration);
                 GameObject human = Prefab(ExplorationCharacterType.Human, inventory);
                 GameObject dragon = Prefab(ExplorationCharacterType.Dragon, inventory);
-                Fighters.Set(g, "m_humanPlayerPrefab", human);
-                Fighters.Set(g, "m_babyDragonPlayerPrefab", dragon);
-                Fighters.Set(g, "m_broadWingDragonPlayerPrefab", dragon);
-                Fighters.Set(g, "m_titanWingDragonPlayerPrefab", dragon);
-                Fighters.Set(g, "m_landingAndTakeOffPrefab", LandingPrefab());
-                if (items != null)
-                {
-                    Fighters.Set(g, "m_itemLibrary", items);
-                }
-            });
-            game.InitStorage();
-            game.SetCurrentSaveSlot(0);
+                Set(g, "m_humanPlayerPrefab", human);
+                Set(g, "m_babyDragonPlayerPrefab", dragon);
+                Set(g, "m_broadWingDragonPlayerPrefab", dragon);
+                Set(g, "m_titanWingDragonPlayerPrefab", dragon);
+                Set(g, "m_landingAndTakeOffPrefab", LandingPrefab());
+            }, items);
 
             // The HUD's loot pickup popups, which exploration input waits on.
             Make<DragonGameUIManager>();
             GameObject indicator = Child(s_prefabRoot.transform, "LootPickupIndicator");
             indicator.AddComponent<LootPickupIndicator>();
             LootPickupIndicatorManager pickups = Make<LootPickupIndicatorManager>();
-            Fighters.Set(pickups, "m_indicatorPrefab", indicator.GetComponent<LootPickupIndicator>());
-            Fighters.Set(pickups, "m_canvasGroup", pickups.gameObject.AddComponent<CanvasGroup>());
+            Set(pickups, "m_indicatorPrefab", indicator.GetComponent<LootPickupIndicator>());
+            Set(pickups, "m_canvasGroup", pickups.gameObject.AddComponent<CanvasGroup>());
             return (game, pad);
         }
 
@@ -71,7 +66,7 @@ namespace Dragon.Tests
 
             var regionsGo = new GameObject("RegionManager");
             regionsGo.SetActive(false);
-            Fighters.Set(regionsGo.AddComponent<RegionLinker>(), "m_regionLinks", new List<RegionLink>());
+            Set(regionsGo.AddComponent<RegionLinker>(), "m_regionLinks", new List<RegionLink>());
             regionsGo.AddComponent<RegionManager>();
             regionsGo.SetActive(true);
 
@@ -82,8 +77,8 @@ namespace Dragon.Tests
             humanSpawn.position = humanAt;
             Transform dragonSpawn = Child(checkpointGo.transform, "DragonSpawn").transform;
             dragonSpawn.position = dragonAt;
-            Fighters.Set(checkpoint, "m_HumanSpawnCheckpoint", humanSpawn);
-            Fighters.Set(checkpoint, "m_DragonSpawnCheckpoint", dragonSpawn);
+            Set(checkpoint, "m_HumanSpawnCheckpoint", humanSpawn);
+            Set(checkpoint, "m_DragonSpawnCheckpoint", dragonSpawn);
             checkpointGo.SetActive(true);
 
             game.CheckPlayersForSpawning(false);
@@ -122,52 +117,52 @@ namespace Dragon.Tests
             body.radius = 0.4f;
             go.AddComponent<NavMeshAgent>().speed = 3f;
             go.AddComponent<CharacterStatus>();
-            Fighters.Set(go.AddComponent<SurfaceTracker>(), "m_groundLayers", (LayerMask)(1 << LayerMask.NameToLayer("Default")));
+            Set(go.AddComponent<SurfaceTracker>(), "m_groundLayers", (LayerMask)(1 << LayerMask.NameToLayer("Default")));
             go.AddComponent<PlayerAnimatorController>();
 
             MovementProperties aiMoves = ScriptableObject.CreateInstance<MovementProperties>();
             aiMoves.runSpeed = 3f;
             aiMoves.sprintSpeed = 5f;
-            Fighters.Set(go.AddComponent<AIMovement>(), "m_movementProperties", aiMoves);
+            Set(go.AddComponent<AIMovement>(), "m_movementProperties", aiMoves);
             PlayerMovementProperties moves = ScriptableObject.CreateInstance<PlayerMovementProperties>();
             moves.runSpeed = 4f;
             moves.sprintSpeed = 6f;
-            Fighters.Set(go.AddComponent<PlayerMovement>(), "m_movementProperties", moves);
+            Set(go.AddComponent<PlayerMovement>(), "m_movementProperties", moves);
 
             PlayerCharacterStats stats = ScriptableObject.CreateInstance<PlayerCharacterStats>();
             stats.startingHearts = 3;
             stats.numberOfSegmentsPerHeart = 4;
             stats.invincibilityTimeAfterHit = 0.1f;
             CombatHandler handler = type == ExplorationCharacterType.Human ? go.AddComponent<PlayerHumanCombatHandler>() : (CombatHandler)go.AddComponent<PlayerDragonCombatHandler>();
-            Fighters.Set(handler, "m_stats", stats);
+            Set(handler, "m_stats", stats);
 
             PlayerInventoryMapper mapper = go.AddComponent<PlayerInventoryMapper>();
-            Fighters.Set(mapper, "m_inventory", inventory);
-            Fighters.Set(mapper, "m_slots", new EquipmentSlot[0]);
+            Set(mapper, "m_inventory", inventory);
+            Set(mapper, "m_slots", new EquipmentSlot[0]);
             EnvironmentInteractions interactions = go.AddComponent<EnvironmentInteractions>();
-            Fighters.Set(interactions, "m_inventory", inventory);
-            Fighters.Set(go.AddComponent<PlayerInteractionHandler>(), "m_interactionMask", (LayerMask)(1 << LayerMask.NameToLayer("Default")));
+            Set(interactions, "m_inventory", inventory);
+            Set(go.AddComponent<PlayerInteractionHandler>(), "m_interactionMask", (LayerMask)(1 << LayerMask.NameToLayer("Default")));
 
             // The companion AI that runs the hero while the player controls the other one.
             var patrol = go.AddComponent<AIPatrolCompanion>();
             GameObject sightGo = Child(go.transform, "Sight");
             sightGo.AddComponent<BoxCollider>().isTrigger = true;
             var sight = sightGo.AddComponent<CompanionAISight>();
-            Fighters.Set(sight, "m_ignoreTags", new[] { "Player" });
-            Fighters.Set(sight, "m_PriorityTags", new string[0]);
+            Set(sight, "m_ignoreTags", new[] { "Player" });
+            Set(sight, "m_PriorityTags", new string[0]);
             var ai = go.AddComponent<AIStateMachineBodyCompanion>();
-            Fighters.Set(sight, "m_AIBody", ai);
-            Fighters.Set(ai, "m_animator", animator);
-            Fighters.Set(ai, "m_movementSystem", go.GetComponent<AIMovement>());
-            Fighters.Set(ai, "m_patrolSystem", patrol);
-            Fighters.Set(ai, "m_characterAnimatorController", go.GetComponent<PlayerAnimatorController>());
-            Fighters.Set(ai, "m_combatHandler", handler);
-            Fighters.Set(ai, "m_sightSystem", sight);
-            Fighters.Set(ai, "m_characterStatus", go.GetComponent<CharacterStatus>());
-            Fighters.Set(ai, "m_BodyCollider", body);
-            Fighters.Set(ai, "m_ShouldHaveEnemyHealthBar", false);
+            Set(sight, "m_AIBody", ai);
+            Set(ai, "m_animator", animator);
+            Set(ai, "m_movementSystem", go.GetComponent<AIMovement>());
+            Set(ai, "m_patrolSystem", patrol);
+            Set(ai, "m_characterAnimatorController", go.GetComponent<PlayerAnimatorController>());
+            Set(ai, "m_combatHandler", handler);
+            Set(ai, "m_sightSystem", sight);
+            Set(ai, "m_characterStatus", go.GetComponent<CharacterStatus>());
+            Set(ai, "m_BodyCollider", body);
+            Set(ai, "m_ShouldHaveEnemyHealthBar", false);
 
-            Fighters.Set(go.AddComponent<Player>(), "m_playerType", type);
+            Set(go.AddComponent<Player>(), "m_playerType", type);
             return go;
         }
 
@@ -177,7 +172,7 @@ namespace Dragon.Tests
             DragonLandingAndTakeOffManager landing = go.AddComponent<DragonLandingAndTakeOffManager>();
             foreach (string clip in new[] { "m_landingAnimation", "m_takeOffAnimation", "m_takeOffFirstAnimation" })
             {
-                Fighters.Set(landing, clip, new AnimationClip());
+                Set(landing, clip, new AnimationClip());
             }
             return go;
         }
@@ -187,11 +182,6 @@ namespace Dragon.Tests
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
             return go;
-        }
-
-        private static T Make<T>() where T : Component
-        {
-            return new GameObject(typeof(T).Name).AddComponent<T>();
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Dragon.Tests
         [Fact]
         public void AnEnemyOnScreenGetsABarThatFollowsItsHealthDrainsTheDamageAndGoesWhenItDiesOrLeaves()
         {
-            Fighters.Game();
+            GameRig.Game();
             new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
             Make<DragonGameUIManager>("[GameUI]");
             GameObject managerObject = new GameObject("EnemyHealthBars");
@@ -108,7 +108,7 @@ namespace Dragon.Tests
         [Fact]
         public void ABannerTriggerShowsItsBannerAfterTheDelayANewOneReplacesAWaitingOneAndHidingTheHudCancels()
         {
-            Fighters.Game();
+            GameRig.Game();
             Make<DragonGameUIManager>("[GameUI]");
             GameObject bannersObject = new GameObject("Banners");
             bannersObject.SetActive(false);

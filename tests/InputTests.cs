@@ -11,49 +11,10 @@ namespace Dragon.Tests
 {
     public class InputTests : EngineTest
     {
-        internal static readonly Guid PadGuid = new Guid("d74a350e-fe8b-4e9e-bbcd-efff16d34115");
-
-        /// <summary>
-        /// The input manager with the pad's button database, the player's pad maps (gameplay and menu) and a pad
-        /// plugged in, initialised as the game does on start.
-        /// </summary>
-        internal static (DragonInputManager input, Joystick pad) InputWithPad(RumbleLibrary rumble = null)
-        {
-            TMP_SpriteAsset sprites = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
-            sprites.name = "PadSprites";
-            sprites.spriteNames = new List<string> { "ButtonA", "ButtonB", "ButtonX", "ButtonY" };
-            ControllerButtonsDatabase padButtons = ScriptableObject.CreateInstance<ControllerButtonsDatabase>();
-            padButtons.name = "XboxOne Buttons";
-            padButtons.controllerType = ControllerType.Joystick;
-            padButtons.spriteAsset = sprites;
-            padButtons.mainControllerID = new HardwareControllerID { ControllerGUID = PadGuid };
-            padButtons.buttons = new List<ControllerButtonEntry>
-            {
-                new ControllerButtonEntry { buttonId = 0, buttonName = "A", spriteName = "ButtonA" },
-                new ControllerButtonEntry { buttonId = 2, buttonName = "X", spriteName = "ButtonX" },
-                new ControllerButtonEntry { buttonId = 3, buttonName = "Y", spriteName = "ButtonY" },
-            };
-
-            DragonInputManager input = Rig.Input(rumble, padButtons);
-            Rewired.Player player = ReInput.players.GetPlayers(false)[0];
-            ControllerMap gameplay = new ControllerMap(ControllerType.Joystick, -1, RewiredConsts.Category.Default);
-            gameplay.CreateElementMap(RewiredConsts.Action.Interact, 2);
-            gameplay.CreateElementMap(RewiredConsts.Action.TakeOff, 3);
-            player.controllers.maps.AddMap(gameplay);
-            ControllerMap menu = new ControllerMap(ControllerType.Joystick, -1, RewiredConsts.Category.Menu);
-            menu.CreateElementMap(RewiredConsts.Action.Confirm, 0);
-            player.controllers.maps.AddMap(menu);
-            Joystick pad = ReInput.controllers.ConnectJoystick("Xbox One Controller", PadGuid, true);
-
-            input.Init();
-            Assert.True(input.IsReady);
-            return (input, pad);
-        }
-
         [Fact]
         public void APadsActionsAreReadThroughTheStateMapsAndPromptsShowItsButtons()
         {
-            var (input, pad) = InputWithPad();
+            var (input, pad) = GameRig.InputWithPad();
 
             // Prompts in text show the button bound to the action on the pad in use.
             Assert.Equal("Press <sprite=\"PadSprites\" index=2> to talk to the people you meet.", "TID_LOADING_TIP_07".TranslateWithSprites());
@@ -83,7 +44,7 @@ namespace Dragon.Tests
         [Fact]
         public void AHeldButtonCompletesAfterTheHoldTimeAndAnEarlyReleaseCancels()
         {
-            var (input, pad) = InputWithPad();
+            var (input, pad) = GameRig.InputWithPad();
             List<string> heard = new List<string>();
             input.RegisterForDelegates(id => heard.Add("complete " + id), id => heard.Add("cancel " + id));
 

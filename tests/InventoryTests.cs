@@ -6,7 +6,7 @@ using Player = Sellaren.Dragon.Player;
 
 namespace Dragon.Tests
 {
-    public class InventoryTests : DragonGameTest
+    public class InventoryTests : EngineTest
     {
         /// <summary>The player's inventory asset and its library of item data, in ItemType order.</summary>
         private static PlayerInventoryAsset Inventory(BuffItem porridge)
@@ -42,12 +42,7 @@ namespace Dragon.Tests
             porridge.bonusEffects = new[] { new ItemBonusEffect { effect = ItemBonusStat.MovementSpeed, modifier = 1.5f } };
             porridge.effectTime = 2f;
             PlayerInventoryAsset inventory = Inventory(porridge);
-            var items = ScriptableObject.CreateInstance<ItemLibrary>();
-            Set(items, "m_items", new System.Collections.Generic.List<ItemLibraryEntry>
-            {
-                Item(LootSystem.LootItem.SmallHeal), Item(LootSystem.LootItem.MediumHeal), Item(LootSystem.LootItem.Porridge),
-            });
-            var (game, pad) = Heroes.Game(inventory, items);
+            var (game, pad) = Heroes.Game(inventory, GameRig.Item(LootSystem.LootItem.SmallHeal), GameRig.Item(LootSystem.LootItem.MediumHeal), GameRig.Item(LootSystem.LootItem.Porridge));
             new GameObject("[VFXPool]").AddComponent<VFXPool>();
             PlayerProgress progress = game.playerProgress;
             progress.SetLastObjectiveCompleted(PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss);

@@ -8,42 +8,7 @@ using Xunit;
 
 namespace Dragon.Tests
 {
-    /// <summary>
-    /// Tests that need the boot prefab's DragonGame with save slot 0 loaded and selected, as the
-    /// frontend leaves it when a game starts.
-    /// </summary>
-    public abstract class DragonGameTest : EngineTest
-    {
-        protected static DragonGame MakeGame(params ItemLibraryEntry[] items)
-        {
-            Make<TimerExecutor>();
-            var go = new GameObject("DragonGame");
-            go.SetActive(false);
-            DragonGame game = go.AddComponent<DragonGame>();
-            Set(game, "m_attackSlowdownCurve", new AnimationCurve());
-            var library = ScriptableObject.CreateInstance<ItemLibrary>();
-            Set(library, "m_items", new List<ItemLibraryEntry>(items));
-            Set(game, "m_itemLibrary", library);
-            go.SetActive(true);
-            game.InitStorage();
-            game.SetCurrentSaveSlot(0);
-            return game;
-        }
-
-        protected static ItemLibraryEntry Item(LootSystem.LootItem item, int maxCapacity = 3, params int[] cost)
-        {
-            var entry = new ItemLibraryEntry();
-            Set(entry, "itemType", item);
-            Set(entry, "itemSprite", new Sprite { name = item.ToString() });
-            Set(entry, "maxCapacity", maxCapacity);
-            Set(entry, "currency1Cost", cost.Length > 0 ? cost[0] : 0);
-            Set(entry, "currency2Cost", cost.Length > 1 ? cost[1] : 0);
-            Set(entry, "currency3Cost", cost.Length > 2 ? cost[2] : 0);
-            return entry;
-        }
-    }
-
-    public class LootTests : DragonGameTest
+    public class LootTests : EngineTest
     {
         private static LootPickupIndicatorManager MakeIndicatorManager()
         {
@@ -81,8 +46,8 @@ namespace Dragon.Tests
         [Fact]
         public void OpeningAChestAwardsItsLootOnceShowsThePickupAndSavesItOpened()
         {
-            DragonGame game = MakeGame(Item(LootSystem.LootItem.Ore1), Item(LootSystem.LootItem.Ore2), Item(LootSystem.LootItem.HammerLevel_2),
-                Item(LootSystem.LootItem.SmallHeal, 3), Item(LootSystem.LootItem.MediumHeal, 0, 2, 1, -1));
+            DragonGame game = GameRig.NewGame(GameRig.Item(LootSystem.LootItem.Ore1), GameRig.Item(LootSystem.LootItem.Ore2), GameRig.Item(LootSystem.LootItem.HammerLevel_2),
+                GameRig.Item(LootSystem.LootItem.SmallHeal, 3), GameRig.Item(LootSystem.LootItem.MediumHeal, 0, 2, 1, -1));
             Make<LootSystem>();
             LootPickupIndicatorManager indicators = MakeIndicatorManager();
 

@@ -30,8 +30,8 @@ namespace Dragon.Tests
         [Fact]
         public void APadPressReachesTheTopMenuAsItsInputAction()
         {
-            var (input, pad) = InputTests.InputWithPad();
-            Rig.Game();
+            var (input, pad) = GameRig.InputWithPad();
+            GameRig.Game();
             MenuManager menus = Menus<GobbersShop>(shop => Set(shop, "globalActionDefinitions", new List<MenuActionDef>
             {
                 new MenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Confirm), menuAction = (MenuActionType)GobbersShop.GobbersShopMenuAction.Close },
@@ -39,16 +39,16 @@ namespace Dragon.Tests
             Assert.IsType<GobbersShop>(menus.CurrentMenu);
 
             pad.Press(RewiredConsts.Action.Confirm);
-            Assert.True(RunUntil(() => menus.CurrentMenu == null, 3), Rig.Errors);
+            Assert.True(RunUntil(() => menus.CurrentMenu == null, 3), GameRig.Errors);
         }
 
         [Fact]
         public void ConfirmActivatesTheSelectedSliderAndTheNextConfirmClosesIt()
         {
-            var (input, pad) = InputTests.InputWithPad();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
-            GameObject sliderPrefab = (GameObject)typeof(FrontendTests).GetMethod("SliderPrefab", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var (input, pad) = GameRig.InputWithPad();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
+            GameObject sliderPrefab = FrontendTests.SliderPrefab();
             MenuManager menus = Menus<PauseOptionsMenu>(page =>
             {
                 Set(page, "optionDefinitions", new List<MenuOptionDef>());
@@ -59,7 +59,7 @@ namespace Dragon.Tests
 
             pad.Press(RewiredConsts.Action.Confirm);
             Run(3);
-            Assert.True(music.IsActive(), Rig.Errors);
+            Assert.True(music.IsActive(), GameRig.Errors);
             pad.Release(RewiredConsts.Action.Confirm);
             Run(2);
             pad.Press(RewiredConsts.Action.Confirm);

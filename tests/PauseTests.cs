@@ -33,7 +33,7 @@ namespace Dragon.Tests
             go.SetActive(false);
             go.transform.SetParent(parent.transform, false);
             PostFabricEvent sound = go.AddComponent<PostFabricEvent>();
-            Rig.Set(sound, "m_event", eventName);
+            Set(sound, "m_event", eventName);
             go.SetActive(true);
             return sound;
         }
@@ -80,9 +80,9 @@ namespace Dragon.Tests
         [Fact]
         public void PausingStopsTimeAndOpensThePauseMenuAndItsPageResumingClosesThem()
         {
-            Rig.Input();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
             new GameObject("[GameUI]").AddComponent<DragonGameUIManager>();
             var (pause, page, menus) = PauseMenu();
             Run(3);
@@ -93,7 +93,7 @@ namespace Dragon.Tests
             game.PauseGame(false);
             Assert.Equal(0f, Time.timeScale);
             Assert.Same(pause, menus.CurrentMenu);
-            Assert.True(RunUntil(() => menus.CurrentMenu == page, 30), Rig.Errors);
+            Assert.True(RunUntil(() => menus.CurrentMenu == page, 30), GameRig.Errors);
             Assert.True(menus.IsInMenuStack(typeof(DragonPauseMenu)));
             Assert.Equal("Next", Get<TextMeshProUGUI>(pause, "m_categoryText").text);
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Pause");
@@ -105,7 +105,7 @@ namespace Dragon.Tests
             game.UnpauseNoMenu();
             Assert.Equal(1f, Time.timeScale);
 
-            Assert.True(RunUntil(() => menus.CurrentMenu == null, 60), Rig.Errors);
+            Assert.True(RunUntil(() => menus.CurrentMenu == null, 60), GameRig.Errors);
             Assert.False(page.IsActive);
             Assert.False(pause.IsActive);
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Unpause");
@@ -193,7 +193,7 @@ namespace Dragon.Tests
             retryEvents.SetActive(true);
 
             Run(3);
-            Assert.True(game.playerProgress.IsCheckpointSet(), Rig.Errors);
+            Assert.True(game.playerProgress.IsCheckpointSet(), GameRig.Errors);
 
             human.transform.position = new Vector3(6f, 0f, 6f);
             human.GetCombatHandler().TakeEffectDamage(100);
@@ -215,7 +215,7 @@ namespace Dragon.Tests
             Run(2);
             pad.Release(RewiredConsts.Action.Confirm);
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Retry");
-            Assert.True(RunUntil(() => menus.CurrentMenu == null, 120), Rig.Errors);
+            Assert.True(RunUntil(() => menus.CurrentMenu == null, 120), GameRig.Errors);
             Assert.False(human.IsKnockedOut);
             Assert.Equal(new Vector3(0f, 0f, 0f), human.transform.position);
             Assert.True(gate.activeSelf);
@@ -232,9 +232,9 @@ namespace Dragon.Tests
         public void TheEndCreditsFadeInWithInputOffAndTheirEndHeadsToTheFrontend()
         {
             TransitionHUD hud = SceneTests.MakeHUD(SceneTests.Profile("Fade"), SceneTests.Profile("Loading"));
-            DragonInputManager input = Rig.Input();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
+            DragonInputManager input = GameRig.Input();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
             game.SetCurrentSaveSlot(0);
             new GameObject("[GameUI]").AddComponent<DragonGameUIManager>();
             Make<MenuManager>();
@@ -270,7 +270,7 @@ namespace Dragon.Tests
             Assert.False(input.inputEnabled);
             Assert.True(game.IsInCreditsState());
 
-            Assert.True(RunUntil(() => game.GameStateNextScene == GameState.Frontend, 240), Rig.Errors);
+            Assert.True(RunUntil(() => game.GameStateNextScene == GameState.Frontend, 240), GameRig.Errors);
             Assert.Equal(GameState.Loading, game.GameState);
             Assert.True(hud.IsTransitioning);
         }

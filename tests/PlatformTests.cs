@@ -15,13 +15,13 @@ namespace Dragon.Tests
         private static RumbleProfile Profile(string id, RumbleProfileType type, float left, float right, float time, AnimationCurve curve = null)
         {
             RumbleProfile profile = new RumbleProfile();
-            Rig.Set(profile, "m_identifier", id);
-            Rig.Set(profile, "m_type", type);
-            Rig.Set(profile, "m_leftMotorIntensity", left);
-            Rig.Set(profile, "m_rightMotorIntensity", right);
-            Rig.Set(profile, "m_leftMotorTime", time);
-            Rig.Set(profile, "m_rightMotorTime", time);
-            Rig.Set(profile, "m_intensityCurve", curve);
+            Set(profile, "m_identifier", id);
+            Set(profile, "m_type", type);
+            Set(profile, "m_leftMotorIntensity", left);
+            Set(profile, "m_rightMotorIntensity", right);
+            Set(profile, "m_leftMotorTime", time);
+            Set(profile, "m_rightMotorTime", time);
+            Set(profile, "m_intensityCurve", curve);
             return profile;
         }
 
@@ -37,11 +37,11 @@ namespace Dragon.Tests
         [Fact]
         public void RumbleEventsDriveThePadMotorsAttenuatedAndTimedByTheirProfiles()
         {
-            RumbleLibrary library = Rig.Library(
+            RumbleLibrary library = GameRig.Library(
                 Profile("Hit", RumbleProfileType.Simple, 0.8f, 0.4f, 0.5f),
                 Profile("Quake", RumbleProfileType.Curve, 0f, 0f, 0f, new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0.2f))));
-            var (input, pad) = InputTests.InputWithPad(library);
-            DragonGame game = Rig.Game();
+            var (input, pad) = GameRig.InputWithPad(library);
+            DragonGame game = GameRig.Game();
             TriggerRumbleEvent hit = RumbleEvent(RumbleProfileTriggerType.Profile, "Hit");
             TriggerRumbleEvent quake = RumbleEvent(RumbleProfileTriggerType.Profile, "Quake");
             TriggerRumbleEvent stop = RumbleEvent(RumbleProfileTriggerType.Stop, null);
@@ -74,9 +74,9 @@ namespace Dragon.Tests
         [Fact]
         public void AchievementEventsCountProgressIntoTheSaveAndPresencesStack()
         {
-            Rig.Input();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
 
             AchievementUpdateEvent stone = Make<AchievementUpdateEvent>("StoneAchievement", false);
             Set(stone, "m_Achievement", DragonAchievementType.NoStoneLeftUnturned);
@@ -101,9 +101,9 @@ namespace Dragon.Tests
 
             // The progress is in the manager's record, so the next launch has it.
             EngineLoop.Reset();
-            Rig.Input();
-            DragonGame next = Rig.Game();
-            Rig.LoadProgress(next);
+            GameRig.Input();
+            DragonGame next = GameRig.Game();
+            GameRig.LoadProgress(next);
             AchievementData[] reloaded = Get<AchievementData[]>(next.playerProgressManager, "m_Achievements");
             Assert.Equal(3, reloaded[(int)DragonAchievementType.NoStoneLeftUnturned].CurrentValue);
             Assert.Equal(AchievementStatus.Complete, reloaded[(int)DragonAchievementType.ANewBeginning].Status);
@@ -123,9 +123,9 @@ namespace Dragon.Tests
         [Fact]
         public void AFailedSaveShowsOneSystemDialogAtATimeUntilThePlayerConfirms()
         {
-            Rig.Input();
-            DragonGame game = Rig.Game();
-            Rig.LoadProgress(game);
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
 
             // The pop-up menu of the UI prefab, under the menu manager.
             GameObject menus = new GameObject("[Menus]");
@@ -150,7 +150,7 @@ namespace Dragon.Tests
             Directory.CreateDirectory(Path.Combine(DataPath, "storageslot0.dat"));
             DragonGlobalAccessor.PlayerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, "Checkpoint_A");
             DragonGlobalAccessor.PlayerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, "Checkpoint_B");
-            Assert.True(RunUntil(() => manager.CurrentMenu == popup, 10), Rig.Errors);
+            Assert.True(RunUntil(() => manager.CurrentMenu == popup, 10), GameRig.Errors);
             Assert.Equal("The progress data is corrupted.", Get<TextMeshProUGUI>(body, "m_text").text);
 
             // The second dialog waits for the first to be confirmed.
@@ -170,8 +170,8 @@ namespace Dragon.Tests
             go.transform.SetParent(parent.transform, false);
             TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
             Localizable localizable = go.AddComponent<Localizable>();
-            Rig.Set(localizable, "m_text", text);
-            Rig.Set(localizable, "m_translateAutomatically", false);
+            Set(localizable, "m_text", text);
+            Set(localizable, "m_translateAutomatically", false);
             go.SetActive(true);
             return localizable;
         }

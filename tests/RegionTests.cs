@@ -13,8 +13,8 @@ namespace Dragon.Tests
         {
             SceneManager.LoadScene(SceneLoader.GetSceneNameFromScene(SceneLoader.Scene.Havenholm_Exploration));
             Run(1);
-            Rig.Input();
-            DragonGame game = Rig.Game();
+            GameRig.Input();
+            DragonGame game = GameRig.Game();
             game.InitStorage();
             game.SetCurrentSaveSlot(0);
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
@@ -32,7 +32,7 @@ namespace Dragon.Tests
 
             // The region linker makes the region of a link or checkpoint the active one.
             RegionManager.SetActiveRegion(camp, true);
-            Assert.True(progress.CheckRegionVisited(campStorage), Rig.Errors);
+            Assert.True(progress.CheckRegionVisited(campStorage), GameRig.Errors);
             Assert.True(progress.CheckIfAnyRegionVisited(SceneLoader.Scene.Havenholm_Exploration));
         }
     }

@@ -53,8 +53,8 @@ namespace Dragon.Tests
         [Fact]
         public void ATransitionCoversTheScreenIdlesAndFinishesWithInputBlockedMeanwhile()
         {
-            DragonInputManager input = Rig.Input();
-            Rig.Game();
+            DragonInputManager input = GameRig.Input();
+            GameRig.Game();
             TransitionHUD hud = MakeHUD(Profile("Fade"), Profile("Wipe"));
             var reported = new List<string>();
             TransitionLibrary.OnTransitionStarted = p => reported.Add("started " + p.Identifier);

@@ -15,7 +15,7 @@ namespace Dragon.Tests
     /// J14, the shop: Gobber's shop opened by its dialogue, the armour crafting page, and a purchase made by holding
     /// confirm on the pad.
     /// </summary>
-    public class ShopTests : DragonGameTest
+    public class ShopTests : EngineTest
     {
         private static GameObject Child(GameObject parent, string name, params Type[] components)
         {
@@ -111,8 +111,8 @@ namespace Dragon.Tests
         [Fact]
         public void HoldingConfirmOnAnAffordableHelmetCraftsItWithOresAndAnEarlyReleaseOrTooFewOresBuyNothing()
         {
-            var (input, pad) = InputTests.InputWithPad();
-            DragonGame game = MakeGame(Item(LootSystem.LootItem.VikingHelmet, 1, 3, 1, 0), Item(LootSystem.LootItem.WingedHelmet, 1, 9, 0, 0));
+            var (input, pad) = GameRig.InputWithPad();
+            DragonGame game = GameRig.NewGame(GameRig.Item(LootSystem.LootItem.VikingHelmet, 1, 3, 1, 0), GameRig.Item(LootSystem.LootItem.WingedHelmet, 1, 9, 0, 0));
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
             progress.AddResource(LootSystem.ResourceGroupType.OreType, 0, 5);
             progress.AddResource(LootSystem.ResourceGroupType.OreType, 1, 2);
@@ -145,7 +145,7 @@ namespace Dragon.Tests
 
             // Held to the end: the helmet is crafted, its ores are spent and the buy button goes.
             pad.Press(RewiredConsts.Action.Confirm);
-            Assert.True(RunUntil(() => progress.IsEquipmentUnlocked(EquipmentType.Headgear, 1), 120), Rig.Errors);
+            Assert.True(RunUntil(() => progress.IsEquipmentUnlocked(EquipmentType.Headgear, 1), 120), GameRig.Errors);
             pad.Release(RewiredConsts.Action.Confirm);
             Run(2);
             Assert.Equal(new[] { 2, 1, 0 }, progress.GetResourcesInGroup(LootSystem.ResourceGroupType.OreType));

@@ -27,7 +27,7 @@ namespace Dragon.Tests
             FrozenStatusEffect frozen = Effect<FrozenStatusEffect>(2f);
             Set(frozen, "m_movementSpeedModifier", new ItemBonusEffect());
             Set(frozen, "m_dodgeSpeedModifier", new ItemBonusEffect());
-            Fighters.Game(fire, frozen, Effect<StaticStatusEffect>(2f), Effect<PoisonedStatusEffect>(2f), Effect<StunnedStatusEffect>(2f));
+            GameRig.Game(fire, frozen, Effect<StaticStatusEffect>(2f), Effect<PoisonedStatusEffect>(2f), Effect<StunnedStatusEffect>(2f));
 
             GameObject attackerGo = Fighters.Body("Attacker", Vector3.zero);
             var attacker = attackerGo.AddComponent<HumanCombatHandler>();

@@ -26,46 +26,29 @@ namespace Dragon.Tests
         [Fact]
         public void ThePressAtTheTitleIsIgnoredAtFirstThenLoadsProgressUnderAFadeAndClosesTheTitle()
         {
-            try
-            {
-                BootScene.Build();
-                Assert.True(RunUntil(() => MenuManager.HasInstance && MenuManager.Instance.CurrentMenu is PressButtonToStart, 3000));
-                PressButtonToStart title = (PressButtonToStart)MenuManager.Instance.CurrentMenu;
-                DragonGame game = DragonGlobalAccessor.DragonGame;
-                Assert.Equal(GameState.Frontend, game.GameState);
-                Keyboard keyboard = ReInput.controllers.Keyboard;
+            BootScene.Build();
+            Assert.True(RunUntil(() => MenuManager.HasInstance && MenuManager.Instance.CurrentMenu is PressButtonToStart, 3000));
+            PressButtonToStart title = (PressButtonToStart)MenuManager.Instance.CurrentMenu;
+            DragonGame game = DragonGlobalAccessor.DragonGame;
+            Assert.Equal(GameState.Frontend, game.GameState);
+            Keyboard keyboard = ReInput.controllers.Keyboard;
 
-                // A press held over from the intro does nothing: the title waits a moment before it listens.
-                Tap(keyboard);
-                Assert.Null(DragonGlobalAccessor.PlayerProgress);
-                Assert.Same(title, MenuManager.Instance.CurrentMenu);
+            // A press held over from the intro does nothing: the title waits a moment before it listens.
+            Tap(keyboard);
+            Assert.Null(DragonGlobalAccessor.PlayerProgress);
+            Assert.Same(title, MenuManager.Instance.CurrentMenu);
 
-                // A press once it listens: input is off while the fade covers the screen and progress loads, then
-                // the title closes and input comes back when the fade is gone.
-                Run(90);
-                Tap(keyboard);
-                Assert.False(GlobalAccessor.InputManager.inputEnabled);
-                Assert.True(RunUntil(() => MenuManager.Instance.CurrentMenu == null, 600));
-                Assert.NotNull(DragonGlobalAccessor.PlayerProgress);
-                Assert.True(DragonGlobalAccessor.PlayerProgressManager.IsLoadedAndReady());
-                Assert.False(title.IsActive);
-                Assert.True(RunUntil(() => GlobalAccessor.InputManager.inputEnabled, 300));
-                Assert.Equal(GameState.Frontend, game.GameState);
-            }
-            finally
-            {
-                // The boot's airstrike, music and mixer managers join these static events for the life of the process.
-                foreach (Type type in new[] { typeof(AirstrikeEvents), typeof(MusicEvents), typeof(MixerEvents) })
-                {
-                    foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-                        {
-                            field.SetValue(null, null);
-                        }
-                    }
-                }
-            }
+            // A press once it listens: input is off while the fade covers the screen and progress loads, then
+            // the title closes and input comes back when the fade is gone.
+            Run(90);
+            Tap(keyboard);
+            Assert.False(GlobalAccessor.InputManager.inputEnabled);
+            Assert.True(RunUntil(() => MenuManager.Instance.CurrentMenu == null, 600));
+            Assert.NotNull(DragonGlobalAccessor.PlayerProgress);
+            Assert.True(DragonGlobalAccessor.PlayerProgressManager.IsLoadedAndReady());
+            Assert.False(title.IsActive);
+            Assert.True(RunUntil(() => GlobalAccessor.InputManager.inputEnabled, 300));
+            Assert.Equal(GameState.Frontend, game.GameState);
         }
     }
 }
