@@ -58,11 +58,6 @@ namespace Sellaren
 			get { return m_userManager; }
 		}
 
-		public StorageManager storageManager
-		{
-			get { return m_storageManager; }
-		}
-
 		public PresenceManager presenceManager
 		{
 			get { return m_presenceManager; }

@@ -25,11 +25,6 @@ namespace Sellaren
 		private Navigation m_navigation;
 		private Navigation m_nullNavigation = new Navigation();
 
-		public int Value
-		{
-			get { return m_index; }
-		}
-
 		protected override void Awake()
 		{
 			base.Awake();

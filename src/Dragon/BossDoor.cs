@@ -21,8 +21,6 @@ namespace Sellaren.Dragon
 		[SerializeField] private GameObject m_rightDoor;
 		[SerializeField] private DoorState m_state = DoorState.None;
 
-		public DoorState State { get { return m_state; } }
-
 		private void Awake()
 		{
 			ApplyState();

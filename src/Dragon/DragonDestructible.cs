@@ -178,10 +178,5 @@ namespace Sellaren.Dragon
         {
             return m_health > 0;
         }
-
-        public int GetHealth()
-        {
-            return Mathf.CeilToInt(m_health);
-        }
     }
 }

@@ -11,7 +11,6 @@ namespace Sellaren.Dragon
     public class DragonInputManager : SellarenInputManager
     {
         public const int ConfirmActionId = 3;
-        public const int CancelActionId = 4;
         public const int AttackActionId = 5;
         public const int BlockActionId = 6;
         public const int SprintActionId = 7;

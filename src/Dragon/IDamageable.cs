@@ -18,7 +18,5 @@ namespace Sellaren.Dragon
         /// Whether a projectile that hits this is used up.
         /// </summary>
         bool ConsumeSender(DamageInfo damageInfo);
-
-        int GetHealth();
     }
 }

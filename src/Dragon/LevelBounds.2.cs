@@ -8,9 +8,5 @@ namespace Sellaren.Dragon
 	[Serializable]
 	public class LevelBounds
 	{
-		public float xMin;
-		public float xMax;
-		public float zMin;
-		public float zMax;
 	}
 }

@@ -22,7 +22,6 @@ namespace Sellaren.Dragon
 			m_z = z;
 		}
 
-		public MoveTrack Track { get { return m_track; } }
 		public Vector3 TrackPosition { get { return new Vector3(m_x, 0f, m_z); } }
 		public Vector3 WorldPosition { get { return m_track.GetWorldPositionFromTrackPosition(TrackPosition); } }
 

@@ -22,8 +22,6 @@ namespace Sellaren.Dragon
 		private RegionManager m_manager;
 		private bool m_isActive = true;
 
-		public bool IsActive { get { return m_isActive; } }
-
 		/// <summary>
 		/// Called once by the RegionManager when it collects its regions.
 		/// </summary>
