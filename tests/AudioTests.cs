@@ -1,7 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
-using Fabric;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;

@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Dragon.Host;
-using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.SceneManagement;

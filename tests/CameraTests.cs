@@ -1,5 +1,4 @@
 using Cinemachine;
-using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
@@ -8,13 +7,6 @@ namespace Dragon.Tests
 {
     public class CameraTests : EngineTest
     {
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         private static CinemachineVirtualCamera VirtualCamera(GameObject parent, string name, Vector3 offset)
         {
             GameObject go = Child(parent, name);

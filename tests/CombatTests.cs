@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using Sellaren.Dragon;
 using UnityEngine;

@@ -61,7 +61,7 @@ namespace Dragon.Tests
         [Fact]
         public void ATriggeredDialogueTypesItsLinesGoesOnByConfirmAndIsSavedAsSeenAtTheEnd()
         {
-            var (input, pad) = GameRig.InputWithPad();
+            var (_, pad) = GameRig.InputWithPad();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
             game.SetCurrentSaveSlot(0);

@@ -89,6 +89,31 @@ namespace Dragon.Tests
             return go.AddComponent<T>();
         }
 
+        /// <summary>A child object of parent holding new components of the given types, woken once they are all added.</summary>
+        internal static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            GameObject go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent.transform, false);
+            foreach (Type type in components)
+            {
+                go.AddComponent(type);
+            }
+            go.SetActive(true);
+            return go;
+        }
+
+        /// <summary>A child object posting the Fabric event when triggered.</summary>
+        internal static Sellaren.Dragon.PostFabricEvent Sound(GameObject parent, string eventName)
+        {
+            GameObject go = Child(parent, eventName);
+            go.SetActive(false);
+            Sellaren.Dragon.PostFabricEvent sound = go.AddComponent<Sellaren.Dragon.PostFabricEvent>();
+            Set(sound, "m_event", eventName);
+            go.SetActive(true);
+            return sound;
+        }
+
         /// <summary>Sets a serialized field (public or private, on the type or a base) as the inspector would.</summary>
         internal static void Set(object target, string field, object value)
         {

@@ -1,6 +1,4 @@
-using Rewired;
 using Sellaren.Dragon;
-using Player = Sellaren.Dragon.Player;
 using UnityEngine;
 using Xunit;
 

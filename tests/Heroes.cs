@@ -29,7 +29,7 @@ namespace Dragon.Tests
             s_prefabRoot.SetActive(false);
             inventory = inventory ?? ScriptableObject.CreateInstance<PlayerInventoryAsset>();
 
-            var (input, pad) = GameRig.InputWithPad();
+            var (_, pad) = GameRig.InputWithPad();
             Make<TimeScaleController>();
             DragonGame game = GameRig.NewGame(go =>
             {
@@ -46,7 +46,7 @@ namespace Dragon.Tests
 
             // The HUD's loot pickup popups, which exploration input waits on.
             Make<DragonGameUIManager>();
-            GameObject indicator = Child(s_prefabRoot.transform, "LootPickupIndicator");
+            GameObject indicator = Child(s_prefabRoot, "LootPickupIndicator");
             indicator.AddComponent<LootPickupIndicator>();
             LootPickupIndicatorManager pickups = Make<LootPickupIndicatorManager>();
             Set(pickups, "m_indicatorPrefab", indicator.GetComponent<LootPickupIndicator>());
@@ -73,9 +73,9 @@ namespace Dragon.Tests
             var checkpointGo = new GameObject(Checkpoint);
             checkpointGo.SetActive(false);
             TriggerCheckPointEvent checkpoint = checkpointGo.AddComponent<TriggerCheckPointEvent>();
-            Transform humanSpawn = Child(checkpointGo.transform, "HumanSpawn").transform;
+            Transform humanSpawn = Child(checkpointGo, "HumanSpawn").transform;
             humanSpawn.position = humanAt;
-            Transform dragonSpawn = Child(checkpointGo.transform, "DragonSpawn").transform;
+            Transform dragonSpawn = Child(checkpointGo, "DragonSpawn").transform;
             dragonSpawn.position = dragonAt;
             Set(checkpoint, "m_HumanSpawnCheckpoint", humanSpawn);
             Set(checkpoint, "m_DragonSpawnCheckpoint", dragonSpawn);
@@ -90,7 +90,7 @@ namespace Dragon.Tests
         /// <summary>A hero prefab: body, animator, movement (player and AI), combat, status, inventory, interactions, companion AI.</summary>
         public static GameObject Prefab(ExplorationCharacterType type, PlayerInventoryAsset inventory)
         {
-            GameObject go = Child(s_prefabRoot.transform, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
+            GameObject go = Child(s_prefabRoot, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
             go.layer = LayerMask.NameToLayer("Player");
             go.tag = "Player";
 
@@ -145,7 +145,7 @@ namespace Dragon.Tests
 
             // The companion AI that runs the hero while the player controls the other one.
             var patrol = go.AddComponent<AIPatrolCompanion>();
-            GameObject sightGo = Child(go.transform, "Sight");
+            GameObject sightGo = Child(go, "Sight");
             sightGo.AddComponent<BoxCollider>().isTrigger = true;
             var sight = sightGo.AddComponent<CompanionAISight>();
             Set(sight, "m_ignoreTags", new[] { "Player" });
@@ -168,19 +168,12 @@ namespace Dragon.Tests
 
         private static GameObject LandingPrefab()
         {
-            GameObject go = Child(s_prefabRoot.transform, "LandingAndTakeOff");
+            GameObject go = Child(s_prefabRoot, "LandingAndTakeOff");
             DragonLandingAndTakeOffManager landing = go.AddComponent<DragonLandingAndTakeOffManager>();
             foreach (string clip in new[] { "m_landingAnimation", "m_takeOffAnimation", "m_takeOffFirstAnimation" })
             {
                 Set(landing, clip, new AnimationClip());
             }
-            return go;
-        }
-
-        private static GameObject Child(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
             return go;
         }
     }

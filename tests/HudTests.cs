@@ -1,4 +1,3 @@
-using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,13 +8,6 @@ namespace Dragon.Tests
     /// <summary>J19, the HUD of the game UI prefab.</summary>
     public class HudTests : EngineTest
     {
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         /// <summary>The enemy bar prefab: a human, dragon and turret bar, each a red (damage) and a green (health) fill.</summary>
         private static GameObject BarPrefab()
         {

@@ -1,10 +1,6 @@
-using System;
 using System.Collections.Generic;
-using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
-using TMPro;
-using UnityEngine;
 using Xunit;
 
 namespace Dragon.Tests

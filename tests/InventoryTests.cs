@@ -1,8 +1,6 @@
-using Rewired;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
-using Player = Sellaren.Dragon.Player;
 
 namespace Dragon.Tests
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
 using UnityEngine;

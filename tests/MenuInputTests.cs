@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -30,7 +29,7 @@ namespace Dragon.Tests
         [Fact]
         public void APadPressReachesTheTopMenuAsItsInputAction()
         {
-            var (input, pad) = GameRig.InputWithPad();
+            var (_, pad) = GameRig.InputWithPad();
             GameRig.Game();
             MenuManager menus = Menus<GobbersShop>(shop => Set(shop, "globalActionDefinitions", new List<MenuActionDef>
             {
@@ -45,7 +44,7 @@ namespace Dragon.Tests
         [Fact]
         public void ConfirmActivatesTheSelectedSliderAndTheNextConfirmClosesIt()
         {
-            var (input, pad) = GameRig.InputWithPad();
+            var (_, pad) = GameRig.InputWithPad();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
             GameObject sliderPrefab = FrontendTests.SliderPrefab();

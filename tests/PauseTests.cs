@@ -14,30 +14,6 @@ namespace Dragon.Tests
 {
     public class PauseTests : EngineTest
     {
-        private static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            GameObject go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.SetParent(parent.transform, false);
-            foreach (Type type in components)
-            {
-                go.AddComponent(type);
-            }
-            go.SetActive(true);
-            return go;
-        }
-
-        private static PostFabricEvent Sound(GameObject parent, string eventName)
-        {
-            GameObject go = new GameObject(eventName);
-            go.SetActive(false);
-            go.transform.SetParent(parent.transform, false);
-            PostFabricEvent sound = go.AddComponent<PostFabricEvent>();
-            Set(sound, "m_event", eventName);
-            go.SetActive(true);
-            return sound;
-        }
-
         /// <summary>The pause menu of the UI prefab with its page (the options page) under the menu manager.</summary>
         private static (DragonPauseMenu pause, FrontendMenu page, MenuManager menus) PauseMenu()
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -40,7 +39,7 @@ namespace Dragon.Tests
             RumbleLibrary library = GameRig.Library(
                 Profile("Hit", RumbleProfileType.Simple, 0.8f, 0.4f, 0.5f),
                 Profile("Quake", RumbleProfileType.Curve, 0f, 0f, 0f, new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0.2f))));
-            var (input, pad) = GameRig.InputWithPad(library);
+            var (_, pad) = GameRig.InputWithPad(library);
             DragonGame game = GameRig.Game();
             TriggerRumbleEvent hit = RumbleEvent(RumbleProfileTriggerType.Profile, "Hit");
             TriggerRumbleEvent quake = RumbleEvent(RumbleProfileTriggerType.Profile, "Quake");

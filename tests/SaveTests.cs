@@ -1,5 +1,4 @@
 using System.IO;
-using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -17,24 +16,6 @@ namespace Dragon.Tests
     /// </summary>
     public class ShopTests : EngineTest
     {
-        private static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            foreach (Type type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
-        }
-
-        private static PostFabricEvent Sound(GameObject parent, string eventName)
-        {
-            PostFabricEvent sound = Child(parent, eventName).AddComponent<PostFabricEvent>();
-            Set(sound, "m_event", eventName);
-            return sound;
-        }
-
         private static TextMeshProUGUI[] Texts(GameObject parent, string name, int count)
         {
             TextMeshProUGUI[] texts = new TextMeshProUGUI[count];
@@ -111,8 +92,8 @@ namespace Dragon.Tests
         [Fact]
         public void HoldingConfirmOnAnAffordableHelmetCraftsItWithOresAndAnEarlyReleaseOrTooFewOresBuyNothing()
         {
-            var (input, pad) = GameRig.InputWithPad();
-            DragonGame game = GameRig.NewGame(GameRig.Item(LootSystem.LootItem.VikingHelmet, 1, 3, 1, 0), GameRig.Item(LootSystem.LootItem.WingedHelmet, 1, 9, 0, 0));
+            var (_, pad) = GameRig.InputWithPad();
+            GameRig.NewGame(GameRig.Item(LootSystem.LootItem.VikingHelmet, 1, 3, 1, 0), GameRig.Item(LootSystem.LootItem.WingedHelmet, 1, 9, 0, 0));
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
             progress.AddResource(LootSystem.ResourceGroupType.OreType, 0, 5);
             progress.AddResource(LootSystem.ResourceGroupType.OreType, 1, 2);

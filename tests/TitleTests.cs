@@ -1,10 +1,7 @@
-using System;
-using System.Reflection;
 using Dragon.Host;
 using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
-using UnityEngine;
 using Xunit;
 
 namespace Dragon.Tests
