@@ -40,22 +40,15 @@ namespace Dragon.Tests
             GameRig.LoadProgress(game);
             game.playerConfig.SetAudioVolume(VolumeTypes.Music, 0.3f);
 
-            GameObject root = new GameObject("[Menus]");
-            root.SetActive(false);
-            root.AddComponent<EventSystem>();
-            GameObject pageObject = new GameObject("OptionsPage");
-            pageObject.transform.SetParent(root.transform, false);
-            PauseOptionsMenu page = pageObject.AddComponent<PauseOptionsMenu>();
-            Set(page, "optionDefinitions", new List<MenuOptionDef>());
-            Set(page, "m_sliderPrefab", SliderPrefab().GetComponent<OptionSlider>());
-            pageObject.SetActive(false);
-            MenuManager menus = root.AddComponent<MenuManager>();
-            root.SetActive(true);
-
-            menus.PushMenu(typeof(PauseOptionsMenu));
-            Run(2);
+            PauseOptionsMenu page = null;
+            MenuManager menus = MenuInputTests.Menus<PauseOptionsMenu>(options =>
+            {
+                page = options;
+                Set(page, "optionDefinitions", new List<MenuOptionDef>());
+                Set(page, "m_sliderPrefab", SliderPrefab().GetComponent<OptionSlider>());
+            });
             Assert.Same(page, menus.CurrentMenu);
-            OptionSlider[] sliders = pageObject.GetComponentsInChildren<OptionSlider>();
+            OptionSlider[] sliders = page.GetComponentsInChildren<OptionSlider>();
             Assert.Equal(3, sliders.Length);
             Assert.Equal(new[] { "30", "100", "100" }, System.Array.ConvertAll(sliders, s => Get<TextMeshProUGUI>(s, "m_valueText").text));
             Assert.Equal(0.3f, Get<Image>(sliders[0], "m_fillImage").fillAmount, 3);

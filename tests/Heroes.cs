@@ -45,12 +45,7 @@ namespace Dragon.Tests
             }, items);
 
             // The HUD's loot pickup popups, which exploration input waits on.
-            Make<DragonGameUIManager>();
-            GameObject indicator = Child(s_prefabRoot, "LootPickupIndicator");
-            indicator.AddComponent<LootPickupIndicator>();
-            LootPickupIndicatorManager pickups = Make<LootPickupIndicatorManager>();
-            Set(pickups, "m_indicatorPrefab", indicator.GetComponent<LootPickupIndicator>());
-            Set(pickups, "m_canvasGroup", pickups.gameObject.AddComponent<CanvasGroup>());
+            LootTests.MakeIndicatorManager();
             return (game, pad);
         }
 

@@ -9,7 +9,8 @@ namespace Dragon.Tests
 {
     public class LootTests : EngineTest
     {
-        private static LootPickupIndicatorManager MakeIndicatorManager()
+        /// <summary>The HUD's loot pickup popups: the UI manager, the camera and the indicator manager with its indicator prefab.</summary>
+        internal static LootPickupIndicatorManager MakeIndicatorManager()
         {
             Make<DragonGameUIManager>();
             new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";

@@ -10,7 +10,7 @@ namespace Dragon.Tests
     public class MenuInputTests : EngineTest
     {
         /// <summary>The menu manager's object with an event system and one page under it, as the UI prefab holds them.</summary>
-        private static MenuManager Menus<T>(System.Action<T> setFields) where T : FrontendMenu
+        internal static MenuManager Menus<T>(System.Action<T> setFields) where T : FrontendMenu
         {
             GameObject root = new GameObject("[Menus]");
             root.SetActive(false);
