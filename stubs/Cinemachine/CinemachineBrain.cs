@@ -10,11 +10,6 @@ namespace Cinemachine
         private CinemachineVirtualCameraBase m_activeCamera;
         private CinemachineBlend m_activeBlend;
 
-        public CinemachineVirtualCameraBase ActiveVirtualCamera
-        {
-            get { return m_activeCamera; }
-        }
-
         public CinemachineBlend ActiveBlend
         {
             get { return m_activeBlend; }

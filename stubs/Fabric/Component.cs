@@ -14,17 +14,6 @@ namespace Fabric
         private bool m_isPlaying;
         private float m_pitch = 1f;
 
-        public string EventName
-        {
-            get { return m_eventName; }
-            set { m_eventName = value; }
-        }
-
-        public float Pitch
-        {
-            get { return m_pitch; }
-        }
-
         public bool IsComponentActive()
         {
             return m_isPlaying;

@@ -63,11 +63,6 @@ namespace Fabric
             }
         }
 
-        public bool PostEvent(string eventName)
-        {
-            return PostEvent(eventName, EventAction.PlaySound, null, null);
-        }
-
         public bool PostEvent(string eventName, EventAction eventAction)
         {
             return PostEvent(eventName, eventAction, null, null);
@@ -76,11 +71,6 @@ namespace Fabric
         public bool PostEvent(string eventName, EventAction eventAction, GameObject parentGameObject)
         {
             return PostEvent(eventName, eventAction, null, parentGameObject);
-        }
-
-        public bool PostEvent(string eventName, EventAction eventAction, object parameter)
-        {
-            return PostEvent(eventName, eventAction, parameter, null);
         }
 
         public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)

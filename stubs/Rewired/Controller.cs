@@ -92,11 +92,6 @@ namespace Rewired
             ReInput.OnControllerUsed(this);
         }
 
-        public void Press(string actionName)
-        {
-            Press(ReInput.mapping.GetActionIdOrThrow(actionName));
-        }
-
         public void Release(int actionId)
         {
             ActionState state = GetState(actionId);
@@ -108,11 +103,6 @@ namespace Rewired
             }
         }
 
-        public void Release(string actionName)
-        {
-            Release(ReInput.mapping.GetActionIdOrThrow(actionName));
-        }
-
         /// <summary>Moves an axis action; the value stays until set again (0 is at rest).</summary>
         public void SetAxis(int actionId, float value)
         {
@@ -120,22 +110,6 @@ namespace Rewired
             if (value != 0f)
             {
                 ReInput.OnControllerUsed(this);
-            }
-        }
-
-        public void SetAxis(string actionName, float value)
-        {
-            SetAxis(ReInput.mapping.GetActionIdOrThrow(actionName), value);
-        }
-
-        /// <summary>Releases every action and centres every axis.</summary>
-        public void ReleaseAll()
-        {
-            List<int> ids = new List<int>(m_actions.Keys);
-            for (int i = 0; i < ids.Count; i++)
-            {
-                Release(ids[i]);
-                m_actions[ids[i]].axis = 0f;
             }
         }
 

@@ -6,20 +6,9 @@ namespace Rewired
         private readonly int m_id;
         private readonly string m_name;
 
-        public ControllerElementIdentifier(int id, string name)
-        {
-            m_id = id;
-            m_name = name;
-        }
-
         public int id
         {
             get { return m_id; }
-        }
-
-        public string name
-        {
-            get { return m_name; }
         }
 
         public override string ToString()

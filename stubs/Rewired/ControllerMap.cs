@@ -34,11 +34,6 @@ namespace Rewired
             get { return m_categoryId; }
         }
 
-        public IList<ActionElementMap> AllMaps
-        {
-            get { return m_maps.AsReadOnly(); }
-        }
-
         public ActionElementMap CreateElementMap(int actionId, int elementIdentifierId)
         {
             ActionElementMap map = new ActionElementMap(this, actionId, elementIdentifierId);

@@ -17,16 +17,6 @@ namespace Rewired
             m_controllers = new ControllerHelper(this);
         }
 
-        public int id
-        {
-            get { return m_id; }
-        }
-
-        public string name
-        {
-            get { return m_name; }
-        }
-
         public ControllerHelper controllers
         {
             get { return m_controllers; }

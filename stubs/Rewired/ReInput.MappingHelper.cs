@@ -61,16 +61,6 @@ namespace Rewired
                 return name != null && m_categories.TryGetValue(name, out id) ? id : -1;
             }
 
-            internal int GetActionIdOrThrow(string actionName)
-            {
-                InputAction action = GetAction(actionName);
-                if (action == null)
-                {
-                    throw new ArgumentException("No Rewired action named " + actionName, nameof(actionName));
-                }
-                return action.id;
-            }
-
             private static IEnumerable<KeyValuePair<string, int>> ReadConstants(Type constants)
             {
                 FieldInfo[] fields = constants.GetFields(BindingFlags.Public | BindingFlags.Static);

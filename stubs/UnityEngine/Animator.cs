@@ -80,13 +80,6 @@ namespace UnityEngine
             }
         }
 
-        // For a host or test: adds a layer and returns its index.
-        public int AddLayer(string name)
-        {
-            Layers.Add(new Layer(name));
-            return Layers.Count - 1;
-        }
-
         // For a host or test: declares a state of a layer with its length in seconds. The first state of a layer
         // is where the layer starts.
         public void AddState(string stateName, float length = 1f, int layer = 0)
@@ -169,30 +162,15 @@ namespace UnityEngine
             m_Bools[id] = false;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(StringToHash(name), value);
-        }
-
         public void SetFloat(int id, float value)
         {
             m_Floats[id] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return GetFloat(StringToHash(name));
         }
 
         public float GetFloat(int id)
         {
             float value;
             return m_Floats.TryGetValue(id, out value) ? value : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            SetInteger(StringToHash(name), value);
         }
 
         public void SetInteger(int id, int value)

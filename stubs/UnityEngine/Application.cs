@@ -6,15 +6,9 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        PS4 = 25,
-        XboxOne = 27,
-        Switch = 32
+        LinuxPlayer = 13
     }
 
     public partial class Application
@@ -25,7 +19,6 @@ namespace UnityEngine
 
         internal static bool isQuitting;
 
-        public static bool isPlaying { get { return true; } }
         public static string version { get; internal set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
 
@@ -51,12 +44,6 @@ namespace UnityEngine
                 Directory.CreateDirectory(path);
                 return path;
             }
-        }
-
-        public static void Quit()
-        {
-            isQuitting = true;
-            EngineLoop.QuitRequested = true;
         }
 
         internal static void ClearLogHandlers()

@@ -177,11 +177,6 @@ namespace UnityEngine
             s_Invokes.RemoveAll(i => i.target == (object)target && (methodName == null || i.methodName == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return s_Invokes.Exists(i => i.target == (object)target && i.methodName == methodName);
-        }
-
         private static void RunInvokes()
         {
             foreach (PendingInvoke invoke in s_Invokes.ToArray())

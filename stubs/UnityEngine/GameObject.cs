@@ -23,34 +23,8 @@ namespace UnityEngine
         internal int m_SceneHandle;
         internal bool m_DontDestroyOnLoad;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, typeof(Transform))
         {
-        }
-
-        public GameObject(string name, params Type[] components)
-        {
-            Type transformType = typeof(Transform);
-            if (components != null)
-            {
-                foreach (Type t in components)
-                {
-                    if (t != null && typeof(Transform).IsAssignableFrom(t))
-                        transformType = t;
-                }
-            }
-            Init(name, transformType);
-            if (components != null)
-            {
-                foreach (Type t in components)
-                {
-                    if (t != null && !typeof(Transform).IsAssignableFrom(t))
-                        AddComponent(t);
-                }
-            }
         }
 
         internal GameObject(string name, Type transformType)
@@ -283,11 +257,6 @@ namespace UnityEngine
             return (object)c == null ? default(T) : (T)(object)c;
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (GameObject go in Hierarchy(this))
@@ -337,23 +306,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> result = new List<T>();
-            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy)
-                    continue;
-                result.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return result.ToArray();
-        }
-
         // ---- find ----
 
         public static GameObject Find(string name)
@@ -385,11 +337,6 @@ namespace UnityEngine
         public void SendMessage(string methodName)
         {
             SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)

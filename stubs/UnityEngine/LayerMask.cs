@@ -37,15 +37,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_LayerNames.Length)
-            {
-                return string.Empty;
-            }
-            return s_LayerNames[layer] ?? string.Empty;
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

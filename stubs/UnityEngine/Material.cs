@@ -53,11 +53,6 @@ namespace UnityEngine
             return m_Floats.ContainsKey(nameID) || m_Colors.ContainsKey(nameID) || m_Vectors.ContainsKey(nameID) || m_Textures.ContainsKey(nameID);
         }
 
-        public bool HasProperty(string name)
-        {
-            return HasProperty(Shader.PropertyToID(name));
-        }
-
         public void SetFloat(string name, float value)
         {
             SetFloat(Shader.PropertyToID(name), value);

@@ -149,11 +149,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(EnumerateLoaded(type)).ToArray();
-        }
-
         private static IEnumerable<Object> EnumerateLoaded(Type type)
         {
             if (typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAssignableFrom(typeof(ScriptableObject)))

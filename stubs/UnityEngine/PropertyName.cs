@@ -5,16 +5,6 @@ namespace UnityEngine
     {
         private readonly string m_Name;
 
-        public PropertyName(string name)
-        {
-            m_Name = name ?? string.Empty;
-        }
-
-        public static implicit operator PropertyName(string name)
-        {
-            return new PropertyName(name);
-        }
-
         public override bool Equals(object other)
         {
             return other is PropertyName && ((PropertyName)other).m_Name == (m_Name ?? string.Empty);

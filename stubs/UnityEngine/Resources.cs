@@ -12,12 +12,6 @@ namespace UnityEngine
             EngineLoop.OnReset += s_Assets.Clear;
         }
 
-        // What Unity would find under a Resources folder at this path (no extension).
-        public static void Register(string path, Object asset)
-        {
-            s_Assets[path] = asset;
-        }
-
         // Null when nothing of type T is registered at the path, as Unity returns for a missing asset.
         public static T Load<T>(string path) where T : Object
         {

@@ -7,10 +7,5 @@ namespace Cinemachine.Timeline
     public sealed class CinemachineShot : PlayableAsset
     {
         public ExposedReference<CinemachineVirtualCameraBase> VirtualCamera;
-
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-        {
-            return Playable.Create(graph);
-        }
     }
 }

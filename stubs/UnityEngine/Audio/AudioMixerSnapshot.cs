@@ -10,11 +10,6 @@ namespace UnityEngine.Audio
             m_Mixer = mixer;
         }
 
-        public AudioMixer audioMixer
-        {
-            get { return m_Mixer; }
-        }
-
         // Makes this the mixer's current snapshot; the fade itself is not heard.
         public void TransitionTo(float timeToReach)
         {

@@ -3,7 +3,6 @@ namespace UnityEngine.Audio
 {
     public enum AudioMixerUpdateMode
     {
-        Normal = 0,
         UnscaledTime = 1
     }
 }

@@ -9,16 +9,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> m_Listeners = new List<UnityAction>();
 
-        public void AddListener(UnityAction call)
-        {
-            m_Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in m_Listeners.ToArray())

@@ -3,6 +3,5 @@ namespace UnityEngine.Playables
 {
     public interface IPlayableAsset
     {
-        Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 }

@@ -3,6 +3,5 @@ namespace UnityEngine.Playables
 {
     public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
     {
-        public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 }

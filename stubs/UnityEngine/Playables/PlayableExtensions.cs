@@ -11,11 +11,5 @@ namespace UnityEngine.Playables
                 handle.m_InputCount = value;
             }
         }
-
-        public static int GetInputCount<U>(this U playable) where U : struct, IPlayable
-        {
-            PlayableHandle handle = playable.GetHandle();
-            return handle != null ? handle.m_InputCount : 0;
-        }
     }
 }

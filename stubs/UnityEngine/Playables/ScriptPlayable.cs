@@ -20,11 +20,6 @@ namespace UnityEngine.Playables
             return m_Handle;
         }
 
-        public T GetBehaviour()
-        {
-            return m_Handle != null ? (T)m_Handle.m_Behaviour : null;
-        }
-
         public static implicit operator Playable(ScriptPlayable<T> playable)
         {
             return new Playable(playable.m_Handle);

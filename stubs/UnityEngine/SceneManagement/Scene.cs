@@ -10,39 +10,9 @@ namespace UnityEngine.SceneManagement
             m_Handle = handle;
         }
 
-        public int handle
-        {
-            get { return m_Handle; }
-        }
-
         public string name
         {
             get { return SceneManager.NameOf(m_Handle); }
-        }
-
-        public int buildIndex
-        {
-            get { return SceneManager.BuildIndexOf(m_Handle); }
-        }
-
-        public bool isLoaded
-        {
-            get { return SceneManager.IsLoaded(m_Handle); }
-        }
-
-        public bool IsValid()
-        {
-            return SceneManager.Exists(m_Handle);
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs.m_Handle == rhs.m_Handle;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs.m_Handle != rhs.m_Handle;
         }
 
         public override bool Equals(object other)

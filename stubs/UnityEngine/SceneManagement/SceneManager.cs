@@ -18,23 +18,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount
-        {
-            get
-            {
-                EnsureStarted();
-                int count = 0;
-                foreach (SceneRecord record in s_Scenes.Values)
-                {
-                    if (record.Loaded)
-                    {
-                        count++;
-                    }
-                }
-                return count;
-            }
-        }
-
         // For a host or test: the scenes of the build, in build index order. The first is the scene the run starts in.
         public static void RegisterBuildScenes(params string[] sceneNames)
         {
@@ -54,45 +37,11 @@ namespace UnityEngine.SceneManagement
             return new Scene(s_ActiveHandle);
         }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            EnsureStarted();
-            SceneRecord record;
-            if (!s_Scenes.TryGetValue(scene.handle, out record) || !record.Loaded)
-            {
-                return false;
-            }
-            MakeActive(scene.handle);
-            return true;
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            EnsureStarted();
-            foreach (SceneRecord record in s_Scenes.Values)
-            {
-                if (record.Loaded && record.Name == name)
-                {
-                    return new Scene(record.Handle);
-                }
-            }
-            return new Scene(0);
-        }
-
         // Done at the end of the frame's update, as Unity finishes a load before the next frame.
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             EnsureStarted();
             s_Pending.Add(new SceneOperation(new AsyncOperation(), sceneName, mode, -1, false));
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            string name = NameAtIndex(sceneBuildIndex);
-            if (name != null)
-            {
-                LoadScene(name, mode);
-            }
         }
 
         // Completes on a later frame: progress reaches 0.9, then the scene is activated once allowSceneActivation is set.
@@ -104,53 +53,10 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            string name = NameAtIndex(sceneBuildIndex);
-            return name != null ? LoadSceneAsync(name, mode) : null;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            EnsureStarted();
-            if (!scene.isLoaded || sceneCount <= 1)
-            {
-                Debug.LogError("Unloading the last loaded scene or a scene that is not loaded is not supported.");
-                return null;
-            }
-            AsyncOperation operation = new AsyncOperation();
-            SceneOperation unload = new SceneOperation(operation, scene.name, LoadSceneMode.Additive, Time.frameCount, true);
-            unload.Handle = scene.handle;
-            s_Pending.Add(unload);
-            return operation;
-        }
-
         internal static string NameOf(int handle)
         {
             SceneRecord record;
             return s_Scenes.TryGetValue(handle, out record) ? record.Name : null;
-        }
-
-        internal static int BuildIndexOf(int handle)
-        {
-            SceneRecord record;
-            return s_Scenes.TryGetValue(handle, out record) ? s_BuildScenes.IndexOf(record.Name) : -1;
-        }
-
-        internal static bool IsLoaded(int handle)
-        {
-            SceneRecord record;
-            return s_Scenes.TryGetValue(handle, out record) && record.Loaded;
-        }
-
-        internal static bool Exists(int handle)
-        {
-            return s_Scenes.ContainsKey(handle);
         }
 
         // Runs after each frame's update: moves the first waiting operation on when its frame has come.
@@ -270,16 +176,6 @@ namespace UnityEngine.SceneManagement
             {
                 handler(previous, new Scene(handle));
             }
-        }
-
-        private static string NameAtIndex(int buildIndex)
-        {
-            if (buildIndex < 0 || buildIndex >= s_BuildScenes.Count)
-            {
-                Debug.LogError("Cannot load scene: Invalid scene build index " + buildIndex + ".");
-                return null;
-            }
-            return s_BuildScenes[buildIndex];
         }
 
         // The scene the run starts in (handle 1) also holds the objects made before the SceneManager was first used,

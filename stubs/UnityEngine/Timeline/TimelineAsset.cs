@@ -5,13 +5,7 @@ namespace UnityEngine.Timeline
     {
         public enum MediaType
         {
-            Animation = 0,
-            Audio = 1,
-            Texture = 2,
-            Video = 2,
-            Script = 3,
-            Hybrid = 4,
-            Group = 5
+            Script = 3
         }
     }
 }

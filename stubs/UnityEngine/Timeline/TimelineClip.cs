@@ -3,10 +3,6 @@ namespace UnityEngine.Timeline
 {
     public class TimelineClip
     {
-        internal TimelineClip()
-        {
-        }
-
         public Object asset { get; set; }
 
         public string displayName { get; set; }

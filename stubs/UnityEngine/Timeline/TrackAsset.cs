@@ -13,23 +13,9 @@ namespace UnityEngine.Timeline
             return m_Clips.ToArray();
         }
 
-        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
-        {
-            TimelineClip clip = new TimelineClip();
-            clip.asset = ScriptableObject.CreateInstance<T>();
-            clip.displayName = typeof(T).Name;
-            m_Clips.Add(clip);
-            return clip;
-        }
-
         public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
         {
             return Playable.Create(graph, inputCount);
-        }
-
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
-        {
-            return CreateTrackMixer(graph, go, m_Clips.Count);
         }
     }
 }

@@ -12,10 +12,5 @@ namespace UnityEngine.Timeline
         {
             m_Color = new Color(r, g, b);
         }
-
-        public Color color
-        {
-            get { return m_Color; }
-        }
     }
 }
