@@ -108,11 +108,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
-        private string m_AddComponentMenu;
-
         public AddComponentMenu(string menuName)
         {
-            m_AddComponentMenu = menuName;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.Playables.PlayableAsset.
 namespace UnityEngine.Playables
 {
-    public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
+    public abstract class PlayableAsset : ScriptableObject
     {
     }
 }

@@ -41,7 +41,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             EnsureStarted();
-            s_Pending.Add(new SceneOperation(new AsyncOperation(), sceneName, mode, -1, false));
+            s_Pending.Add(new SceneOperation(new AsyncOperation(), sceneName, mode, -1));
         }
 
         // Completes on a later frame: progress reaches 0.9, then the scene is activated once allowSceneActivation is set.
@@ -49,7 +49,7 @@ namespace UnityEngine.SceneManagement
         {
             EnsureStarted();
             AsyncOperation operation = new AsyncOperation();
-            s_Pending.Add(new SceneOperation(operation, sceneName, mode, Time.frameCount, false));
+            s_Pending.Add(new SceneOperation(operation, sceneName, mode, Time.frameCount));
             return operation;
         }
 
@@ -69,13 +69,6 @@ namespace UnityEngine.SceneManagement
                 if (next.Frame >= 0 && Time.frameCount <= next.Frame)
                 {
                     return;
-                }
-                if (next.Unload)
-                {
-                    s_Pending.RemoveAt(0);
-                    Unload(next.Handle);
-                    Finish(next.Operation);
-                    continue;
                 }
                 next.Operation.progress = 0.9f;
                 if (!next.Operation.allowSceneActivation)
@@ -219,16 +212,13 @@ namespace UnityEngine.SceneManagement
             public readonly string Name;
             public readonly LoadSceneMode Mode;
             public readonly int Frame;
-            public readonly bool Unload;
-            public int Handle;
 
-            public SceneOperation(AsyncOperation operation, string name, LoadSceneMode mode, int frame, bool unload)
+            public SceneOperation(AsyncOperation operation, string name, LoadSceneMode mode, int frame)
             {
                 Operation = operation;
                 Name = name;
                 Mode = mode;
                 Frame = frame;
-                Unload = unload;
             }
         }
     }

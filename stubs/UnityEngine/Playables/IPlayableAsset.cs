@@ -1,7 +1,0 @@
-// Stand-in for the Unity engine: UnityEngine.Playables.IPlayableAsset.
-namespace UnityEngine.Playables
-{
-    public interface IPlayableAsset
-    {
-    }
-}
