@@ -15,6 +15,35 @@ namespace Dragon.Tests
             return vcam;
         }
 
+        /// <summary>
+        /// The boot prefab's camera rig: the controller with the exploration camera (human, dragon and take-off virtual
+        /// cameras, the audio listener), the flight camera and the UI camera.
+        /// </summary>
+        internal static DragonCameraController CameraRig()
+        {
+            var rig = new GameObject("[DragonCamera]");
+            rig.SetActive(false);
+            DragonCameraController controller = rig.AddComponent<DragonCameraController>();
+            GameObject explorationObject = Child(rig, "ExplorationCamera", typeof(CinemachineBrain));
+            ExplorationCamera exploration = explorationObject.AddComponent<ExplorationCamera>();
+            CinemachineVirtualCamera human = VirtualCamera(explorationObject, "HumanCam", new Vector3(0f, 6f, -8f));
+            CinemachineVirtualCamera dragon = VirtualCamera(explorationObject, "DragonCam", new Vector3(0f, 3f, -4f));
+            human.Priority = 10;
+            dragon.Priority = 5;
+            Set(exploration, "m_humanCamera", human);
+            Set(exploration, "m_dragonCamera", dragon);
+            Set(exploration, "m_humanConfiner", human.gameObject.AddComponent<CinemachineConfiner>());
+            Set(exploration, "m_dragonConfiner", dragon.gameObject.AddComponent<CinemachineConfiner>());
+            Set(exploration, "m_takeOffCamera", VirtualCamera(explorationObject, "TakeOffCam", Vector3.back));
+            Set(exploration, "m_levelBoundsVar", ScriptableObject.CreateInstance<ColliderVariable>());
+            Set(exploration, "m_audioListener", Child(explorationObject, "AudioListener", typeof(DragonAudioListener)).GetComponent<DragonAudioListener>());
+            Set(controller, "m_explorationCamera", exploration);
+            Set(controller, "m_flightCamera", Child(rig, "FlightCamera", typeof(FlightCamera)).GetComponent<FlightCamera>());
+            Set(controller, "m_uiCamera", Child(rig, "UICamera", typeof(Camera), typeof(UICamera)).GetComponent<UICamera>());
+            rig.SetActive(true);
+            return controller;
+        }
+
         [Fact]
         public void TheControllerPicksTheExplorationCameraWhoseZoomEventTweensTheFollowDistance()
         {
@@ -22,30 +51,13 @@ namespace Dragon.Tests
             DragonGame game = GameRig.Game();
             Set(game, "m_gameState", GameState.Exploration);
 
-            // The boot prefab's camera rig.
-            var rig = new GameObject("[DragonCamera]");
-            rig.SetActive(false);
-            DragonCameraController controller = rig.AddComponent<DragonCameraController>();
-            GameObject explorationObject = Child(rig, "ExplorationCamera");
-            explorationObject.AddComponent<CinemachineBrain>();
-            ExplorationCamera exploration = explorationObject.AddComponent<ExplorationCamera>();
-            CinemachineVirtualCamera human = VirtualCamera(explorationObject, "HumanCam", new Vector3(0f, 6f, -8f));
-            CinemachineVirtualCamera dragon = VirtualCamera(explorationObject, "DragonCam", new Vector3(0f, 3f, -4f));
-            Set(exploration, "m_humanCamera", human);
-            Set(exploration, "m_dragonCamera", dragon);
-            Set(exploration, "m_humanConfiner", human.gameObject.AddComponent<CinemachineConfiner>());
-            Set(exploration, "m_dragonConfiner", dragon.gameObject.AddComponent<CinemachineConfiner>());
-            Set(exploration, "m_takeOffCamera", VirtualCamera(explorationObject, "TakeOffCam", Vector3.back));
-            Set(exploration, "m_levelBoundsVar", ScriptableObject.CreateInstance<ColliderVariable>());
-            Set(exploration, "m_audioListener", Child(explorationObject, "AudioListener").AddComponent<DragonAudioListener>());
-            FlightCamera flight = Child(rig, "FlightCamera").AddComponent<FlightCamera>();
-            GameObject uiObject = Child(rig, "UICamera");
-            uiObject.AddComponent<Camera>();
-            UICamera ui = uiObject.AddComponent<UICamera>();
-            Set(controller, "m_explorationCamera", exploration);
-            Set(controller, "m_flightCamera", flight);
-            Set(controller, "m_uiCamera", ui);
-            rig.SetActive(true);
+            DragonCameraController controller = CameraRig();
+            ExplorationCamera exploration = Get<ExplorationCamera>(controller, "m_explorationCamera");
+            GameObject explorationObject = exploration.gameObject;
+            CinemachineVirtualCamera human = Get<CinemachineVirtualCamera>(exploration, "m_humanCamera");
+            CinemachineVirtualCamera dragon = Get<CinemachineVirtualCamera>(exploration, "m_dragonCamera");
+            FlightCamera flight = Get<FlightCamera>(controller, "m_flightCamera");
+            GameObject uiObject = Get<UICamera>(controller, "m_uiCamera").gameObject;
             Run(1);
             Assert.False(explorationObject.activeSelf);
 

@@ -99,7 +99,7 @@ namespace Dragon.Tests
         }
 
         /// <summary>A serialized class field the inspector would have filled with a default instance.</summary>
-        public static object NewField(object target, string field)
+        private static object NewField(object target, string field)
         {
             FieldInfo info = FindField(target.GetType(), field);
             object value = Activator.CreateInstance(info.FieldType, true);

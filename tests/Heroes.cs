@@ -83,7 +83,7 @@ namespace Dragon.Tests
         }
 
         /// <summary>A hero prefab: body, animator, movement (player and AI), combat, status, inventory, interactions, companion AI.</summary>
-        public static GameObject Prefab(ExplorationCharacterType type, PlayerInventoryAsset inventory)
+        private static GameObject Prefab(ExplorationCharacterType type, PlayerInventoryAsset inventory)
         {
             GameObject go = Child(s_prefabRoot, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
             go.layer = LayerMask.NameToLayer("Player");

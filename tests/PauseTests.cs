@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Sellaren;
-using Cinemachine;
 using Sellaren.Dragon;
 using TMPro;
 using UnityEngine;
@@ -87,31 +86,6 @@ namespace Dragon.Tests
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Unpause");
         }
 
-        /// <summary>The camera rig of the boot prefab: the controller and the exploration camera with a camera per hero.</summary>
-        private static void CameraRig()
-        {
-            var rig = new GameObject("[DragonCamera]");
-            rig.SetActive(false);
-            DragonCameraController controller = rig.AddComponent<DragonCameraController>();
-            GameObject explorationObject = Child(rig, "ExplorationCamera", typeof(CinemachineBrain));
-            ExplorationCamera exploration = explorationObject.AddComponent<ExplorationCamera>();
-            CinemachineVirtualCamera human = Child(explorationObject, "HumanCam", typeof(CinemachineVirtualCamera), typeof(CinemachineTransposer)).GetComponent<CinemachineVirtualCamera>();
-            CinemachineVirtualCamera dragon = Child(explorationObject, "DragonCam", typeof(CinemachineVirtualCamera), typeof(CinemachineTransposer)).GetComponent<CinemachineVirtualCamera>();
-            human.Priority = 10;
-            dragon.Priority = 5;
-            Set(exploration, "m_humanCamera", human);
-            Set(exploration, "m_dragonCamera", dragon);
-            Set(exploration, "m_humanConfiner", human.gameObject.AddComponent<CinemachineConfiner>());
-            Set(exploration, "m_dragonConfiner", dragon.gameObject.AddComponent<CinemachineConfiner>());
-            Set(exploration, "m_takeOffCamera", Child(explorationObject, "TakeOffCam", typeof(CinemachineVirtualCamera), typeof(CinemachineTransposer)).GetComponent<CinemachineVirtualCamera>());
-            Set(exploration, "m_levelBoundsVar", ScriptableObject.CreateInstance<ColliderVariable>());
-            Set(exploration, "m_audioListener", Child(explorationObject, "AudioListener", typeof(DragonAudioListener)).GetComponent<DragonAudioListener>());
-            Set(controller, "m_explorationCamera", exploration);
-            Set(controller, "m_flightCamera", Child(rig, "FlightCamera", typeof(FlightCamera)).GetComponent<FlightCamera>());
-            Set(controller, "m_uiCamera", Child(rig, "UICamera", typeof(Camera), typeof(UICamera)).GetComponent<UICamera>());
-            rig.SetActive(true);
-        }
-
         /// <summary>
         /// The human falls with the dragon still a baby: game over. The death music plays, the game over menu opens
         /// and, once its retry prompt shows, time stands still until confirm; then the heroes are revived at the last
@@ -123,7 +97,7 @@ namespace Dragon.Tests
             SceneManager.RegisterBuildScenes("HH_ExplorationZone");
             var (game, pad) = Heroes.Game();
             Make<Sellaren.EventManager>();
-            CameraRig();
+            CameraTests.CameraRig();
             SceneTests.MakeHUD();
             // The slot was saved at the camp checkpoint, where the heroes spawn.
             game.playerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, Heroes.Checkpoint);
