@@ -22,11 +22,7 @@ namespace Dragon.Tests
                 Set(manager, "m_cooldownTimer", cooldown);
                 Set(manager, "m_cooldownTime", 2f);
             });
-            var inputGo = new GameObject("Input");
-            inputGo.SetActive(false);
-            DragonInputManager input = inputGo.AddComponent<DragonInputManager>();
-            Set(input, "m_noControllerConnectedPrefab", new GameObject("NoController"));
-            inputGo.SetActive(true);
+            DragonInputManager input = GameRig.Input();
 
             // The hero: the current exploration player, its companion body watching for enemies.
             AIStateMachineBodyCompanion heroBody = EnemyAITests.Enemy<AIStateMachineBodyCompanion, CompanionAISight>("Hero", new Vector3(5f, 0f, 0f));
