@@ -204,6 +204,8 @@ namespace UnityEngine
                 if (component is Behaviour)
                     ((Behaviour)component).m_Enabled = true;
             }
+            if (type.Assembly != typeof(Object).Assembly)
+                EngineCloner.FillSerializedDefaults(component, 0);
             return component;
         }
 
@@ -510,6 +512,41 @@ namespace UnityEngine
                 return copy;
             }
             return value;
+        }
+
+        // Components stand for scene and prefab objects, which Unity deserializes: a serialized string, array,
+        // list or [Serializable] class field is never null there.
+        internal static void FillSerializedDefaults(object target, int depth)
+        {
+            for (Type t = target.GetType(); t != null && !s_StopTypes.Contains(t); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsLiteral || !IsSerialized(field) || field.GetValue(target) != null)
+                        continue;
+                    Type type = field.FieldType;
+                    if (type == typeof(string))
+                        field.SetValue(target, string.Empty);
+                    else if (type.IsArray)
+                        field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                        field.SetValue(target, Activator.CreateInstance(type));
+                    else if (IsSerializableClass(type) && depth < MaxDepth)
+                    {
+                        object value;
+                        try
+                        {
+                            value = Activator.CreateInstance(type, true);
+                        }
+                        catch (MissingMethodException)
+                        {
+                            value = RuntimeHelpers.GetUninitializedObject(type);
+                        }
+                        FillSerializedDefaults(value, depth + 1);
+                        field.SetValue(target, value);
+                    }
+                }
+            }
         }
 
         private static bool IsSerialized(FieldInfo field)
