@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Sellaren.UIEvent;
 
 namespace Sellaren
 {
@@ -195,6 +196,10 @@ namespace Sellaren
 		{
 			if (MenuManager.HasInstance && MenuManager.Instance.CurrentMenu == this)
 			{
+				if (m_UIEventBus != null)
+				{
+					m_UIEventBus.FireEvent(new NotifyCurrentInputActionsEvent(GetAvailableInputActions()));
+				}
 				MenuManager.Instance.UpdateInputBar();
 			}
 		}
