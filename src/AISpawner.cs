@@ -459,6 +459,8 @@ namespace Sellaren
 				RemoveLiveSpawnable(m_instances[i].GetBaseObject());
 			}
 			m_instances.Clear();
+			// Instances already destroyed (the AI pool is cleaned on a scene change) can no longer be looked up.
+			m_liveSpawnables.RemoveAll(body => body == null);
 		}
 
 		private static void RemoveLiveSpawnable(BaseObject baseObject)
