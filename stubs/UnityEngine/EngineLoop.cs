@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the player loop (Time, fixed steps, messages, coroutines, Invoke, deferred destroys) and Instantiate's cloning.
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -92,7 +93,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.LiveGameObjects)
+            // Newest first, so the scene's objects end before the managers they reach in OnDestroy.
+            foreach (GameObject go in GameObject.LiveGameObjects.Reverse())
             {
                 if (!go.m_Destroyed && (object)go.transform.m_Parent == null)
                     DestroyNow(go);
