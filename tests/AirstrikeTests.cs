@@ -16,13 +16,13 @@ namespace Dragon.Tests
         public void AttackAirstrikeIsCalledTriggeredAndCoolsDown()
         {
             FloatVariable cooldown = ScriptableObject.CreateInstance<FloatVariable>();
+            DragonInputManager input = GameRig.Input();
             DragonGame game = GameRig.Game(go =>
             {
                 AirstrikeManager manager = go.AddComponent<AirstrikeManager>();
                 Set(manager, "m_cooldownTimer", cooldown);
                 Set(manager, "m_cooldownTime", 2f);
             });
-            DragonInputManager input = GameRig.Input();
 
             // The hero: the current exploration player, its companion body watching for enemies.
             AIStateMachineBodyCompanion heroBody = EnemyAITests.Enemy<AIStateMachineBodyCompanion, CompanionAISight>("Hero", new Vector3(5f, 0f, 0f));

@@ -50,6 +50,7 @@ namespace Dragon.Tests
             GameRig.Input();
             DragonGame game = GameRig.Game();
             Set(game, "m_gameState", GameState.Exploration);
+            GameRig.Hud();
 
             DragonCameraController controller = CameraRig();
             ExplorationCamera exploration = Get<ExplorationCamera>(controller, "m_explorationCamera");

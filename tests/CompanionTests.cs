@@ -14,16 +14,17 @@ namespace Dragon.Tests
         public void CompanionFollowsTheHeroAndSeesTheFight()
         {
             GameRig.Game();
-            // The hero as the companion sees it: the registered current exploration player.
-            var heroGo = new GameObject("Hero");
-            heroGo.SetActive(false);
-            heroGo.transform.position = Vector3.zero;
+            // The hero as the companion sees it: the registered current exploration player, with the combat handler
+            // and companion body its prefab holds.
+            GameObject heroGo = EnemyAITests.Enemy<AIStateMachineBodyCompanion, CompanionAISight>("Hero", Vector3.zero).gameObject;
             Player hero = heroGo.AddComponent<Player>();
             Set(hero, "m_playerType", ExplorationCharacterType.Human);
+            heroGo.tag = "Player";
             heroGo.SetActive(true);
             hero.enabled = false;
 
             AIStateMachineBodyCompanion patch = EnemyAITests.Enemy<AIStateMachineBodyCompanion, CompanionAISight>("Patch", new Vector3(12f, 0f, 0f));
+            Set(patch.GetComponentInChildren<CompanionAISight>(true), "m_ignoreTags", new[] { "Player" });
             patch.gameObject.SetActive(true);
             Run(240);
             Assert.Equal(AIMovement.State.Follow, patch.GetComponent<AIMovement>().CurrentState);

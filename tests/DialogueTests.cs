@@ -68,8 +68,7 @@ namespace Dragon.Tests
             Set(game, "m_gameState", GameState.Exploration);
             Make<Sellaren.EventManager>();
             Make<MusicCombatController>();
-            Make<DragonGameUIManager>();
-            SceneTests.MakeHUD();
+            GameRig.Hud();
 
             var executorObject = new GameObject("[DialogueExecutor]");
             executorObject.SetActive(false);

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Dragon.Host;
 using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Dragon.Tests.EngineTest;
 
@@ -23,26 +25,45 @@ namespace Dragon.Tests
         /// <summary>The errors and exceptions logged since the game was built, for failure messages.</summary>
         public static string Errors { get { return string.Join("\n", errors); } }
 
+        /// <summary>
+        /// An instance of one of the boot prefab's manager prefabs, built by the host's builder as the launch builds it.
+        /// </summary>
+        public static GameObject Instance(Func<GameObject> build)
+        {
+            _ = PrefabRoot;
+            return UnityEngine.Object.Instantiate(build());
+        }
+
+        /// <summary>The inactive root the prefabs sit under (the host's), so they never run themselves.</summary>
+        public static GameObject PrefabRoot
+        {
+            get
+            {
+                if (BootScene.s_prefabRoot == null)
+                {
+                    BootScene.s_prefabRoot = new GameObject("[Prefabs]");
+                    BootScene.s_prefabRoot.SetActive(false);
+                }
+                return BootScene.s_prefabRoot;
+            }
+        }
+
+        /// <summary>The boot prefab's input manager, with another rumble library or button databases if given.</summary>
         public static DragonInputManager Input(RumbleLibrary rumble = null, params ControllerButtonsDatabase[] buttons)
         {
             ReInput.mapping.AddActions(typeof(RewiredConsts.Action));
             ReInput.mapping.AddMapCategories(typeof(RewiredConsts.Category));
-
-            GameObject noController = new GameObject("NoControllerConnected");
-            noController.SetActive(false);
-            new GameObject("Label").transform.SetParent(noController.transform, false);
-            noController.transform.GetChild(0).gameObject.AddComponent<TextMeshProUGUI>();
-
-            GameObject go = new GameObject("[InputManager]");
-            go.SetActive(false);
-            Rewired.InputManager rewired = go.AddComponent<Rewired.InputManager>();
-            DragonInputManager input = go.AddComponent<DragonInputManager>();
-            Set(input, "m_inputManager", rewired);
-            Set(input, "m_rumbleLibrary", rumble ?? Library());
-            Set(input, "buttonsDB", buttons);
-            Set(input, "m_noControllerConnectedPrefab", noController);
-            go.SetActive(true);
-            return input;
+            return Instance(() =>
+            {
+                GameObject prefab = BootScene.BuildInputManagerPrefab();
+                DragonInputManager input = prefab.GetComponent<DragonInputManager>();
+                Set(input, "m_rumbleLibrary", rumble ?? Library());
+                if (buttons.Length > 0)
+                {
+                    Set(input, "buttonsDB", buttons);
+                }
+                return prefab;
+            }).GetComponent<DragonInputManager>();
         }
 
         /// <summary>
@@ -96,7 +117,8 @@ namespace Dragon.Tests
 
         /// <summary>
         /// The game object of the boot prefab: DragonGame with the status effect library and the combat music beside it,
-        /// and what <paramref name="prefab"/> adds before it wakes.
+        /// and what <paramref name="prefab"/> adds before it wakes; the input manager and the transition HUD made
+        /// before it (unless the test made its own), as the boot prefab makes them.
         /// </summary>
         public static DragonGame Game(Action<GameObject> prefab, params StatusEffectData[] effects)
         {
@@ -105,6 +127,14 @@ namespace Dragon.Tests
             if (!Singleton<TimerExecutor>.HasInstance)
             {
                 new GameObject("[TimerExecutor]").AddComponent<TimerExecutor>();
+            }
+            if (UnityEngine.Object.FindObjectOfType<DragonInputManager>() == null)
+            {
+                Input();
+            }
+            if (UnityEngine.Object.FindObjectOfType<TransitionHUD>() == null)
+            {
+                Instance(BootScene.BuildTransitionPrefab);
             }
             GameObject go = new GameObject("[DragonGame]");
             go.SetActive(false);
@@ -144,6 +174,58 @@ namespace Dragon.Tests
             game.InitStorage();
             game.SetCurrentSaveSlot(0);
             return game;
+        }
+
+        /// <summary>
+        /// The gameplay scene's HUD, after the game: the UI manager, the camera, the loot pickup popups (the indicator
+        /// manager with its indicator prefab) and a row of hearts for each hero.
+        /// </summary>
+        public static LootPickupIndicatorManager Hud()
+        {
+            Make<DragonGameUIManager>();
+            new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+
+            var prefab = new GameObject("LootPickupIndicator");
+            prefab.SetActive(false);
+            LootPickupIndicator indicator = prefab.AddComponent<LootPickupIndicator>();
+            foreach (string field in new[] { "m_specialIndicator", "m_specialForceIndicator", "m_heartIndicator", "m_specialNooptIndicator" })
+            {
+                var element = new GameObject(field);
+                element.transform.SetParent(prefab.transform, false);
+                element.AddComponent<Animator>();
+                Set(indicator, field, element.AddComponent<LootPickupIndicatorElement>());
+            }
+            var normal = new GameObject("Normal");
+            normal.transform.SetParent(prefab.transform, false);
+            normal.AddComponent<Animator>();
+            LootPickupIndicatorElementNormal normalElement = normal.AddComponent<LootPickupIndicatorElementNormal>();
+            Set(normalElement, "m_image", normal.AddComponent<Image>());
+            Set(normalElement, "m_quantity", normal.AddComponent<TextMeshProUGUI>());
+            Set(normalElement, "m_quantityAnimator", normal.AddComponent<Animator>());
+            Set(indicator, "m_normalIndicator", normalElement);
+
+            var managerGo = new GameObject("LootPickupIndicatorManager");
+            managerGo.SetActive(false);
+            LootPickupIndicatorManager manager = managerGo.AddComponent<LootPickupIndicatorManager>();
+            Set(manager, "m_indicatorPrefab", indicator);
+            Set(manager, "m_canvasGroup", managerGo.AddComponent<CanvasGroup>());
+            managerGo.SetActive(true);
+
+            GameObject heart = Child(PrefabRoot, "Heart", typeof(Image));
+            PlayerHeartIcon icon = heart.AddComponent<PlayerHeartIcon>();
+            Set(icon, "m_image", heart.GetComponent<Image>());
+            Set(icon, "m_sprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+            foreach (ExplorationCharacterType type in new[] { ExplorationCharacterType.Human, ExplorationCharacterType.Dragon })
+            {
+                var hearts = new GameObject(type + "Hearts");
+                hearts.SetActive(false);
+                hearts.AddComponent<Animator>().AddParameter("Health Low", AnimatorControllerParameterType.Bool);
+                PlayerHeartsDisplay display = hearts.AddComponent<PlayerHeartsDisplay>();
+                Set(display, "m_characterType", type);
+                Set(display, "m_heart", heart);
+                hearts.SetActive(true);
+            }
+            return manager;
         }
 
         public static ItemLibraryEntry Item(LootSystem.LootItem item, int maxCapacity = 3, params int[] cost)

@@ -19,14 +19,9 @@ namespace Dragon.Tests
     {
         public const string Checkpoint = "Checkpoint_Camp";
 
-        private static GameObject s_prefabRoot;
-
         /// <summary>The boot prefab's game object in exploration, with the input manager (and a pad) and slot 0 loaded.</summary>
         public static (DragonGame game, Joystick pad) Game(PlayerInventoryAsset inventory = null, params ItemLibraryEntry[] items)
         {
-            // Prefabs sit under an inactive root, so they never run themselves; an instance is an active copy.
-            s_prefabRoot = new GameObject("[Prefabs]");
-            s_prefabRoot.SetActive(false);
             inventory = inventory ?? ScriptableObject.CreateInstance<PlayerInventoryAsset>();
 
             var (_, pad) = GameRig.InputWithPad();
@@ -44,8 +39,8 @@ namespace Dragon.Tests
                 Set(g, "m_landingAndTakeOffPrefab", LandingPrefab());
             }, items);
 
-            // The HUD's loot pickup popups, which exploration input waits on.
-            LootTests.MakeIndicatorManager();
+            // The HUD: loot pickup popups, which exploration input waits on, and the heroes' hearts.
+            GameRig.Hud();
             return (game, pad);
         }
 
@@ -85,7 +80,7 @@ namespace Dragon.Tests
         /// <summary>A hero prefab: body, animator, movement (player and AI), combat, status, inventory, interactions, companion AI.</summary>
         private static GameObject Prefab(ExplorationCharacterType type, PlayerInventoryAsset inventory)
         {
-            GameObject go = Child(s_prefabRoot, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
+            GameObject go = Child(GameRig.PrefabRoot, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
             go.layer = LayerMask.NameToLayer("Player");
             go.tag = "Player";
 
@@ -163,7 +158,7 @@ namespace Dragon.Tests
 
         private static GameObject LandingPrefab()
         {
-            GameObject go = Child(s_prefabRoot, "LandingAndTakeOff");
+            GameObject go = Child(GameRig.PrefabRoot, "LandingAndTakeOff");
             DragonLandingAndTakeOffManager landing = go.AddComponent<DragonLandingAndTakeOffManager>();
             foreach (string clip in new[] { "m_landingAnimation", "m_takeOffAnimation", "m_takeOffFirstAnimation" })
             {

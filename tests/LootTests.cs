@@ -9,47 +9,13 @@ namespace Dragon.Tests
 {
     public class LootTests : EngineTest
     {
-        /// <summary>The HUD's loot pickup popups: the UI manager, the camera and the indicator manager with its indicator prefab.</summary>
-        internal static LootPickupIndicatorManager MakeIndicatorManager()
-        {
-            Make<DragonGameUIManager>();
-            new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-
-            var prefab = new GameObject("LootPickupIndicator");
-            prefab.SetActive(false);
-            LootPickupIndicator indicator = prefab.AddComponent<LootPickupIndicator>();
-            foreach (string field in new[] { "m_specialIndicator", "m_specialForceIndicator", "m_heartIndicator", "m_specialNooptIndicator" })
-            {
-                var element = new GameObject(field);
-                element.transform.SetParent(prefab.transform, false);
-                element.AddComponent<Animator>();
-                Set(indicator, field, element.AddComponent<LootPickupIndicatorElement>());
-            }
-            var normal = new GameObject("Normal");
-            normal.transform.SetParent(prefab.transform, false);
-            normal.AddComponent<Animator>();
-            LootPickupIndicatorElementNormal normalElement = normal.AddComponent<LootPickupIndicatorElementNormal>();
-            Set(normalElement, "m_image", normal.AddComponent<Image>());
-            Set(normalElement, "m_quantity", normal.AddComponent<TextMeshProUGUI>());
-            Set(normalElement, "m_quantityAnimator", normal.AddComponent<Animator>());
-            Set(indicator, "m_normalIndicator", normalElement);
-
-            var managerGo = new GameObject("LootPickupIndicatorManager");
-            managerGo.SetActive(false);
-            LootPickupIndicatorManager manager = managerGo.AddComponent<LootPickupIndicatorManager>();
-            Set(manager, "m_indicatorPrefab", indicator);
-            Set(manager, "m_canvasGroup", managerGo.AddComponent<CanvasGroup>());
-            managerGo.SetActive(true);
-            return manager;
-        }
-
         [Fact]
         public void OpeningAChestAwardsItsLootOnceShowsThePickupAndSavesItOpened()
         {
             DragonGame game = GameRig.NewGame(GameRig.Item(LootSystem.LootItem.Ore1), GameRig.Item(LootSystem.LootItem.Ore2), GameRig.Item(LootSystem.LootItem.HammerLevel_2),
                 GameRig.Item(LootSystem.LootItem.SmallHeal, 3), GameRig.Item(LootSystem.LootItem.MediumHeal, 0, 2, 1, -1));
             Make<LootSystem>();
-            LootPickupIndicatorManager indicators = MakeIndicatorManager();
+            LootPickupIndicatorManager indicators = GameRig.Hud();
 
             var loot = new LootPackage(LootSystem.PickupType.Normal);
             loot.AddLoot(LootSystem.LootItem.Ore1, 3);

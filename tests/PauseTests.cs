@@ -98,7 +98,6 @@ namespace Dragon.Tests
             var (game, pad) = Heroes.Game();
             Make<Sellaren.EventManager>();
             CameraTests.CameraRig();
-            SceneTests.MakeHUD();
             // The slot was saved at the camp checkpoint, where the heroes spawn.
             game.playerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, Heroes.Checkpoint);
             Sellaren.Dragon.Player human = Heroes.Spawn(game, new Vector3(0f, 0f, 0f), new Vector3(3f, 0f, 0f)).human;

@@ -53,9 +53,9 @@ namespace Dragon.Tests
         [Fact]
         public void ATransitionCoversTheScreenIdlesAndFinishesWithInputBlockedMeanwhile()
         {
+            TransitionHUD hud = MakeHUD(Profile("Fade"), Profile("Wipe"));
             DragonInputManager input = GameRig.Input();
             GameRig.Game();
-            TransitionHUD hud = MakeHUD(Profile("Fade"), Profile("Wipe"));
             var reported = new List<string>();
             TransitionLibrary.OnTransitionStarted = p => reported.Add("started " + p.Identifier);
             TransitionLibrary.OnTransitionIdle = p => reported.Add("idle " + p.Identifier);
