@@ -117,8 +117,8 @@ namespace Dragon.Tests
 
         /// <summary>
         /// The game object of the boot prefab: DragonGame with the status effect library and the combat music beside it,
-        /// and what <paramref name="prefab"/> adds before it wakes; the input manager and the transition HUD made
-        /// before it (unless the test made its own), as the boot prefab makes them.
+        /// and what <paramref name="prefab"/> adds before it wakes; the input manager, the transition HUD and the VFX
+        /// pool made before it (unless the test made its own), as the boot prefab makes them.
         /// </summary>
         public static DragonGame Game(Action<GameObject> prefab, params StatusEffectData[] effects)
         {
@@ -135,6 +135,10 @@ namespace Dragon.Tests
             if (UnityEngine.Object.FindObjectOfType<TransitionHUD>() == null)
             {
                 Instance(BootScene.BuildTransitionPrefab);
+            }
+            if (UnityEngine.Object.FindObjectOfType<VFXPool>() == null)
+            {
+                Instance(BootScene.BuildVFXPoolPrefab);
             }
             GameObject go = new GameObject("[DragonGame]");
             go.SetActive(false);

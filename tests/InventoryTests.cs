@@ -41,7 +41,6 @@ namespace Dragon.Tests
             porridge.effectTime = 2f;
             PlayerInventoryAsset inventory = Inventory(porridge);
             var (game, pad) = Heroes.Game(inventory, GameRig.Item(LootSystem.LootItem.SmallHeal), GameRig.Item(LootSystem.LootItem.MediumHeal), GameRig.Item(LootSystem.LootItem.Porridge));
-            GameRig.Instance(Dragon.Host.BootScene.BuildVFXPoolPrefab);
             PlayerProgress progress = game.playerProgress;
             progress.SetLastObjectiveCompleted(PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss);
             progress.AddItem(ItemType.SmallHeal, 1, true);
