@@ -516,8 +516,8 @@ namespace UnityEngine
             return value;
         }
 
-        // Components stand for scene and prefab objects, which Unity deserializes: a serialized string, array,
-        // list or [Serializable] class field is never null there.
+        // Components and scriptable objects stand for scene objects, prefabs and assets, which Unity deserializes:
+        // a serialized string, array, list or [Serializable] class field is never null there.
         internal static void FillSerializedDefaults(object target, int depth)
         {
             for (Type t = target.GetType(); t != null && !s_StopTypes.Contains(t); t = t.BaseType)

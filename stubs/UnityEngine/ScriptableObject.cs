@@ -21,6 +21,8 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            if (type.Assembly != typeof(Object).Assembly)
+                EngineCloner.FillSerializedDefaults(so, 0);
             so.SendCreated();
             return so;
         }
