@@ -10,36 +10,6 @@ namespace Sellaren.Dragon
     /// </summary>
     public class DragonInputManager : SellarenInputManager
     {
-        public const int ConfirmActionId = 3;
-        public const int AttackActionId = 5;
-        public const int BlockActionId = 6;
-        public const int SprintActionId = 7;
-        public const int InteractActionId = 8;
-        public const int PauseActionId = 9;
-        public const int MapMenuActionId = 10;
-        public const int SwitchPlayerActionId = 11;
-        public const int RollLeftActionId = 12;
-        public const int RollRightActionId = 13;
-        public const int CallAirstrikeActionId = 14;
-        public const int SwitchElementActionId = 15;
-        public const int ReviveActionId = 16;
-        public const int TakeOffActionId = 19;
-        public const int ReturnToEntranceActionId = 22;
-        public const int EquipNowActionId = 23;
-        public const int EquipLaterActionId = 24;
-        public const int MapRecenterActionId = 25;
-        public const int MapToggleFastTravelActionId = 26;
-        public const int MapZoomInActionId = 27;
-        public const int MapZoomOutActionId = 30;
-        public const int BoostActionId = 31;
-        public const int LandDragonDungeonActionId = 32;
-        public const int LandDragonSafeAreaActionId = 33;
-        public const int SlowDownActionId = 34;
-        public const int ScrollTerrorMailActionId = 37;
-        public const int MapMoveHorizontalActionId = 38;
-        public const int MapMoveVerticalActionId = 39;
-        public const int QuickHealActionId = 54;
-
         public delegate void ButtonPressHoldFillingHandler(int actionId, float progress);
         public delegate void ButtonPressHoldHandler(int actionId);
 
@@ -74,39 +44,39 @@ namespace Sellaren.Dragon
             get { return m_chargeAttackControlType; }
         }
 
-        public bool attackPressed { get { return IsActionPressed(AttackActionId); } }
-        public bool attackWasPressed { get { return WasActionPressed(AttackActionId); } }
-        public bool attackWasReleased { get { return IsActionReleased(AttackActionId); } }
-        public bool blockPressed { get { return IsActionPressed(BlockActionId); } }
-        public bool blockWasPressed { get { return WasActionPressed(BlockActionId); } }
-        public bool sprintPressed { get { return IsActionPressed(SprintActionId); } }
-        public bool sprintWasPressed { get { return WasActionPressed(SprintActionId); } }
-        public bool sprintWasReleased { get { return IsActionReleased(SprintActionId); } }
-        public bool interactWasPressed { get { return WasActionPressed(InteractActionId); } }
-        public bool pausePressed { get { return IsActionPressed(PauseActionId); } }
-        public bool pauseWasPressed { get { return WasActionPressed(PauseActionId); } }
-        public bool mapMenuWasPressed { get { return WasActionPressed(MapMenuActionId); } }
-        public bool switchPlayerWasPressed { get { return WasActionPressed(SwitchPlayerActionId); } }
-        public bool rollLeftWasPressed { get { return WasActionPressed(RollLeftActionId); } }
-        public bool rollRightWasPressed { get { return WasActionPressed(RollRightActionId); } }
-        public bool callAirstrikeWasPressed { get { return WasActionPressed(CallAirstrikeActionId); } }
-        public bool switchElementWasPressed { get { return WasActionPressed(SwitchElementActionId); } }
-        public bool reviveWasPressed { get { return WasActionPressed(ReviveActionId); } }
-        public bool quickHealWasPressed { get { return WasActionPressed(QuickHealActionId); } }
-        public bool takeOffWasPressed { get { return WasActionPressed(TakeOffActionId); } }
-        public bool returnToEntranceWasPressed { get { return WasActionPressed(ReturnToEntranceActionId); } }
-        public bool landDragonDungeonWasPressed { get { return WasActionPressed(LandDragonDungeonActionId); } }
-        public bool landDragonSafeAreaWasPressed { get { return WasActionPressed(LandDragonSafeAreaActionId); } }
-        public bool equipNowWasPressed { get { return WasActionPressed(EquipNowActionId); } }
-        public bool equipLaterWasPressed { get { return WasActionPressed(EquipLaterActionId); } }
-        public bool mapRecenterWasPressed { get { return WasActionPressed(MapRecenterActionId); } }
-        public bool mapToggleFastTravelWasPressed { get { return WasActionPressed(MapToggleFastTravelActionId); } }
-        public bool mapZoomInPressed { get { return IsActionPressed(MapZoomInActionId); } }
-        public bool mapZoomOutPressed { get { return IsActionPressed(MapZoomOutActionId); } }
-        public bool boostPressed { get { return IsActionPressed(BoostActionId); } }
-        public bool boostWasPressed { get { return WasActionPressed(BoostActionId); } }
-        public bool slowDownPressed { get { return IsActionPressed(SlowDownActionId); } }
-        public bool slowDownWasPressed { get { return WasActionPressed(SlowDownActionId); } }
+        public bool attackPressed { get { return IsActionPressed(RewiredConsts.Action.Attack); } }
+        public bool attackWasPressed { get { return WasActionPressed(RewiredConsts.Action.Attack); } }
+        public bool attackWasReleased { get { return IsActionReleased(RewiredConsts.Action.Attack); } }
+        public bool blockPressed { get { return IsActionPressed(RewiredConsts.Action.Block); } }
+        public bool blockWasPressed { get { return WasActionPressed(RewiredConsts.Action.Block); } }
+        public bool sprintPressed { get { return IsActionPressed(RewiredConsts.Action.Sprint); } }
+        public bool sprintWasPressed { get { return WasActionPressed(RewiredConsts.Action.Sprint); } }
+        public bool sprintWasReleased { get { return IsActionReleased(RewiredConsts.Action.Sprint); } }
+        public bool interactWasPressed { get { return WasActionPressed(RewiredConsts.Action.Interact); } }
+        public bool pausePressed { get { return IsActionPressed(RewiredConsts.Action.Pause); } }
+        public bool pauseWasPressed { get { return WasActionPressed(RewiredConsts.Action.Pause); } }
+        public bool mapMenuWasPressed { get { return WasActionPressed(RewiredConsts.Action.MapMenu); } }
+        public bool switchPlayerWasPressed { get { return WasActionPressed(RewiredConsts.Action.SwitchPlayer); } }
+        public bool rollLeftWasPressed { get { return WasActionPressed(RewiredConsts.Action.RollLeft); } }
+        public bool rollRightWasPressed { get { return WasActionPressed(RewiredConsts.Action.RollRight); } }
+        public bool callAirstrikeWasPressed { get { return WasActionPressed(RewiredConsts.Action.CallAirstrike); } }
+        public bool switchElementWasPressed { get { return WasActionPressed(RewiredConsts.Action.SwitchElement); } }
+        public bool reviveWasPressed { get { return WasActionPressed(RewiredConsts.Action.Revive); } }
+        public bool quickHealWasPressed { get { return WasActionPressed(RewiredConsts.Action.QuickHeal); } }
+        public bool takeOffWasPressed { get { return WasActionPressed(RewiredConsts.Action.TakeOff); } }
+        public bool returnToEntranceWasPressed { get { return WasActionPressed(RewiredConsts.Action.ReturnToEntrance); } }
+        public bool landDragonDungeonWasPressed { get { return WasActionPressed(RewiredConsts.Action.LandDragonDungeon); } }
+        public bool landDragonSafeAreaWasPressed { get { return WasActionPressed(RewiredConsts.Action.LandDragonSafeArea); } }
+        public bool equipNowWasPressed { get { return WasActionPressed(RewiredConsts.Action.EquipNow); } }
+        public bool equipLaterWasPressed { get { return WasActionPressed(RewiredConsts.Action.EquipLater); } }
+        public bool mapRecenterWasPressed { get { return WasActionPressed(RewiredConsts.Action.MapRecenter); } }
+        public bool mapToggleFastTravelWasPressed { get { return WasActionPressed(RewiredConsts.Action.MapToggleFastTravel); } }
+        public bool mapZoomInPressed { get { return IsActionPressed(RewiredConsts.Action.MapZoomIn); } }
+        public bool mapZoomOutPressed { get { return IsActionPressed(RewiredConsts.Action.MapZoomOut); } }
+        public bool boostPressed { get { return IsActionPressed(RewiredConsts.Action.Boost); } }
+        public bool boostWasPressed { get { return WasActionPressed(RewiredConsts.Action.Boost); } }
+        public bool slowDownPressed { get { return IsActionPressed(RewiredConsts.Action.SlowDown); } }
+        public bool slowDownWasPressed { get { return WasActionPressed(RewiredConsts.Action.SlowDown); } }
 
         public bool anyButtonPressed
         {
@@ -121,7 +91,7 @@ namespace Sellaren.Dragon
                 {
                     return 0.0f;
                 }
-                return m_mainPlayer.GetAxis(ScrollTerrorMailActionId);
+                return m_mainPlayer.GetAxis(RewiredConsts.Action.ScrollTerrorMail);
             }
         }
 
@@ -133,7 +103,7 @@ namespace Sellaren.Dragon
                 {
                     return Vector2.zero;
                 }
-                return m_mainPlayer.GetAxis2D(MapMoveHorizontalActionId, MapMoveVerticalActionId);
+                return m_mainPlayer.GetAxis2D(RewiredConsts.Action.MapMoveHorizontal, RewiredConsts.Action.MapMoveVertical);
             }
         }
 

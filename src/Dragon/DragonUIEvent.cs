@@ -8,7 +8,7 @@ namespace Sellaren.Dragon
 		/// <summary>
 		/// Shop purchases are confirmed by holding the confirm action.
 		/// </summary>
-		public const int ShopBuyButtonHeld = DragonInputManager.ConfirmActionId;
+		public const int ShopBuyButtonHeld = RewiredConsts.Action.Confirm;
 
 		public class ShowPopupDialogEvent : UIEventBase
 		{

@@ -191,7 +191,7 @@ namespace Sellaren.Dragon
             {
                 // Delegates are registered only if the hold registration succeeds, which stops
                 // duplicate handlers on repeated presses.
-                if (m_input.RegisterForButtonHold(m_input.takeOffWasPressed ? DragonInputManager.TakeOffActionId : DragonInputManager.ReturnToEntranceActionId))
+                if (m_input.RegisterForButtonHold(m_input.takeOffWasPressed ? RewiredConsts.Action.TakeOff : RewiredConsts.Action.ReturnToEntrance))
                 {
                     m_input.RegisterForDelegates(OnButtonPressHoldCompleteHandlerTakeOff, OnButtonPressHoldCancel);
                     Debug.Log("Pressed take off/return safe area");
@@ -303,7 +303,7 @@ namespace Sellaren.Dragon
         /// </summary>
         private void OnButtonPressHoldCompleteHandlerTakeOff(int actionID)
         {
-            if (actionID == DragonInputManager.TakeOffActionId || actionID == DragonInputManager.ReturnToEntranceActionId)
+            if (actionID == RewiredConsts.Action.TakeOff || actionID == RewiredConsts.Action.ReturnToEntrance)
             {
                 // Unregisters first so the handlers run once per completed hold.
                 m_input.UnregisterForDelegates(OnButtonPressHoldCompleteHandlerTakeOff, OnButtonPressHoldCancel);
