@@ -1,3 +1,4 @@
+using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
@@ -53,6 +54,76 @@ namespace Dragon.Tests
             Run(30);
             Fighters.Strike(hero);
             Assert.Equal(health, boss.CurrentHealth);
+        }
+
+        /// <summary>
+        /// A boss room as it runs: the room's spawner takes the chained boss dragon from the AI pool when enabled and
+        /// the room hands it to its interactions; the hero stepping on the room's switch breaks the boss's left chain
+        /// (chain hidden, its VFX on, the boss animator told), the right chain holds.
+        /// </summary>
+        [Fact]
+        public void TheRoomsSwitchBreaksAChainOfTheSpawnedBoss()
+        {
+            GameRig.Game();
+            Make<EventManager>();
+            AIStateMachineBodyBossDragon prefab = EnemyAITests.Enemy<AIStateMachineBodyBossDragon, BaseAISight>("Goregutter", Vector3.zero);
+            prefab.transform.SetParent(GameRig.PrefabRoot.transform, false);
+            Animator prefabAnimator = prefab.GetComponent<Animator>();
+            prefabAnimator.AddParameter("Boss Room Interaction 1", AnimatorControllerParameterType.Bool);
+            prefabAnimator.AddParameter("Chain Broke", AnimatorControllerParameterType.Trigger);
+            Set(prefab, "m_spawnType", AIPool.SpawnableType.CrimsonGoregutterBoss);
+            Set(prefab, "m_chainLeft", Child(prefab.gameObject, "ChainLeft"));
+            Set(prefab, "m_chainRight", Child(prefab.gameObject, "ChainRight"));
+            Set(prefab, "m_specialVFXs", new[] { Child(prefab.gameObject, "VFX_ChainLeft"), Child(prefab.gameObject, "VFX_ChainRight") });
+            prefab.gameObject.SetActive(true);
+            Make<AIPool>("[AIPool]");
+            var collection = new GameObject("AIPoolCollection");
+            collection.SetActive(false);
+            collection.AddComponent<AIPoolCollection>().Entries = new[]
+            {
+                new AIPoolObject { type = AIPool.SpawnableType.CrimsonGoregutterBoss, defaultPrefab = prefab, startingPoolSize = 1 },
+            };
+            collection.SetActive(true);
+
+            var room = new GameObject("BossRoom");
+            room.SetActive(false);
+            AISpawner spawner = Child(room, "BossSpawner").AddComponent<AISpawner>();
+            spawner.maxRandomSpawnOffset = Vector3.zero;
+            Set(spawner, "m_spawnSettings", new AISpawnSettings { count = 1 });
+            Set(spawner, "m_spawnType", AIPool.SpawnableType.CrimsonGoregutterBoss);
+            Set(spawner, "m_spawnTrigger", AISpawner.SpawnTrigger.OnEnable);
+            var breakLeft = Child(room, "BreakChainLeft").AddComponent<BreakChainInteraction>();
+            var interactions = room.AddComponent<BossRoomInteractions>();
+            Set(interactions, "m_bossSpawner", spawner);
+            Set(interactions, "m_interactions", new BossRoomInteraction[] { breakLeft });
+            GameObject lever = Child(room, "ChainSwitch");
+            lever.transform.position = new Vector3(8f, 0f, 0f);
+            lever.AddComponent<BoxCollider>().isTrigger = true;
+            var onSwitch = lever.AddComponent<TriggerBossInteractionEvent>();
+            Set(onSwitch, "m_interactionHandler", interactions);
+            lever.AddComponent<EventTrigger>().handlers.Add(onSwitch);
+            var hero = new GameObject("Hero");
+            hero.AddComponent<BoxCollider>();
+            hero.AddComponent<Rigidbody>().isKinematic = true;
+            hero.transform.position = new Vector3(-20f, 0f, 0f);
+            room.SetActive(true);
+            Run(5);
+
+            var boss = (AIStateMachineBodyBossDragon)Assert.Single(AISpawner.GetLiveSpawnables());
+            Assert.NotSame(prefab, boss);
+            Assert.True(boss.gameObject.activeSelf);
+            GameObject chainLeft = Get<GameObject>(boss, "m_chainLeft");
+            GameObject chainRight = Get<GameObject>(boss, "m_chainRight");
+            Assert.True(chainLeft.activeSelf);
+            Assert.False(boss.GetBossRoomInteractionBool(0));
+
+            hero.transform.position = lever.transform.position;
+            Run(3);
+            Assert.False(chainLeft.activeSelf);
+            Assert.True(chainRight.activeSelf);
+            Assert.True(Get<GameObject[]>(boss, "m_specialVFXs")[0].activeSelf);
+            Assert.True(boss.GetBossRoomInteractionBool(0));
+            Assert.True(boss.GetComponent<Animator>().GetBool("Chain Broke"));
         }
 
         private static PoisonVial Vial(DragonBossCombatHandler boss, Vector3 position)
