@@ -38,8 +38,8 @@ public static class RewiredConsts
         public const int LookVertical = 29;
         public const int MapZoomOut = 30;
         public const int Boost = 31;
-        public const int LandDragonDungeon = 32;
-        public const int LandDragonSafeArea = 33;
+        public const int LandDragonSafeArea = 32;
+        public const int LandDragonDungeon = 33;
         public const int SlowDown = 34;
         public const int MenuDPadHorizontal = 35;
         public const int MenuDPadVertical = 36;
