@@ -84,6 +84,21 @@ namespace Rewired
                 return joystick;
             }
 
+            /// <summary>Unplugs a joystick and raises ControllerDisconnectedEvent; players keep it until the game removes it.</summary>
+            public void DisconnectJoystick(Joystick joystick)
+            {
+                if (!m_joysticks.Remove(joystick))
+                {
+                    return;
+                }
+                joystick.m_isConnected = false;
+                if (m_lastActiveController == joystick)
+                {
+                    m_lastActiveController = null;
+                }
+                RaiseDisconnected(joystick);
+            }
+
             internal void Reset()
             {
                 m_keyboard = new Keyboard();

@@ -84,6 +84,15 @@ namespace Rewired
             }
         }
 
+        internal static void RaiseDisconnected(Controller controller)
+        {
+            Action<ControllerStatusChangedEventArgs> handler = ControllerDisconnectedEvent;
+            if (handler != null)
+            {
+                handler(new ControllerStatusChangedEventArgs(controller.name, controller.id, controller.type));
+            }
+        }
+
         public class PlayerHelper
         {
             public IList<Player> GetPlayers(bool includeSystemPlayer)
