@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
+using UnityEngine;
 using Xunit;
 
 namespace Dragon.Tests
@@ -60,6 +62,36 @@ namespace Dragon.Tests
             Run(3);
             Assert.Equal(new[] { "cancel " + RewiredConsts.Action.TakeOff }, heard);
             Assert.False(input.RegisterForButtonHold(RewiredConsts.Action.TakeOff));
+        }
+
+        [Fact]
+        public void UnpluggingTheOnlyPadPausesBehindTheNoControllerScreenAndPluggingItBackInResumes()
+        {
+            var (input, pad) = GameRig.InputWithPad();
+            // A console player: Rewired gives it no keyboard or mouse, so its pads are its only controllers.
+            ReInput.players.GetPlayers(false)[0].controllers.hasKeyboard = false;
+            ReInput.players.GetPlayers(false)[0].controllers.hasMouse = false;
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
+            Make<MenuManager>();
+            Run(2);
+
+            ReInput.controllers.DisconnectJoystick(pad);
+            Run(2);
+            Assert.True(game.IsPaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(input.IsNoControllerShowing());
+            Assert.False(input.inputEnabled);
+            Assert.False(input.IsAnyControllerConnected());
+
+            // Plugged back in, the screen stays until the pad is used; then it closes and the game runs again.
+            Joystick again = ReInput.controllers.ConnectJoystick(pad.name, pad.hardwareTypeGuid, true);
+            Assert.True(input.IsNoControllerShowing());
+            again.Press(RewiredConsts.Action.Confirm);
+            Assert.True(RunUntil(() => !input.IsNoControllerShowing(), 5), GameRig.Errors);
+            Assert.False(game.IsPaused);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(input.inputEnabled);
         }
     }
 }
