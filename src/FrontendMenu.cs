@@ -38,6 +38,13 @@ namespace Sellaren
 		}
 
 		/// <summary>
+		/// MenuManager updates the current menu; a menu is not updated on its own.
+		/// </summary>
+		protected override void Update()
+		{
+		}
+
+		/// <summary>
 		/// Called once by MenuManager right after the menu object is created or registered.
 		/// </summary>
 		public virtual void OnMenuInstantiated()
@@ -169,24 +176,11 @@ namespace Sellaren
 		}
 
 		/// <summary>
-		/// Runs the first active global action bound to the input action of the event.
+		/// Input actions the top menu receives. A menu runs its global actions itself from
+		/// DoUpdate, as the game's menus do, so the base has nothing to add.
 		/// </summary>
 		protected virtual void OnInputAction(InputActionEventData inputEvent)
 		{
-			if (inputEvent == null || m_closing || !m_isActive)
-			{
-				return;
-			}
-
-			for (int i = 0; i < globalActionDefinitions.Count; i++)
-			{
-				MenuActionDef actionDef = globalActionDefinitions[i];
-				if (actionDef.active && (int)actionDef.inputActionTagIndex == inputEvent.actionId)
-				{
-					ExecuteMenuAction(actionDef.menuAction);
-					return;
-				}
-			}
 		}
 
 		/// <summary>

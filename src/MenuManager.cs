@@ -65,6 +65,21 @@ namespace Sellaren
 			}
 		}
 
+		/// <summary>
+		/// Only the current menu is updated: a menu under it, such as the HUD under the pause menu,
+		/// takes no input until it is on top again.
+		/// </summary>
+		public override void DoUpdate()
+		{
+			base.DoUpdate();
+
+			FrontendMenu current = CurrentMenu;
+			if (current != null)
+			{
+				current.DoUpdate();
+			}
+		}
+
 		public FrontendMenu GetMenu(Type menuType)
 		{
 			FrontendMenu menu;

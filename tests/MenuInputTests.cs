@@ -27,16 +27,39 @@ namespace Dragon.Tests
         }
 
         [Fact]
-        public void APadPressReachesTheTopMenuAsItsInputAction()
+        public void APadPressActsOnTheTopMenuOnly()
         {
             var (_, pad) = GameRig.InputWithPad();
             GameRig.Game();
-            MenuManager menus = Menus<GobbersShop>(shop => Set(shop, "globalActionDefinitions", new List<MenuActionDef>
+            MenuManager menus = Menus<GobbersShop>(shop =>
             {
-                new MenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Confirm), menuAction = (MenuActionType)GobbersShop.GobbersShopMenuAction.Close },
-            }));
+                Set(shop, "globalActionDefinitions", new List<MenuActionDef>
+                {
+                    new MenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Confirm), menuAction = (MenuActionType)GobbersShop.GobbersShopMenuAction.Close },
+                });
+                GameObject astrid = new GameObject("AstridsShop");
+                astrid.transform.SetParent(shop.transform.parent, false);
+                Set(astrid.AddComponent<AstridsShop>(), "globalActionDefinitions", new List<MenuActionDef>
+                {
+                    new MenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Cancel), menuAction = (MenuActionType)AstridsShop.AstridsShopMenuAction.Close },
+                });
+                astrid.SetActive(false);
+            });
+            menus.PushMenu(typeof(AstridsShop));
+            Run(2);
+
+            pad.Press(RewiredConsts.Action.Confirm);
+            Run(3);
+            Assert.IsType<AstridsShop>(menus.CurrentMenu);
+            Assert.True(menus.IsInMenuStack(typeof(GobbersShop)), GameRig.Errors);
+
+            pad.Release(RewiredConsts.Action.Confirm);
+            pad.Press(RewiredConsts.Action.Cancel);
+            Run(3);
             Assert.IsType<GobbersShop>(menus.CurrentMenu);
 
+            pad.Release(RewiredConsts.Action.Cancel);
+            Run(2);
             pad.Press(RewiredConsts.Action.Confirm);
             Assert.True(RunUntil(() => menus.CurrentMenu == null, 3), GameRig.Errors);
         }

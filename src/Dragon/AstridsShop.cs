@@ -20,6 +20,18 @@ namespace Sellaren.Dragon
 			return typeof(AstridsShopMenuAction);
 		}
 
+		public override void DoUpdate()
+		{
+			base.DoUpdate();
+			for (int i = 0; i < globalActionDefinitions.Count; i++)
+			{
+				if (globalActionDefinitions[i].active && DragonGlobalAccessor.DragonInputManager.WasActionPressed((int)globalActionDefinitions[i].inputActionTagIndex))
+				{
+					ExecuteMenuAction(globalActionDefinitions[i].menuAction);
+				}
+			}
+		}
+
 		protected override void ExecuteMenuAction(MenuActionType actionType)
 		{
 			if ((AstridsShopMenuAction)actionType == AstridsShopMenuAction.Close)
