@@ -1,3 +1,4 @@
+using System.Reflection;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
@@ -87,6 +88,78 @@ namespace Dragon.Tests
             Run(100);
             Assert.Equal(1f, human.GetComponent<CharacterStatus>().GetModifier(ItemBonusStat.MovementSpeed));
             Assert.Equal(1f, dragon.GetComponent<CharacterStatus>().GetModifier(ItemBonusStat.MovementSpeed));
+        }
+
+        /// <summary>
+        /// A trapper's spawner places a caltrop from the AI pool at its spot; it arms after a moment, and the hero who
+        /// walks onto it takes its damage once. The caltrop goes back to the pool (the trapper hears of it a frame
+        /// later), and the next trap placed is that same caltrop.
+        /// </summary>
+        [Fact]
+        public void ACaltropFromThePoolHurtsTheHeroWhoStepsOnItOnceAndGoesBackToThePool()
+        {
+            var (game, pad) = Heroes.Game();
+            var (human, _) = Heroes.Spawn(game, Vector3.zero, new Vector3(-4f, 0f, 0f));
+
+            GameObject prefab = Child(GameRig.PrefabRoot, "Caltrop", typeof(Rigidbody), typeof(SphereCollider));
+            Mine mine = prefab.AddComponent<Mine>();
+            GameObject trigger = Child(prefab, "Damage", typeof(SphereCollider));
+            SphereCollider dmgCollider = trigger.GetComponent<SphereCollider>();
+            dmgCollider.isTrigger = true;
+            dmgCollider.radius = 0.5f;
+            MineReaction reaction = trigger.AddComponent<MineReaction>();
+            MineStats stats = ScriptableObject.CreateInstance<MineStats>();
+            stats.baseDamage = 3;
+            FieldInfo triggerInfo = FindField(typeof(MineStats), "m_triggerInfo");
+            triggerInfo.SetValue(stats, System.Activator.CreateInstance(triggerInfo.FieldType, true));
+            Set(reaction, "m_stats", stats);
+            Set(reaction, "m_mine", mine);
+            Set(mine, "m_reaction", reaction);
+            Set(mine, "dmgCollider", dmgCollider);
+            Set(mine, "m_spawnType", AIPool.SpawnableType.Caltrop);
+
+            AIPool pool = Make<AIPool>("[AIPool]");
+            var collection = new GameObject("AIPoolCollection");
+            collection.SetActive(false);
+            collection.AddComponent<AIPoolCollection>().Entries = new[]
+            {
+                new AIPoolObject { type = AIPool.SpawnableType.Caltrop, defaultPrefab = mine, startingPoolSize = 1 },
+            };
+            collection.SetActive(true);
+
+            var trapperGo = new GameObject("Trapper");
+            trapperGo.transform.position = new Vector3(6f, 0f, 3f);
+            TrapSpawner spawner = trapperGo.AddComponent<TrapSpawner>();
+            GameObject spot = Child(trapperGo, "TrapSpot");
+            spot.transform.position = new Vector3(0f, 0f, 3f);
+            Set(spawner, "m_endPos", spot.transform);
+            spawner.SpawnType = AIPool.SpawnableType.Caltrop;
+            ISpawnable relayed = null;
+            spawner.OnCanRespawn += (spawnable, type) => relayed = spawnable;
+
+            spawner.SpawnTrap(null);
+            Mine caltrop = pool.GetComponentInChildren<Mine>();
+            Assert.True(caltrop.gameObject.activeSelf);
+            Assert.Equal(new Vector3(0f, 0f, 3f), caltrop.transform.position);
+            Run(30);
+            CombatHandler health = human.GetCombatHandler();
+            Assert.Equal(12, health.CurrentHealth);
+
+            pad.SetAxis(RewiredConsts.Action.MoveVertical, -1f);
+            Assert.True(RunUntil(() => health.CurrentHealth < 12, 60), GameRig.Errors);
+            pad.SetAxis(RewiredConsts.Action.MoveVertical, 0f);
+            Assert.Equal(9, health.CurrentHealth);
+            Assert.False(caltrop.gameObject.activeSelf);
+            Assert.Same(pool.transform, caltrop.transform.parent);
+            Assert.Null(relayed);
+            Run(1);
+            Assert.Same(caltrop, relayed);
+            Run(30);
+            Assert.Equal(9, health.CurrentHealth);
+
+            spawner.SpawnTrap(null);
+            Assert.True(caltrop.gameObject.activeSelf);
+            Assert.Single(pool.GetComponentsInChildren<Mine>(true));
         }
     }
 }
