@@ -1,6 +1,10 @@
+using System.IO;
+using Sellaren;
 using Sellaren.Dragon;
+using TMPro;
 using UnityEngine;
 using Xunit;
+using EventTrigger = Sellaren.EventTrigger;
 
 namespace Dragon.Tests
 {
@@ -49,6 +53,108 @@ namespace Dragon.Tests
 
             progress.ResetRegionsVisited();
             Assert.False(camp.CheckToUnlock());
+        }
+
+        /// <summary>
+        /// The hero walks into an objective's trigger volume: the objective is saved as completed, and once the HUD
+        /// is back (as after the dialogue) the objectives banner names the next objective after its delay, with the
+        /// map hint, then hides; the same objective is not announced twice. The map's objective panel names it too.
+        /// </summary>
+        [Fact]
+        public void CompletingAnObjectiveSavesItAndTheHudBannerAndTheMapNameTheNextObjective()
+        {
+            GameRig.Input();
+            Make<Sellaren.EventManager>();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
+            game.SetCurrentSaveSlot(0);
+            Set(game, "m_gameState", GameState.Exploration);
+            Make<DragonGameUIManager>("[GameUI]");
+
+            // The dialogue executor (the banner waits for dialogues) with its two dialogue boxes.
+            var executorObject = new GameObject("[DialogueExecutor]");
+            executorObject.SetActive(false);
+            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
+            foreach (string field in new[] { "m_dialoguePrefab", "m_tutorialBoardPrefab" })
+            {
+                GameObject box = new GameObject(field);
+                box.transform.SetParent(GameRig.PrefabRoot.transform, false);
+                DialogueUI ui = box.AddComponent<DialogueUI>();
+                Set(ui, "m_box", Child(box, "Box"));
+                DialogueTextTyper typer = Child(box, "Text", typeof(TextMeshProUGUI)).AddComponent<DialogueTextTyper>();
+                Set(typer, "m_text", typer.GetComponent<TextMeshProUGUI>());
+                Set(ui, "m_typer", typer);
+                Set(executor, field, box);
+            }
+            Set(executor, "m_dialogueLocator", executorObject.transform);
+            executorObject.SetActive(true);
+
+            MenuInputTests.Menus<HUDManager>(hud =>
+            {
+                foreach (string field in new[] { "m_dragonstrikeIcon", "m_elementDisplayObject", "m_weaponDisplayObject" })
+                {
+                    Set(hud, field, Child(hud.gameObject, field));
+                }
+            });
+
+            // The objectives banner the banner manager holds, and the map's objective panel.
+            var bannerObject = new GameObject("ObjectivesBanner");
+            bannerObject.SetActive(false);
+            ObjectiveManager objectives = bannerObject.AddComponent<ObjectiveManager>();
+            Animator animator = bannerObject.AddComponent<Animator>();
+            Set(objectives, "m_ObjectivesBannerAnimator", animator);
+            TextMeshProUGUI bannerText = Child(bannerObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            Set(objectives, "m_ObjectivesBannerText", bannerText);
+            GameObject mapHint = Child(bannerObject, "MapHint");
+            mapHint.SetActive(false);
+            Set(objectives, "m_mapHint", mapHint);
+            Set(objectives, "TimeToDisplayObjectivesBanner", 3f);
+            bannerObject.SetActive(true);
+            var mapPanel = new GameObject("MapObjective");
+            mapPanel.SetActive(false);
+            MapObjectiveManager mapObjective = mapPanel.AddComponent<MapObjectiveManager>();
+            TextMeshProUGUI mapText = mapPanel.AddComponent<TextMeshProUGUI>();
+            Set(mapObjective, "m_ObjectivesBannerText", mapText);
+            mapPanel.SetActive(true);
+
+            // The tutorial's end: a trigger volume handing the hero to the objective event.
+            var volumeObject = new GameObject("TutorialComplete");
+            volumeObject.SetActive(false);
+            DungeonCompleteEvent complete = volumeObject.AddComponent<DungeonCompleteEvent>();
+            Set(complete, "m_DungeonCompleted", PlayerProgress.ObjectiveCompleted.Tutorial);
+            BoxCollider volume = volumeObject.AddComponent<BoxCollider>();
+            volume.isTrigger = true;
+            volume.size = new Vector3(4f, 4f, 4f);
+            volumeObject.AddComponent<EventTrigger>().handlers.Add(complete);
+            volumeObject.SetActive(true);
+            GameObject hero = new GameObject("Hero");
+            hero.AddComponent<BoxCollider>();
+            hero.AddComponent<Rigidbody>().isKinematic = true;
+            hero.transform.position = new Vector3(20f, 0f, 0f);
+            // Meanwhile the banner's first showing times out, as it does once the HUD is up.
+            Run(200);
+            hero.transform.position = Vector3.zero;
+            Run(5);
+
+            Assert.Equal(PlayerProgress.ObjectiveCompleted.Tutorial, DragonGlobalAccessor.PlayerProgress.GetLastObjectiveCompleted());
+            Assert.Contains("\"m_lastObjectiveCompleted\": 1,", File.ReadAllText(Path.Combine(DataPath, "storageslot0.dat")));
+
+            DragonGlobalAccessor.DragonGameUIManager.ShowObjectives();
+            Run(90);
+            Assert.False(animator.GetBool("ShowBanner"));
+            Run(40);
+            Assert.True(animator.GetBool("ShowBanner"), GameRig.Errors);
+            Assert.Equal("Find the way into the dungeon", bannerText.text);
+            Assert.True(mapHint.activeSelf);
+            Run(200);
+            Assert.False(animator.GetBool("ShowBanner"));
+
+            DragonGlobalAccessor.DragonGameUIManager.ShowObjectives();
+            Run(200);
+            Assert.False(animator.GetBool("ShowBanner"));
+
+            mapObjective.SetValues();
+            Assert.Equal("Find the way into the dungeon", mapText.text);
         }
     }
 }
