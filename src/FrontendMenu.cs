@@ -129,6 +129,13 @@ namespace Sellaren
 
 		public virtual void OnGotFocus()
 		{
+			// A hidden menu given the focus, such as the mail a terror mail display shows, is opened.
+			if (!gameObject.activeSelf)
+			{
+				OpenMenu(false);
+				return;
+			}
+
 			SetMenuActive(true, true);
 			OnAvailableInputActionsUpdated();
 		}
