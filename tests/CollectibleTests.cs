@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using Sellaren;
 using Sellaren.Dragon;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using EventTrigger = Sellaren.EventTrigger;
 
 namespace Dragon.Tests
 {
@@ -51,6 +54,118 @@ namespace Dragon.Tests
             Assert.Equal(BinaryGatedAction.BinaryState.Triggered, freed.CurrentState);
             Assert.True(freed.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Anim_Cage_Opened"));
             Assert.Equal(BinaryGatedAction.BinaryState.Untriggered, shut.CurrentState);
+        }
+
+        [Fact]
+        public void ATerrorMailPickupRecordsTheMailShowsItAndRunsItsCloseEventsOnConfirm()
+        {
+            var (_, pad) = GameRig.InputWithPad();
+            DragonGame game = GameRig.NewGame();
+            Make<EventManager>();
+
+            // The HUD's input bar, which the mail fills with its buttons.
+            var barGo = new GameObject("InputBar");
+            barGo.SetActive(false);
+            InputBar bar = barGo.AddComponent<InputBar>();
+            Set(bar, "m_buttonsContainer", Child(barGo, "Buttons").transform);
+            Child(Get<Transform>(bar, "m_buttonsContainer").gameObject, "Frame");
+            Set(bar, "m_buttonTags", new List<InputActionTagIndex>());
+            barGo.SetActive(true);
+
+            // The terror mail prefab: the scroll's animator, images, text and sounds.
+            GameObject mailPrefab = Child(GameRig.PrefabRoot, "TerrorMail");
+            Animator scroll = mailPrefab.AddComponent<Animator>();
+            scroll.AddState("TerrorMailScroll_idle");
+            TerrorMail mailFields = mailPrefab.AddComponent<TerrorMail>();
+            Set(mailFields, "m_mailAnimator", scroll);
+            foreach (string image in new[] { "m_fullPortraitCentred", "m_fullPortraitLeft", "m_fullPortraitRight", "m_scrollClosed", "m_scrollOpening", "m_scrollFullyOpen", "m_scrollTopFold", "m_scrollBottomFold", "m_eirDiagrams" })
+            {
+                Set(mailFields, image, Child(mailPrefab, image, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            }
+            Set(mailFields, "m_text", Child(mailPrefab, "Text", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(mailFields, "m_sndOpenMail", Sound(mailPrefab, "UI/TerrorMail/Open"));
+            Set(mailFields, "m_sndCloseMail", Sound(mailPrefab, "UI/TerrorMail/Close"));
+            Set(mailFields, "m_voxTerrorMailGreeting", Sound(mailPrefab, "VO/Greeting"));
+
+            Sprite grimmel = new Sprite { name = "Grimmel" };
+            TerrorMailLibrary library = ScriptableObject.CreateInstance<TerrorMailLibrary>();
+            Set(library, "m_mailData", new[]
+            {
+                new TerrorMailData { TextID = "TID_TM_1_TEXT", Sender = TerrorMailData.TerrorMailSender.Hiccup },
+                new TerrorMailData { TextID = "TID_TM_2_TEXT", Sender = TerrorMailData.TerrorMailSender.Hiccup },
+                new TerrorMailData { TextID = "TID_TM_3_TEXT", Sender = TerrorMailData.TerrorMailSender.Grimmel, Style = TerrorMailData.TerrorMailStyle.Grimmel },
+            });
+            Set(library, "m_mailStyles", new[]
+            {
+                new TerrorMailStyleData { Style = TerrorMailData.TerrorMailStyle.Regular, ScrollFullyOpen = new Sprite { rect = new Rect(0f, 0f, 600f, 900f) } },
+                new TerrorMailStyleData { Style = TerrorMailData.TerrorMailStyle.Grimmel, ScrollFullyOpen = new Sprite { rect = new Rect(0f, 0f, 600f, 900f) } },
+            });
+            Set(library, "m_mailSenders", new[]
+            {
+                new TerrorMailSenderData { Sender = TerrorMailData.TerrorMailSender.Hiccup, LargePortrait = new Sprite { name = "Hiccup" } },
+                new TerrorMailSenderData { Sender = TerrorMailData.TerrorMailSender.Grimmel, LargePortrait = grimmel, VoxGreeting = "VO/Grimmel/Greeting" },
+            });
+
+            // The UI's menus with the terror mail display among them.
+            var menusGo = new GameObject("[Menus]");
+            menusGo.SetActive(false);
+            var displayGo = new GameObject("TerrorMailDisplay");
+            displayGo.transform.SetParent(menusGo.transform, false);
+            TerrorMailDisplay display = displayGo.AddComponent<TerrorMailDisplay>();
+            Set(display, "m_terrorMailLibrary", library);
+            Set(display, "m_terrorMailPrefab", mailFields);
+            displayGo.SetActive(false);
+            MenuManager menus = menusGo.AddComponent<MenuManager>();
+            menusGo.SetActive(true);
+
+            // A gate the level opens once the mail is closed.
+            var gate = new GameObject("Gate");
+            gate.AddComponent<Animator>();
+            SetAnimatorTriggerEvent openGate = gate.AddComponent<SetAnimatorTriggerEvent>();
+            openGate.triggerName = "Open";
+
+            // The mail's pickup volume, and the hero walking into it.
+            var volumeGo = new GameObject("TerrorMailPickup");
+            volumeGo.SetActive(false);
+            TriggerTerrorMailEvent mailEvent = volumeGo.AddComponent<TriggerTerrorMailEvent>();
+            Set(mailEvent, "m_terrorMailID", TriggerTerrorMailEvent.TerrorMailID.TID_TM_3_HH_Boss);
+            Set(mailEvent, "m_onTerrorMailClosed", new List<TimedEvent.TimedTrigger> { new TimedEvent.TimedTrigger { time = 0f, handler = openGate } });
+            BoxCollider volume = volumeGo.AddComponent<BoxCollider>();
+            volume.isTrigger = true;
+            volume.size = new Vector3(2f, 2f, 2f);
+            volumeGo.AddComponent<EventTrigger>().handlers.Add(mailEvent);
+            volumeGo.SetActive(true);
+            var hero = new GameObject("Hero");
+            hero.AddComponent<BoxCollider>();
+            hero.AddComponent<Rigidbody>().isKinematic = true;
+            hero.transform.position = new Vector3(20f, 0f, 0f);
+            Run(5);
+            Assert.False(game.playerProgress.HasFoundAnyTerrorMail());
+
+            hero.transform.position = Vector3.zero;
+            Run(5);
+            Assert.True(game.playerProgress.HasPlayerGotTerrorMail(2), GameRig.Errors);
+            Assert.Equal(1, game.playerProgress.NumTerrorMailsFound());
+            Assert.Same(display, menus.CurrentMenu);
+            TerrorMail mail = display.GetComponentInChildren<TerrorMail>(true);
+            Assert.True(mail.gameObject.activeInHierarchy);
+            Assert.Equal("TID_TM_3_TEXT", Get<TextMeshProUGUI>(mail, "m_text").text);
+            Assert.Same(grimmel, Get<Image>(mail, "m_fullPortraitCentred").sprite);
+            Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/TerrorMail/Open");
+            Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "VO/Grimmel/Greeting");
+            Assert.False(gate.GetComponent<Animator>().GetBool("Open"));
+
+            pad.Press(RewiredConsts.Action.Confirm);
+            Run(2);
+            pad.Release(RewiredConsts.Action.Confirm);
+            Assert.True(mail.GetComponent<Animator>().GetBool("Hide"));
+            Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/TerrorMail/Close");
+            Assert.True(RunUntil(() => menus.CurrentMenu == null, 90), GameRig.Errors);
+            Run(2);
+            Assert.False(mail.gameObject.activeSelf);
+            Assert.True(gate.GetComponent<Animator>().GetBool("Open"));
+            // Found, not read: the pause menu's mail page marks it read when the player opens it there.
+            Assert.False(game.playerProgress.HasPlayerReadTerrorMail(2));
         }
     }
 }
