@@ -167,5 +167,49 @@ namespace Dragon.Tests
             // Found, not read: the pause menu's mail page marks it read when the player opens it there.
             Assert.False(game.playerProgress.HasPlayerReadTerrorMail(2));
         }
+
+        [Fact]
+        public void AnEvolveEventMovesTheDragonToItsNextStageAndSwapsInThatStagesDragonWhereTheOldOneStood()
+        {
+            var (game, _) = Heroes.Game();
+            GameObject broadWing = Object.Instantiate(Get<GameObject>(game, "m_babyDragonPlayerPrefab"), GameRig.PrefabRoot.transform);
+            broadWing.name = "BroadWingDragon";
+            Set(game, "m_broadWingDragonPlayerPrefab", broadWing);
+            Make<EventManager>();
+            CameraTests.CameraRig();
+            // The dialogue executor, which takes the new dragon into the running dialogue, with its two dialogue boxes.
+            var executorObject = new GameObject("[DialogueExecutor]");
+            executorObject.SetActive(false);
+            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
+            foreach (string field in new[] { "m_dialoguePrefab", "m_tutorialBoardPrefab" })
+            {
+                GameObject box = Child(GameRig.PrefabRoot, field);
+                DialogueUI ui = box.AddComponent<DialogueUI>();
+                Set(ui, "m_box", Child(box, "Box"));
+                DialogueTextTyper typer = Child(box, "Text", typeof(TextMeshProUGUI)).AddComponent<DialogueTextTyper>();
+                Set(typer, "m_text", typer.GetComponent<TextMeshProUGUI>());
+                Set(ui, "m_typer", typer);
+                Set(executor, field, box);
+            }
+            Set(executor, "m_dialogueLocator", executorObject.transform);
+            executorObject.SetActive(true);
+            var (_, baby) = Heroes.Spawn(game, Vector3.zero, new Vector3(3f, 0f, 1f));
+            DragonEvolveEvent evolve = Make<DragonEvolveEvent>();
+            Set(evolve, "m_DragonStage", DragonStage.BroadWing);
+            DragonStage changedTo = DragonStage.Baby;
+            game.playerProgress.OnDragonStageChanged += stage => changedTo = stage;
+
+            evolve.Trigger(null, evolve.gameObject);
+            Assert.Equal(DragonStage.BroadWing, game.playerProgress.GetCurrentDragonStage());
+            Assert.Equal(DragonStage.BroadWing, changedTo);
+            Assert.True(RunUntil(() => game.GetExplorationPlayerOfType(ExplorationCharacterType.Dragon) != baby, 10), GameRig.Errors);
+            Run(2);
+
+            Player dragon = game.GetExplorationPlayerOfType(ExplorationCharacterType.Dragon);
+            Assert.True(baby == null);
+            Assert.StartsWith("BroadWingDragon", dragon.name);
+            Assert.Equal(new Vector3(3f, 0f, 1f), dragon.transform.position);
+            Assert.True(string.IsNullOrEmpty(GameRig.Errors), GameRig.Errors);
+        }
     }
 }
