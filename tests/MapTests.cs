@@ -1,5 +1,4 @@
 using System.IO;
-using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,4 @@
 // Stand-in for the Rewired input package: Rewired.Player. Reads actions from the controllers assigned to it (see Controller); an action bound in the player's controller maps only reads through an enabled map.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Rewired

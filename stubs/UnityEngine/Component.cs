@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: UnityEngine.Component.
-using System;
 
 namespace UnityEngine
 {

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.GameObject (components, active state, tag, layer, Find, SendMessage) and UnityEngine.SendMessageOptions.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
