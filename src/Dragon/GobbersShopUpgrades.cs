@@ -185,6 +185,7 @@ namespace Sellaren.Dragon
             // Raises the level by one, for example from 1 to 2; CanBuySelectedItem guarded against
             // going past 3.
             DragonGlobalAccessor.PlayerProgress.SetWeaponLevel(l_weaponType, DragonGlobalAccessor.PlayerProgress.GetWeaponLevel(l_weaponType) + 1);
+            // These extra arguments differ from the crafting shop's SpendResources call.
             DragonGlobalAccessor.PlayerProgress.SpendResources(l_itemInfo.Cost,true,false);
 
             ((WeaponUpgradeDetails)m_currentItem).Upgrade();

@@ -13,4 +13,12 @@ namespace Sellaren.Dragon
     /// </summary>
     [System.Serializable]
     public class LevelBoundsReference : ScriptableReference<LevelBounds, LevelBoundsVariable> { }
+
+    /// <summary>
+    /// The playable area of a level, shared through a LevelBoundsVariable.
+    /// </summary>
+    [System.Serializable]
+    public class LevelBounds
+    {
+    }
 }
