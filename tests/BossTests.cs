@@ -102,10 +102,7 @@ namespace Dragon.Tests
             var onSwitch = lever.AddComponent<TriggerBossInteractionEvent>();
             Set(onSwitch, "m_interactionHandler", interactions);
             lever.AddComponent<EventTrigger>().handlers.Add(onSwitch);
-            var hero = new GameObject("Hero");
-            hero.AddComponent<BoxCollider>();
-            hero.AddComponent<Rigidbody>().isKinematic = true;
-            hero.transform.position = new Vector3(-20f, 0f, 0f);
+            var hero = Walker(new Vector3(-20f, 0f, 0f));
             room.SetActive(true);
             Run(5);
 

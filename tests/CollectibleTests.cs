@@ -130,15 +130,9 @@ namespace Dragon.Tests
             TriggerTerrorMailEvent mailEvent = volumeGo.AddComponent<TriggerTerrorMailEvent>();
             Set(mailEvent, "m_terrorMailID", TriggerTerrorMailEvent.TerrorMailID.TID_TM_3_HH_Boss);
             Set(mailEvent, "m_onTerrorMailClosed", new List<TimedEvent.TimedTrigger> { new TimedEvent.TimedTrigger { time = 0f, handler = openGate } });
-            BoxCollider volume = volumeGo.AddComponent<BoxCollider>();
-            volume.isTrigger = true;
-            volume.size = new Vector3(2f, 2f, 2f);
-            volumeGo.AddComponent<EventTrigger>().handlers.Add(mailEvent);
+            Volume(volumeGo, new Vector3(2f, 2f, 2f), mailEvent);
             volumeGo.SetActive(true);
-            var hero = new GameObject("Hero");
-            hero.AddComponent<BoxCollider>();
-            hero.AddComponent<Rigidbody>().isKinematic = true;
-            hero.transform.position = new Vector3(20f, 0f, 0f);
+            var hero = Walker(new Vector3(20f, 0f, 0f));
             Run(5);
             Assert.False(game.playerProgress.HasFoundAnyTerrorMail());
 

@@ -110,16 +110,10 @@ namespace Dragon.Tests
             Set(spawner, "m_spawnTrigger", AISpawner.SpawnTrigger.OnTriggerEvent);
             Set(spawner, "m_respawn", true);
             Set(spawner, "m_spawnProfile", new SpawnProfileEntry[0]);
-            BoxCollider volume = spawnerObject.AddComponent<BoxCollider>();
-            volume.isTrigger = true;
-            volume.size = new Vector3(6f, 4f, 6f);
-            spawnerObject.AddComponent<EventTrigger>().handlers.Add(spawner);
+            Volume(spawnerObject, new Vector3(6f, 4f, 6f), spawner);
             spawnerObject.SetActive(true);
 
-            var hero = new GameObject("Hero");
-            hero.AddComponent<BoxCollider>();
-            hero.AddComponent<Rigidbody>().isKinematic = true;
-            hero.transform.position = new Vector3(-20f, 0f, 0f);
+            var hero = Walker(new Vector3(-20f, 0f, 0f));
             Run(10);
             Assert.Empty(AISpawner.GetLiveSpawnables());
 

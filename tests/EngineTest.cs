@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Sellaren;
 using UnityEngine;
 using Xunit;
 
@@ -112,6 +113,27 @@ namespace Dragon.Tests
             Set(sound, "m_event", eventName);
             go.SetActive(true);
             return sound;
+        }
+
+        /// <summary>A body that trigger volumes detect, as a hero's: a collider with a kinematic rigidbody.</summary>
+        internal static GameObject Walker(Vector3 position)
+        {
+            var hero = new GameObject("Hero");
+            hero.AddComponent<BoxCollider>();
+            hero.AddComponent<Rigidbody>().isKinematic = true;
+            hero.transform.position = position;
+            return hero;
+        }
+
+        /// <summary>Makes the object a trigger volume of the given size that hands what enters it to the handler.</summary>
+        internal static EventTrigger Volume(GameObject go, Vector3 size, TriggerEvent handler)
+        {
+            BoxCollider volume = go.AddComponent<BoxCollider>();
+            volume.isTrigger = true;
+            volume.size = size;
+            EventTrigger trigger = go.AddComponent<EventTrigger>();
+            trigger.handlers.Add(handler);
+            return trigger;
         }
 
         /// <summary>Sets a serialized field (public or private, on the type or a base) as the inspector would.</summary>

@@ -121,15 +121,9 @@ namespace Dragon.Tests
             volumeObject.SetActive(false);
             DungeonCompleteEvent complete = volumeObject.AddComponent<DungeonCompleteEvent>();
             Set(complete, "m_DungeonCompleted", PlayerProgress.ObjectiveCompleted.Tutorial);
-            BoxCollider volume = volumeObject.AddComponent<BoxCollider>();
-            volume.isTrigger = true;
-            volume.size = new Vector3(4f, 4f, 4f);
-            volumeObject.AddComponent<EventTrigger>().handlers.Add(complete);
+            Volume(volumeObject, new Vector3(4f, 4f, 4f), complete);
             volumeObject.SetActive(true);
-            GameObject hero = new GameObject("Hero");
-            hero.AddComponent<BoxCollider>();
-            hero.AddComponent<Rigidbody>().isKinematic = true;
-            hero.transform.position = new Vector3(20f, 0f, 0f);
+            GameObject hero = Walker(new Vector3(20f, 0f, 0f));
             // Meanwhile the banner's first showing times out, as it does once the HUD is up.
             Run(200);
             hero.transform.position = Vector3.zero;

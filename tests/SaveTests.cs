@@ -27,17 +27,10 @@ namespace Dragon.Tests
             fire.transform.SetParent(checkpointObject.transform, false);
             fire.SetActive(false);
             TriggerCheckPointEvent checkpoint = checkpointObject.AddComponent<TriggerCheckPointEvent>();
-            BoxCollider volume = checkpointObject.AddComponent<BoxCollider>();
-            volume.isTrigger = true;
-            volume.size = new Vector3(4f, 4f, 4f);
-            EventTrigger trigger = checkpointObject.AddComponent<EventTrigger>();
-            trigger.handlers.Add(checkpoint);
+            Volume(checkpointObject, new Vector3(4f, 4f, 4f), checkpoint);
             checkpointObject.SetActive(true);
 
-            GameObject hero = new GameObject("Hero");
-            hero.AddComponent<BoxCollider>();
-            hero.AddComponent<Rigidbody>().isKinematic = true;
-            hero.transform.position = new Vector3(20f, 0f, 0f);
+            GameObject hero = Walker(new Vector3(20f, 0f, 0f));
             Run(3);
             hero.transform.position = Vector3.zero;
             Run(10);

@@ -14,10 +14,7 @@ namespace Dragon.Tests
         {
             var go = new GameObject(name);
             go.transform.position = position;
-            go.AddComponent<BoxCollider>().isTrigger = true;
-            var trigger = go.AddComponent<EventTrigger>();
-            trigger.handlers = new List<TriggerEvent> { handler };
-            return trigger;
+            return Volume(go, Vector3.one, handler);
         }
 
         [Fact]
@@ -48,10 +45,7 @@ namespace Dragon.Tests
             Volume("PlateA", new Vector3(0, 0, 0), gate);
             Volume("PlateB", new Vector3(10, 0, 0), gate);
 
-            var hero = new GameObject("Hero");
-            hero.AddComponent<BoxCollider>();
-            hero.AddComponent<Rigidbody>().isKinematic = true;
-            hero.transform.position = new Vector3(0, 50, 0);
+            var hero = Walker(new Vector3(0, 50, 0));
             Run(2);
 
             // One input is not enough: the gate waits for both volumes it listens to.
