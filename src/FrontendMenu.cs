@@ -162,6 +162,20 @@ namespace Sellaren
 			}
 		}
 
+		/// <summary>
+		/// Runs each active global action whose input action was pressed this frame.
+		/// </summary>
+		protected void ExecutePressedGlobalActions()
+		{
+			for (int i = 0; i < globalActionDefinitions.Count; i++)
+			{
+				if (globalActionDefinitions[i].active && GlobalAccessor.InputManager.WasActionPressed((int)globalActionDefinitions[i].inputActionTagIndex))
+				{
+					ExecuteMenuAction(globalActionDefinitions[i].menuAction);
+				}
+			}
+		}
+
 		protected virtual void ExecuteMenuAction(MenuActionType actionType)
 		{
 			Debug.Log(name + ": menu action " + actionType + " has no handler.");

@@ -27,13 +27,7 @@ namespace Sellaren.Dragon
 		public override void DoUpdate()
 		{
 			base.DoUpdate();
-			for (int i = 0; i < globalActionDefinitions.Count; i++)
-			{
-				if (globalActionDefinitions[i].active && DragonGlobalAccessor.DragonInputManager.WasActionPressed((int)globalActionDefinitions[i].inputActionTagIndex))
-				{
-					ExecuteMenuAction(globalActionDefinitions[i].menuAction);
-				}
-			}
+			ExecutePressedGlobalActions();
 		}
 
 		protected override void ExecuteMenuAction(MenuActionType actionType)
