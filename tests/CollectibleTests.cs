@@ -172,21 +172,7 @@ namespace Dragon.Tests
             Make<EventManager>();
             CameraTests.CameraRig();
             // The dialogue executor, which takes the new dragon into the running dialogue, with its two dialogue boxes.
-            var executorObject = new GameObject("[DialogueExecutor]");
-            executorObject.SetActive(false);
-            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
-            foreach (string field in new[] { "m_dialoguePrefab", "m_tutorialBoardPrefab" })
-            {
-                GameObject box = Child(GameRig.PrefabRoot, field);
-                DialogueUI ui = box.AddComponent<DialogueUI>();
-                Set(ui, "m_box", Child(box, "Box"));
-                DialogueTextTyper typer = Child(box, "Text", typeof(TextMeshProUGUI)).AddComponent<DialogueTextTyper>();
-                Set(typer, "m_text", typer.GetComponent<TextMeshProUGUI>());
-                Set(ui, "m_typer", typer);
-                Set(executor, field, box);
-            }
-            Set(executor, "m_dialogueLocator", executorObject.transform);
-            executorObject.SetActive(true);
+            GameRig.DialogueExecutor();
             var (_, baby) = Heroes.Spawn(game, Vector3.zero, new Vector3(3f, 0f, 1f));
             DragonEvolveEvent evolve = Make<DragonEvolveEvent>();
             Set(evolve, "m_DragonStage", DragonStage.BroadWing);

@@ -56,6 +56,16 @@ namespace Dragon.Tests
         }
 
         /// <summary>A weapon with base damage and a first combo level, its combo damage collider a trigger in front.</summary>
+        /// <summary>A shield that blocks all physical damage.</summary>
+        public static Shield Shield()
+        {
+            ShieldStats shieldStats = ScriptableObject.CreateInstance<ShieldStats>();
+            shieldStats.blockAllDamageFromPhysicalAttacks = true;
+            var shield = new GameObject("Shield").AddComponent<Shield>();
+            Set(shield, "m_stats", shieldStats);
+            return shield;
+        }
+
         public static Weapon Weapon(Transform holder, float baseDamage, ElementalType element = ElementalType.None, float statusChance = 0f)
         {
             WeaponStats stats = ScriptableObject.CreateInstance<WeaponStats>();
@@ -142,11 +152,7 @@ namespace Dragon.Tests
             defenderGo.SetActive(true);
             Weapon sword = Fighters.Weapon(attackerGo.transform, 2f);
             attacker.SetEquipment(EquipmentType.Weapon, sword, true);
-            ShieldStats shieldStats = ScriptableObject.CreateInstance<ShieldStats>();
-            shieldStats.blockAllDamageFromPhysicalAttacks = true;
-            var shield = new GameObject("Shield").AddComponent<Shield>();
-            Set(shield, "m_stats", shieldStats);
-            defender.SetEquipment(EquipmentType.Shield, shield, true);
+            defender.SetEquipment(EquipmentType.Shield, Fighters.Shield(), true);
             Run(2);
             Assert.Equal(5, defender.CurrentHealth);
 
@@ -207,11 +213,7 @@ namespace Dragon.Tests
             defenderGo.SetActive(true);
             Weapon sword = Fighters.Weapon(attackerGo.transform, 2f);
             attacker.SetEquipment(EquipmentType.Weapon, sword, true);
-            ShieldStats shieldStats = ScriptableObject.CreateInstance<ShieldStats>();
-            shieldStats.blockAllDamageFromPhysicalAttacks = true;
-            var shield = new GameObject("Shield").AddComponent<Shield>();
-            Set(shield, "m_stats", shieldStats);
-            defender.SetEquipment(EquipmentType.Shield, shield, true);
+            defender.SetEquipment(EquipmentType.Shield, Fighters.Shield(), true);
             defender.BeginBlocking();
             Run(2);
 

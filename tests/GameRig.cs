@@ -232,6 +232,27 @@ namespace Dragon.Tests
             return manager;
         }
 
+        /// <summary>The dialogue executor with its two plain dialogue boxes (speech and tutorial board).</summary>
+        public static DialogueExecutor DialogueExecutor()
+        {
+            var executorObject = new GameObject("[DialogueExecutor]");
+            executorObject.SetActive(false);
+            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
+            foreach (string field in new[] { "m_dialoguePrefab", "m_tutorialBoardPrefab" })
+            {
+                GameObject box = Child(PrefabRoot, field);
+                DialogueUI ui = box.AddComponent<DialogueUI>();
+                Set(ui, "m_box", Child(box, "Box"));
+                DialogueTextTyper typer = Child(box, "Text", typeof(TextMeshProUGUI)).AddComponent<DialogueTextTyper>();
+                Set(typer, "m_text", typer.GetComponent<TextMeshProUGUI>());
+                Set(ui, "m_typer", typer);
+                Set(executor, field, box);
+            }
+            Set(executor, "m_dialogueLocator", executorObject.transform);
+            executorObject.SetActive(true);
+            return executor;
+        }
+
         public static ItemLibraryEntry Item(LootSystem.LootItem item, int maxCapacity = 3, params int[] cost)
         {
             var entry = new ItemLibraryEntry();

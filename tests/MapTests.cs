@@ -71,22 +71,7 @@ namespace Dragon.Tests
             Make<DragonGameUIManager>("[GameUI]");
 
             // The dialogue executor (the banner waits for dialogues) with its two dialogue boxes.
-            var executorObject = new GameObject("[DialogueExecutor]");
-            executorObject.SetActive(false);
-            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
-            foreach (string field in new[] { "m_dialoguePrefab", "m_tutorialBoardPrefab" })
-            {
-                GameObject box = new GameObject(field);
-                box.transform.SetParent(GameRig.PrefabRoot.transform, false);
-                DialogueUI ui = box.AddComponent<DialogueUI>();
-                Set(ui, "m_box", Child(box, "Box"));
-                DialogueTextTyper typer = Child(box, "Text", typeof(TextMeshProUGUI)).AddComponent<DialogueTextTyper>();
-                Set(typer, "m_text", typer.GetComponent<TextMeshProUGUI>());
-                Set(ui, "m_typer", typer);
-                Set(executor, field, box);
-            }
-            Set(executor, "m_dialogueLocator", executorObject.transform);
-            executorObject.SetActive(true);
+            GameRig.DialogueExecutor();
 
             MenuInputTests.Menus<HUDManager>(hud =>
             {
