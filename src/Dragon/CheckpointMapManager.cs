@@ -74,6 +74,8 @@ namespace Sellaren.Dragon
 
         protected override void CheckRegionProgress()
 		{
+            base.CheckRegionProgress();
+
             // Every refresh starts in plain map mode, so fast travel must be toggled on again each
             // time.
             m_isInMapMode = true;
