@@ -48,7 +48,7 @@ namespace Dragon.Tests
         /// The exploration scene's floor, region manager and a checkpoint with a spawn point for each hero; then the
         /// heroes are created and placed at the checkpoint as the game does when it spawns them there.
         /// </summary>
-        public static (Player human, Player dragon) Spawn(DragonGame game, Vector3 humanAt, Vector3 dragonAt)
+        public static (Player human, Player dragon) Spawn(DragonGame game, Vector3 humanAt, Vector3 dragonAt, GameObject map = null)
         {
             var floor = new GameObject("Floor").AddComponent<BoxCollider>();
             floor.size = new Vector3(100f, 1f, 100f);
@@ -57,7 +57,7 @@ namespace Dragon.Tests
             var regionsGo = new GameObject("RegionManager");
             regionsGo.SetActive(false);
             Set(regionsGo.AddComponent<RegionLinker>(), "m_regionLinks", new List<RegionLink>());
-            regionsGo.AddComponent<RegionManager>();
+            Set(regionsGo.AddComponent<RegionManager>(), "m_mapObject", map);
             regionsGo.SetActive(true);
 
             var checkpointGo = new GameObject(Checkpoint);
@@ -71,8 +71,9 @@ namespace Dragon.Tests
             Set(checkpoint, "m_DragonSpawnCheckpoint", dragonSpawn);
             checkpointGo.SetActive(true);
 
-            game.CheckPlayersForSpawning(false);
-            RegionManager.Instance.SpawnPlayersFromCheckpoint(Checkpoint);
+            // The scene loader's wait for the heroes: the region manager spawns them at the checkpoint and takes the map.
+            Set(game, "m_destinationSpawnPoint", SceneLoader.SpawnPoint.Checkpoint);
+            game.ArePlayersCreated();
             EngineLoop.Frame(1f / 60f);
             return (game.GetExplorationPlayerOfType(ExplorationCharacterType.Human), game.GetExplorationPlayerOfType(ExplorationCharacterType.Dragon));
         }

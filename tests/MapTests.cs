@@ -1,7 +1,10 @@
 using System.IO;
+using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using EventTrigger = Sellaren.EventTrigger;
 
@@ -52,6 +55,72 @@ namespace Dragon.Tests
 
             progress.ResetRegionsVisited();
             Assert.False(camp.CheckToUnlock());
+        }
+
+        /// <summary>
+        /// The map button in exploration opens the scene's checkpoint map over the HUD: the region the hero has entered
+        /// is lit, the one never entered is dimmed.
+        /// </summary>
+        [Fact]
+        public void TheMapButtonOpensTheMapWithTheRegionsNotVisitedDimmed()
+        {
+            SceneManager.LoadScene(SceneLoader.GetSceneNameFromScene(SceneLoader.Scene.Havenholm_Exploration));
+            Run(1);
+            var (game, pad) = Heroes.Game();
+            game.playerProgress.SetLastObjectiveCompleted(PlayerProgress.ObjectiveCompleted.Tutorial);
+            GameRig.DialogueExecutor();
+            MenuManager menus = MenuInputTests.Menus<HUDManager>(hud =>
+            {
+                Set(hud, "canvasGroup", hud.gameObject.AddComponent<CanvasGroup>());
+                Set(hud, "m_weaponAnimator", hud.gameObject.AddComponent<Animator>());
+                Set(hud, "m_playerInventory", ScriptableObject.CreateInstance<PlayerInventoryAsset>());
+                GameObject airstrikeIcon = Child(hud.gameObject, "AirstrikeIcon", typeof(AirstrikeHUDIcon));
+                airstrikeIcon.SetActive(false);
+                Set(hud, "m_airstrikeHUDIcon", airstrikeIcon.GetComponent<AirstrikeHUDIcon>());
+                foreach (string field in new[] { "m_dragonstrikeIcon", "m_elementDisplayObject", "m_weaponDisplayObject" })
+                {
+                    Set(hud, field, Child(hud.gameObject, field));
+                }
+            });
+
+            // The scene's map: a scroll view holding a tile for each region.
+            var mapObject = new GameObject("CheckpointMap");
+            mapObject.SetActive(false);
+            mapObject.transform.SetParent(menus.transform, false);
+            CheckpointMapManager map = mapObject.AddComponent<CheckpointMapManager>();
+            ScrollRect scroll = Child(mapObject, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
+            scroll.content = Child(scroll.gameObject, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+            Set(map, "m_scrollRect", scroll);
+            Set(map, "m_backgroundAnimator", Child(mapObject, "Background", typeof(Animator)).GetComponent<Animator>());
+            Set(map, "m_mapCheckpoints", new MapCheckpointUI[0]);
+            var tiles = new MapRegionUI[2];
+            string[] regions = { "Camp", "Cave" };
+            for (int i = 0; i < regions.Length; i++)
+            {
+                tiles[i] = Child(scroll.content.gameObject, regions[i], typeof(CanvasGroup)).AddComponent<MapRegionUI>();
+                Set(tiles[i], "m_regionStorage", new MapRegionStorage { regionName = regions[i], scene = SceneLoader.Scene.Havenholm_Exploration });
+            }
+            Set(map, "m_uiRegions", tiles);
+            Heroes.Spawn(game, Vector3.zero, new Vector3(3f, 0f, 0f), mapObject);
+
+            // The scene's regions, collected as the region manager collects them; the region linker makes the camp
+            // the active one as the hero passes its link.
+            Region camp = null;
+            foreach (string region in regions)
+            {
+                Region added = Child(RegionManager.Instance.gameObject, region, typeof(Region)).GetComponent<Region>();
+                added.InitializeRegion();
+                camp = camp ?? added;
+            }
+            RegionManager.SetActiveRegion(camp);
+            Run(2);
+
+            pad.Press(RewiredConsts.Action.MapMenu);
+            Run(2);
+            Assert.Same(map, menus.CurrentMenu);
+            Assert.Equal(1f, tiles[0].GetComponent<CanvasGroup>().alpha);
+            Assert.Equal(0.35f, tiles[1].GetComponent<CanvasGroup>().alpha);
+            Assert.Equal("", GameRig.Errors);
         }
 
         /// <summary>
