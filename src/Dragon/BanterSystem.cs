@@ -105,7 +105,7 @@ namespace Sellaren.Dragon
                 if (m_sequence.Alive)
                 {
                     m_nextAction = m_sequence.GetQueuedAction();
-                    m_sequencer.Start(m_nextAction.Delay, new Action(ExecuteSequence));
+                    ExecuteSequence();
                 }
                 else
                 {
