@@ -149,6 +149,68 @@ namespace Dragon.Tests
             Assert.False(executor.Executing);
         }
 
+        /// <summary>
+        /// The hero walks into a banter volume: each character with a banter receiver performs its actions of the
+        /// sequence (its sound event from the character) at each action's delay after the one before; walking in again
+        /// during the library's cooldown plays nothing.
+        /// </summary>
+        [Fact]
+        public void ABanterVolumePlaysItsSequenceByTheRightCharactersAtTheirDelaysAndNothingDuringTheCooldown()
+        {
+            var actions = new List<BanterAction>();
+            foreach ((float delay, string character, string action) in new[] { (0.5f, "HICCUP", "VO/Banter_1"), (1.0f, "ASTRID", "VO/Banter_2"), (0.5f, "HICCUP", "VO/Banter_3") })
+            {
+                var entry = new BanterAction();
+                Set(entry, "m_delay", delay);
+                Set(entry, "m_characterID", character);
+                Set(entry, "m_actionID", action);
+                actions.Add(entry);
+            }
+            var sequence = new BanterSequence();
+            Set(sequence, "m_identifier", "BANTER_CAMP");
+            Set(sequence, "m_actions", actions);
+            BanterLibrary library = ScriptableObject.CreateInstance<BanterLibrary>();
+            Set(library, "m_cooldown", 10f);
+            Set(library, "m_sequences", new List<BanterSequence> { sequence });
+            GameRig.Game(go => Set(go.GetComponent<DragonGame>(), "m_banterLibrary", library));
+            Make<Sellaren.EventManager>();
+
+            var characters = new Dictionary<string, GameObject>();
+            foreach (string id in new[] { "HICCUP", "ASTRID" })
+            {
+                BanterParticipant participant = Make<BanterParticipant>(id, false);
+                Set(participant, "m_participantID", id);
+                participant.gameObject.SetActive(true);
+                characters[id] = participant.gameObject;
+            }
+            var volumeObject = new GameObject("BanterVolume");
+            TriggerBanterEvent banter = volumeObject.AddComponent<TriggerBanterEvent>();
+            Set(banter, "m_sequenceID", "BANTER_CAMP");
+            Volume(volumeObject, new Vector3(4f, 4f, 4f), banter);
+            GameObject hero = Walker(new Vector3(20f, 0f, 0f));
+            Run(3);
+
+            hero.transform.position = Vector3.zero;
+            Run(1);
+            int frame = Time.frameCount;
+            Run(200);
+            List<Fabric.PostedEvent> played = Fabric.EventManager.PostedEvents.FindAll(e => e.EventName.StartsWith("VO/Banter"));
+            Assert.Equal(3, played.Count);
+            for (int i = 0; i < played.Count; i++)
+            {
+                Assert.Equal(actions[i].ActionID, played[i].EventName);
+                Assert.Same(characters[actions[i].CharacterID], played[i].Parent);
+                Assert.InRange(played[i].Frame - frame, actions[i].Delay * 60f - 1f, actions[i].Delay * 60f + 1f);
+                frame = played[i].Frame;
+            }
+
+            hero.transform.position = new Vector3(20f, 0f, 0f);
+            Run(2);
+            hero.transform.position = Vector3.zero;
+            Run(200);
+            Assert.Equal(3, Fabric.EventManager.PostedEvents.FindAll(e => e.EventName.StartsWith("VO/Banter")).Count);
+        }
+
         [Fact]
         public void ASheetConversationPlaysItsFirstSubDialogueThenTheBranchThePlayerPicks()
         {
