@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -47,6 +48,48 @@ namespace Dragon.Tests
             return body;
         }
 
+        /// <summary>The boar prefab, under an inactive root so it never runs itself.</summary>
+        private static AIStateMachineBodyEnemy Boar()
+        {
+            var prefabRoot = new GameObject("[Prefabs]");
+            prefabRoot.SetActive(false);
+            AIStateMachineBodyEnemy boar = Enemy("Boar", Vector3.zero);
+            Set(boar, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
+            boar.transform.SetParent(prefabRoot.transform, false);
+            boar.gameObject.SetActive(true);
+            return boar;
+        }
+
+        /// <summary>
+        /// The AI pool holding two of the boar prefab, and an inactive spawner at (10, 0, 0) of count boars from it,
+        /// started by the trigger and set to respawn, with the event manager it reports to.
+        /// </summary>
+        private static (AIPool pool, AISpawner spawner) BoarSpawner(AIStateMachineBodyEnemy boar, int count, AISpawner.SpawnTrigger trigger)
+        {
+            Make<EventManager>();
+            AIPool pool = Make<AIPool>("[AIPool]");
+            var collectionObject = new GameObject("AIPoolCollection");
+            collectionObject.SetActive(false);
+            collectionObject.AddComponent<AIPoolCollection>().Entries = new[]
+            {
+                new AIPoolObject { type = AIPool.SpawnableType.BoarVariantA, defaultPrefab = boar, startingPoolSize = 2 },
+            };
+            collectionObject.SetActive(true);
+
+            var spawnerObject = new GameObject("Spawner_Boars");
+            spawnerObject.SetActive(false);
+            spawnerObject.transform.position = new Vector3(10f, 0f, 0f);
+            AISpawner spawner = spawnerObject.AddComponent<AISpawner>();
+            spawner.snapToGround = false;
+            spawner.maxRandomSpawnOffset = Vector3.zero;
+            Set(spawner, "m_spawnSettings", new AISpawnSettings { count = count, delayBetweenSpawns = 0.5f });
+            Set(spawner, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
+            Set(spawner, "m_spawnTrigger", trigger);
+            Set(spawner, "m_respawn", true);
+            Set(spawner, "m_spawnProfile", new SpawnProfileEntry[0]);
+            return (pool, spawner);
+        }
+
         /// <summary>
         /// An enemy spawns and patrols; a body that comes within its sight box becomes its target, it turns to
         /// combat, its sight widens to combat size, and it closes in on the target.
@@ -82,34 +125,9 @@ namespace Dragon.Tests
         public void ASpawnerOnItsTriggerSpawnsFromThePoolAndRespawnsADespawnedOne()
         {
             GameRig.Game();
-            Make<EventManager>();
-            var prefabRoot = new GameObject("[Prefabs]");
-            prefabRoot.SetActive(false);
-            AIStateMachineBodyEnemy boar = Enemy("Boar", Vector3.zero);
-            Set(boar, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
-            boar.transform.SetParent(prefabRoot.transform, false);
-            boar.gameObject.SetActive(true);
-            AIPool pool = Make<AIPool>("[AIPool]");
-            var collectionObject = new GameObject("AIPoolCollection");
-            collectionObject.SetActive(false);
-            collectionObject.AddComponent<AIPoolCollection>().Entries = new[]
-            {
-                new AIPoolObject { type = AIPool.SpawnableType.BoarVariantA, defaultPrefab = boar, startingPoolSize = 2 },
-            };
-            collectionObject.SetActive(true);
+            var (pool, spawner) = BoarSpawner(Boar(), 2, AISpawner.SpawnTrigger.OnTriggerEvent);
             Assert.Equal(2, pool.transform.childCount);
-
-            var spawnerObject = new GameObject("Spawner_Boars");
-            spawnerObject.SetActive(false);
-            spawnerObject.transform.position = new Vector3(10f, 0f, 0f);
-            AISpawner spawner = spawnerObject.AddComponent<AISpawner>();
-            spawner.snapToGround = false;
-            spawner.maxRandomSpawnOffset = Vector3.zero;
-            Set(spawner, "m_spawnSettings", new AISpawnSettings { count = 2, delayBetweenSpawns = 0.5f });
-            Set(spawner, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
-            Set(spawner, "m_spawnTrigger", AISpawner.SpawnTrigger.OnTriggerEvent);
-            Set(spawner, "m_respawn", true);
-            Set(spawner, "m_spawnProfile", new SpawnProfileEntry[0]);
+            GameObject spawnerObject = spawner.gameObject;
             Volume(spawnerObject, new Vector3(6f, 4f, 6f), spawner);
             spawnerObject.SetActive(true);
 
@@ -141,6 +159,58 @@ namespace Dragon.Tests
             Assert.Contains(first, live);
             Assert.True(first.gameObject.activeSelf);
             Assert.Equal(2, pool.transform.childCount);
+        }
+
+        /// <summary>
+        /// An enemy from a spawner is beaten by the hero and knocked out; when its knock-out state ends, the state's
+        /// behaviour despawns it as a combat death: it drops its loot library's items, goes back to the AI pool, and
+        /// its spawner, set to respawn, spawns a new one after its delay.
+        /// </summary>
+        [Fact]
+        public void ABeatenEnemyDropsItsLootAndGoesBackToThePoolWhenItsKnockOutEnds()
+        {
+            DragonGame game = GameRig.NewGame(GameRig.Item(LootSystem.LootItem.Ore1));
+            LootLibrary library = ScriptableObject.CreateInstance<LootLibrary>();
+            Set(library, "m_lootItems", new List<LootLibraryEntry> { new LootLibraryEntry { item = LootSystem.LootItem.Ore1, dropChance = 100f, minQuantity = 3, maxQuantity = 3 } });
+            Set(Make<LootSystem>(), "m_aiLootLibraries", new List<AILootPackage> { new AILootPackage { key = LootSystem.AILootLibrary.HunterA, library = library } });
+            LootPickupIndicatorManager indicators = GameRig.Hud();
+
+            AIStateMachineBodyEnemy boar = Boar();
+            Set(boar, "m_lootLibrary", LootSystem.AILootLibrary.HunterA);
+            boar.GetComponent<Animator>().AddState("Knock Out");
+            boar.GetComponent<Animator>().AddBehaviour(ScriptableObject.CreateInstance<DespawnAfterAnimationAFSM>(), "Knock Out");
+            var (pool, spawner) = BoarSpawner(boar, 1, AISpawner.SpawnTrigger.OnEnable);
+            spawner.gameObject.SetActive(true);
+            Run(2);
+            var live = AISpawner.GetLiveSpawnables();
+            AIStateMachineBodyEnemy enemy = (AIStateMachineBodyEnemy)Assert.Single(live);
+
+            GameObject hero = Fighters.Body("Hero", new Vector3(10f, 0f, -1.2f), "Idle");
+            var heroHandler = hero.AddComponent<HumanCombatHandler>();
+            Set(heroHandler, "m_stats", Fighters.Stats());
+            hero.SetActive(true);
+            heroHandler.SetEquipment(EquipmentType.Weapon, Fighters.Weapon(hero.transform, 5f), true);
+            Run(2);
+            Fighters.Strike(heroHandler);
+            Assert.True(enemy.IsKnockedOut());
+
+            // The controller's knock-out transition, then the end of the knock-out state.
+            Animator animator = enemy.GetComponent<Animator>();
+            animator.Play("Knock Out");
+            Run(1);
+            Assert.True(enemy.gameObject.activeSelf);
+            animator.Play("Idle");
+            Run(1);
+
+            Assert.Equal(3, game.playerProgress.GetResource(LootSystem.ResourceType.Ore1));
+            Assert.Equal(new[] { "Ore1 x3" }, LootTests.Shown(indicators));
+            Assert.False(enemy.gameObject.activeSelf);
+            Assert.Same(pool.transform, enemy.transform.parent);
+            Assert.Empty(live);
+            Run(40);
+            AIStateMachineBody respawned = Assert.Single(live);
+            Assert.True(respawned.gameObject.activeSelf);
+            Assert.False(respawned.IsKnockedOut());
         }
     }
 }

@@ -9,6 +9,21 @@ namespace Dragon.Tests
 {
     public class LootTests : EngineTest
     {
+        /// <summary>What the loot pickup popups on screen show, each item's sprite name and quantity, sorted.</summary>
+        internal static List<string> Shown(LootPickupIndicatorManager indicators)
+        {
+            var shown = new List<string>();
+            foreach (LootPickupIndicatorElementNormal element in indicators.GetComponentsInChildren<LootPickupIndicatorElementNormal>())
+            {
+                if (element.gameObject.activeInHierarchy)
+                {
+                    shown.Add(Get<Image>(element, "m_image").sprite.name + " x" + Get<TextMeshProUGUI>(element, "m_quantity").text);
+                }
+            }
+            shown.Sort();
+            return shown;
+        }
+
         [Fact]
         public void OpeningAChestAwardsItsLootOnceShowsThePickupAndSavesItOpened()
         {
@@ -44,17 +59,8 @@ namespace Dragon.Tests
             Assert.True(chest.IsOpened);
             Assert.False(chest.CanInteractWith(ExplorationCharacterType.Human));
 
-            var shown = new List<string>();
-            foreach (LootPickupIndicatorElementNormal element in indicators.GetComponentsInChildren<LootPickupIndicatorElementNormal>())
-            {
-                if (element.gameObject.activeInHierarchy)
-                {
-                    shown.Add(Get<Image>(element, "m_image").sprite.name + " x" + Get<TextMeshProUGUI>(element, "m_quantity").text);
-                }
-            }
-            shown.Sort();
             // SmallHeal's value also names DustItem.
-            Assert.Equal(new[] { LootSystem.LootItem.SmallHeal + " x2", "HammerLevel_2 x1", "Ore1 x5", "Ore2 x1" }, shown);
+            Assert.Equal(new[] { LootSystem.LootItem.SmallHeal + " x2", "HammerLevel_2 x1", "Ore1 x5", "Ore2 x1" }, Shown(indicators));
 
             // A chest of the same ID in a later visit starts opened.
             var againGo = new GameObject("Chest_01");
