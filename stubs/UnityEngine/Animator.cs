@@ -424,6 +424,7 @@ namespace UnityEngine
             }
         }
 
+        [System.Serializable]
         private sealed class Layer
         {
             public readonly string Name;
@@ -467,6 +468,7 @@ namespace UnityEngine
             }
         }
 
+        [System.Serializable]
         private sealed class BehaviourEntry
         {
             public readonly StateMachineBehaviour Behaviour;

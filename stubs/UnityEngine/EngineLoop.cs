@@ -476,11 +476,22 @@ namespace UnityEngine
             if ((object)unityObject != null)
             {
                 object mapped;
-                return map.TryGetValue(unityObject, out mapped) ? mapped : value;
+                // Each copy of an animator runs its own state behaviours, as in Unity.
+                if (!map.TryGetValue(unityObject, out mapped) && unityObject is StateMachineBehaviour)
+                    map[unityObject] = mapped = CloneAsset(unityObject);
+                return mapped ?? value;
             }
             Type type = value.GetType();
             if (type.IsValueType || value is string || value is Delegate || depth >= MaxDepth)
                 return value;
+            IDictionary dictionary = value as IDictionary;
+            if (dictionary != null)
+            {
+                IDictionary copy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary)
+                    copy.Add(entry.Key, CopyValue(entry.Value, map, depth + 1));
+                return copy;
+            }
             Array array = value as Array;
             if (array != null)
             {
