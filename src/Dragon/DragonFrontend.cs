@@ -34,12 +34,25 @@ namespace Sellaren.Dragon
         {
             m_isReady = false;
             m_pressStart.SetActive(false);
+            DragonGlobalAccessor.DragonGame.OnPlayerProgressLoadComplete += OnPlayerProgressLoadComplete;
+        }
+
+        private void OnDestroy()
+        {
+            if (DragonGlobalAccessor.DragonGame != null)
+            {
+                DragonGlobalAccessor.DragonGame.OnPlayerProgressLoadComplete -= OnPlayerProgressLoadComplete;
+            }
+        }
+
+        private void OnPlayerProgressLoadComplete()
+        {
+            m_isReady = true;
         }
 
         void Update()
         {
-            // m_isReady is only ever set false here, so Update stops at this point unless
-            // something else sets it.
+            // The buttons are read only once the player's progress has loaded.
             if (!m_isReady)
             {
                 return;
