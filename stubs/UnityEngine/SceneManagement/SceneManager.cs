@@ -41,6 +41,10 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             EnsureStarted();
+            if (!InBuild(sceneName))
+            {
+                return;
+            }
             s_Pending.Add(new SceneOperation(new AsyncOperation(), sceneName, mode, -1));
         }
 
@@ -48,9 +52,25 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             EnsureStarted();
+            if (!InBuild(sceneName))
+            {
+                return null;
+            }
             AsyncOperation operation = new AsyncOperation();
             s_Pending.Add(new SceneOperation(operation, sceneName, mode, Time.frameCount));
             return operation;
+        }
+
+        // Only the scenes of the build load, as in Unity: another name logs an error and nothing loads. With no build
+        // registered (a test that makes its own scenes), every name loads.
+        private static bool InBuild(string sceneName)
+        {
+            if (s_BuildScenes.Count == 0 || s_BuildScenes.Contains(sceneName))
+            {
+                return true;
+            }
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: it is not in the build");
+            return false;
         }
 
         internal static string NameOf(int handle)
@@ -84,6 +104,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             s_Scenes.Clear();
+            s_BuildScenes.Clear();
             s_Pending.Clear();
             sceneLoaded = null;
             sceneUnloaded = null;
