@@ -1,3 +1,4 @@
+using System.Globalization;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -24,9 +25,12 @@ namespace Dragon.Tests
         [Fact]
         public void TextsAndTitleFollowTheChosenLanguageAndFallBackToEnglish()
         {
+            CultureInfo system = CultureInfo.CurrentUICulture;
             try
             {
-                Localization.SetLanguage(SupportedLocale.French);
+                // The boot picks the language from the system's: here French.
+                CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
+                GameRig.Game();
 
                 TextMeshProUGUI next = LocalizedText("TID_UI_TERROR_MAIL_OPEN_NEXT");
                 TextMeshProUGUI region = LocalizedText("TID_NAME_HAVENHOLME");
@@ -54,6 +58,7 @@ namespace Dragon.Tests
             }
             finally
             {
+                CultureInfo.CurrentUICulture = system;
                 Localization.SetLanguage(SupportedLocale.English);
             }
         }

@@ -289,6 +289,7 @@ namespace Sellaren.Dragon
         {
             base.Awake();
 
+            Localization.InitializeLocalization();
             m_version = Application.version;
             // Progress and config share the storage and dialog managers. They are disposed
             // together in OnDestroy, after base.OnDestroy.
