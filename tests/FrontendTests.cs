@@ -54,8 +54,11 @@ namespace Dragon.Tests
             Assert.Equal(0.3f, Get<Image>(sliders[0], "m_fillImage").fillAmount, 3);
             Assert.Same(sliders[0].gameObject, EventSystem.current.currentSelectedGameObject);
 
-            // Moving the music slider writes the setting; closing the page saves it for the next launch.
+            // Moving the music slider writes the setting and sets the mixer; closing the page saves it for the next launch.
+            float mixerMusic = -1f;
+            MixerEvents.OnSetVolume += (type, value) => { if (type == VolumeTypes.Music) mixerMusic = value; };
             sliders[0].SetValue(0.7f);
+            Assert.Equal(0.7f, mixerMusic, 3);
             page.CloseMenu();
             Run(10);
             Assert.Null(menus.CurrentMenu);

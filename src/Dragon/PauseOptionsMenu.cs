@@ -4,7 +4,7 @@ namespace Sellaren.Dragon
 {
 	/// <summary>
 	/// Options page of the pause menu: one slider per volume channel, written to the player's
-	/// settings as it moves and saved when the page closes.
+	/// settings and the mixer as it moves and saved when the page closes.
 	/// </summary>
 	public class PauseOptionsMenu : FrontendMenuOptionsList
 	{
@@ -37,6 +37,7 @@ namespace Sellaren.Dragon
 			AddSliderOption(m_sliderPrefab, textID, delegate(float value)
 			{
 				GlobalAccessor.PlayerConfig.SetAudioVolume(volumeType, value);
+				MixerEvents.SetVolume(volumeType, value);
 			}, delegate(bool active) { }, volume);
 		}
 
