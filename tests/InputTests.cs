@@ -43,6 +43,8 @@ namespace Dragon.Tests
         public void AHeldButtonCompletesAfterTheHoldTimeAndAnEarlyReleaseCancels()
         {
             var (input, pad) = GameRig.InputWithPad();
+            // The hold runs on the game's timers, whose executor sits on the boot prefab's game object.
+            new GameObject("[TimerExecutor]").AddComponent<TimerExecutor>();
             List<string> heard = new List<string>();
             input.RegisterForDelegates(id => heard.Add("complete " + id), id => heard.Add("cancel " + id));
 

@@ -30,7 +30,7 @@ namespace Sellaren.Dragon
         public bool canSwitchPlayer = true;
 
         private int m_holdActionId = -1;
-        private float m_holdTime;
+        private ButtonHoldTimer m_holdTimer;
         private Action<int> m_onHoldComplete;
         private Action<int> m_onHoldCancel;
 
@@ -226,7 +226,11 @@ namespace Sellaren.Dragon
             }
 
             m_holdActionId = actionId;
-            m_holdTime = 0.0f;
+            if (m_holdTimer == null)
+            {
+                m_holdTimer = new ButtonHoldTimer();
+            }
+            m_holdTimer.Start(m_buttonHoldDuration, CompleteHold, actionId);
             return true;
         }
 
@@ -235,7 +239,7 @@ namespace Sellaren.Dragon
             if (m_holdActionId == actionId)
             {
                 m_holdActionId = -1;
-                m_holdTime = 0.0f;
+                m_holdTimer.Stop();
             }
         }
 
@@ -291,29 +295,23 @@ namespace Sellaren.Dragon
                 return;
             }
 
-            // Real time, so holds in menus fill while the game is paused.
-            m_holdTime += Time.unscaledDeltaTime;
-            float progress = m_buttonHoldDuration > 0.0f ? Mathf.Clamp01(m_holdTime / m_buttonHoldDuration) : 1.0f;
-
             if (OnButtonPressHoldFillingEvent != null)
             {
-                OnButtonPressHoldFillingEvent(m_holdActionId, progress);
+                OnButtonPressHoldFillingEvent(m_holdActionId, m_holdTimer.GetProgress());
             }
+        }
 
-            if (progress >= 1.0f)
+        private void CompleteHold(int actionId)
+        {
+            m_holdActionId = -1;
+
+            if (OnButtonPressHoldCompleteEvent != null)
             {
-                int actionId = m_holdActionId;
-                m_holdActionId = -1;
-                m_holdTime = 0.0f;
-
-                if (OnButtonPressHoldCompleteEvent != null)
-                {
-                    OnButtonPressHoldCompleteEvent(actionId);
-                }
-                if (m_onHoldComplete != null)
-                {
-                    m_onHoldComplete(actionId);
-                }
+                OnButtonPressHoldCompleteEvent(actionId);
+            }
+            if (m_onHoldComplete != null)
+            {
+                m_onHoldComplete(actionId);
             }
         }
 
@@ -321,7 +319,7 @@ namespace Sellaren.Dragon
         {
             int actionId = m_holdActionId;
             m_holdActionId = -1;
-            m_holdTime = 0.0f;
+            m_holdTimer.Stop();
 
             if (OnButtonPressHoldCanceledEvent != null)
             {
