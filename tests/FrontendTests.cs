@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -30,6 +31,67 @@ namespace Dragon.Tests
             Set(option, "m_fillImage", fill.AddComponent<Image>());
             Set(option, "m_actionDefinitions", new List<MenuActionDef>());
             return slider;
+        }
+
+        /// <summary>
+        /// The frontend of the FrontEnd scene, once the title has loaded the progress: the scene each load asks for,
+        /// and the pad. A saved checkpoint is set first if given.
+        /// </summary>
+        private static (DragonFrontend frontend, Joystick pad, List<SceneLoader.Scene> requested) Frontend(SceneLoader.Scene? checkpoint)
+        {
+            var (_, pad) = GameRig.InputWithPad();
+            DragonGame game = GameRig.Game(go => Set(go.GetComponent<DragonGame>(), "m_gameState", GameState.Frontend));
+            var requested = new List<SceneLoader.Scene>();
+            game.OnGameSceneChangeRequested += (from, to, scene) => requested.Add(scene);
+            var frontendObject = new GameObject("DragonFrontend");
+            frontendObject.SetActive(false);
+            DragonFrontend frontend = frontendObject.AddComponent<DragonFrontend>();
+            Set(frontend, "m_pressStart", Child(frontendObject, "PressStartToContinue"));
+            frontendObject.SetActive(true);
+            Run(2);
+            GameRig.LoadProgress(game);
+            if (checkpoint.HasValue)
+            {
+                game.playerProgress.SetCheckpoint(checkpoint.Value, "Checkpoint_Camp");
+            }
+            Run(2);
+            return (frontend, pad, requested);
+        }
+
+        private static void Press(Joystick pad, int action)
+        {
+            pad.Press(action);
+            Run(2);
+            pad.Release(action);
+            Run(2);
+        }
+
+        [Fact]
+        public void OnceProgressHasLoadedConfirmStartsANewGameAndPauseContinuesTheSavedCheckpoint()
+        {
+            // No saved checkpoint: no continue prompt, and Pause does nothing; Confirm loads the first scene.
+            var (frontend, pad, requested) = Frontend(null);
+            Assert.False(Get<GameObject>(frontend, "m_pressStart").activeSelf);
+            Press(pad, RewiredConsts.Action.Pause);
+            Assert.Empty(requested);
+            Press(pad, RewiredConsts.Action.Confirm);
+            Assert.Equal(new[] { SceneLoader.Scene.Havenholm_Dungeon }, requested);
+            Assert.Equal(GameState.Loading, DragonGlobalAccessor.DragonGame.GameState);
+
+            // A new game clears the saved checkpoint.
+            EngineLoop.Reset();
+            (frontend, pad, requested) = Frontend(SceneLoader.Scene.ValkasMountain_Exploration);
+            Press(pad, RewiredConsts.Action.Confirm);
+            Assert.Equal(new[] { SceneLoader.Scene.Havenholm_Dungeon }, requested);
+            Assert.False(DragonGlobalAccessor.PlayerProgress.IsCheckpointSet());
+
+            // Continue asks for the checkpoint's scene and keeps the checkpoint.
+            EngineLoop.Reset();
+            (frontend, pad, requested) = Frontend(SceneLoader.Scene.ValkasMountain_Exploration);
+            Assert.True(Get<GameObject>(frontend, "m_pressStart").activeSelf);
+            Press(pad, RewiredConsts.Action.Pause);
+            Assert.Equal(new[] { SceneLoader.Scene.ValkasMountain_Exploration }, requested);
+            Assert.True(DragonGlobalAccessor.PlayerProgress.IsCheckpointSet());
         }
 
         [Fact]
