@@ -1189,13 +1189,15 @@ namespace Sellaren
                     this.m_removingNoControllerConnectedScreen = true;
                 }
 
-                // The actions pressed this frame go to the top menu, which has the focus.
+                // The actions pressed this frame go to the top menu, which has the focus. A pop-up
+                // dialog takes them even while input is off, as a system dialog shown during a load.
                 if (MenuManager.HasInstance && MenuManager.Instance.CurrentMenu != null)
                 {
                     GameObject menu = MenuManager.Instance.CurrentMenu.gameObject;
+                    bool popup = MenuManager.Instance.CurrentMenu is PopupDialog;
                     for (int i = 0; i < this.m_rewiredActions.Count; i++)
                     {
-                        if (this.WasActionPressed(this.m_rewiredActions[i]))
+                        if (this.WasActionPressed(this.m_rewiredActions[i]) || (popup && this.m_mainPlayer.GetButtonDown(this.m_rewiredActions[i])))
                         {
                             ExecuteEvents.Execute<IInputActionHandler>(menu, new InputActionEventData(EventSystem.current, this.m_rewiredActions[i]), InputActionEventData.Execute);
                         }
