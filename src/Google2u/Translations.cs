@@ -28,6 +28,7 @@ namespace Google2u
 			new TranslationsRow("TID_UI_CONTROLLER_DISCONNECTED_RECONNECT_GENERIC", "Controller disconnected. Please reconnect a controller to continue.", "Manette déconnectée. Veuillez reconnecter une manette pour continuer.", "Controller scollegato. Ricollega un controller per continuare.", "Controller getrennt. Bitte schließe einen Controller an, um fortzufahren.", "Mando desconectado. Vuelve a conectar un mando para continuar.", "Control desconectado. Vuelve a conectar un control para continuar.", "Comando desligado. Volte a ligar um comando para continuar."),
 			new TranslationsRow("TID_UI_TERROR_MAIL_OPEN_PREVIOUS", "Previous", "Précédent", "Precedente", "Zurück", "Anterior", "Anterior", "Anterior"),
 			new TranslationsRow("TID_UI_TERROR_MAIL_OPEN_NEXT", "Next", "Suivant", "Successivo", "Weiter", "Siguiente", "Siguiente", "Seguinte"),
+			new TranslationsRow("TID_UI_WARNING", "Warning", "Avertissement"),
 			new TranslationsRow("TID_CorruptData_SaveDelete", "The save data is corrupted and will be deleted.", "Les données de sauvegarde sont corrompues et vont être supprimées."),
 			new TranslationsRow("TID_CorruptData_Progress", "The progress data is corrupted.", "Les données de progression sont corrompues."),
 			new TranslationsRow("TID_SaveSpace_Progress", "There is not enough space to save your progress.", "Il n'y a pas assez d'espace pour sauvegarder votre progression."),
