@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Dragon.Host;
+using Sellaren;
 using Sellaren.Dragon;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -16,6 +19,40 @@ namespace Dragon.Tests
     {
         [Fact]
         public void TheIntroRunsToTheFrontendAndTheFirstLaunchWritesConfigAndSaveSlots()
+        {
+            List<string> errors = Boot(() => { });
+            AssertBooted(errors);
+        }
+
+        /// <summary>
+        /// Another program holds the settings file, so the game cannot read it: the corrupted-data dialog shows at the
+        /// title, and the key the player presses there confirms it; the settings and slots are written afresh.
+        /// </summary>
+        [Fact]
+        public void AnUnreadableSettingsFileShowsTheCorruptedDataDialogAndTheLaunchGoesOnOnceConfirmed()
+        {
+            string settings = Path.Combine(DataPath, "settings.dat");
+            File.WriteAllText(settings, "{}");
+            var shown = new List<string>();
+            List<string> errors;
+            using (new FileStream(settings, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                errors = Boot(() =>
+                {
+                    PopupDialog popup = MenuManager.HasInstance ? MenuManager.Instance.CurrentMenu as PopupDialog : null;
+                    if (popup != null && shown.Count == 0)
+                    {
+                        shown.Add(Get<TextMeshProUGUI>(Get<Localizable>(popup, "m_titleText"), "m_text").text);
+                        shown.Add(Get<TextMeshProUGUI>(Get<Localizable>(popup, "m_bodyText"), "m_text").text);
+                    }
+                });
+            }
+            Assert.Equal(new[] { "Warning", "The save data is corrupted and will be deleted." }, shown);
+            Assert.StartsWith("{", File.ReadAllText(settings));
+            AssertBooted(errors);
+        }
+
+        private static List<string> Boot(Action eachFrame)
         {
             List<string> errors = new List<string>();
             Application.logMessageReceived += (condition, stackTrace, type) =>
@@ -32,9 +69,10 @@ namespace Dragon.Tests
             {
                 BootScene.PressKeyAtTitle();
                 EngineLoop.Frame(1f / 60f);
+                eachFrame();
                 frame++;
             }
-            AssertBooted(errors);
+            return errors;
         }
 
         private void AssertBooted(List<string> errors)
