@@ -76,14 +76,7 @@ namespace Dragon.Tests
             Set(prefab, "m_chainRight", Child(prefab.gameObject, "ChainRight"));
             Set(prefab, "m_specialVFXs", new[] { Child(prefab.gameObject, "VFX_ChainLeft"), Child(prefab.gameObject, "VFX_ChainRight") });
             prefab.gameObject.SetActive(true);
-            Make<AIPool>("[AIPool]");
-            var collection = new GameObject("AIPoolCollection");
-            collection.SetActive(false);
-            collection.AddComponent<AIPoolCollection>().Entries = new[]
-            {
-                new AIPoolObject { type = AIPool.SpawnableType.CrimsonGoregutterBoss, defaultPrefab = prefab, startingPoolSize = 1 },
-            };
-            collection.SetActive(true);
+            GameRig.Pool(AIPool.SpawnableType.CrimsonGoregutterBoss, prefab, 1);
 
             var room = new GameObject("BossRoom");
             room.SetActive(false);

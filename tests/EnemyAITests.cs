@@ -67,14 +67,7 @@ namespace Dragon.Tests
         private static (AIPool pool, AISpawner spawner) BoarSpawner(AIStateMachineBodyEnemy boar, int count, AISpawner.SpawnTrigger trigger)
         {
             Make<EventManager>();
-            AIPool pool = Make<AIPool>("[AIPool]");
-            var collectionObject = new GameObject("AIPoolCollection");
-            collectionObject.SetActive(false);
-            collectionObject.AddComponent<AIPoolCollection>().Entries = new[]
-            {
-                new AIPoolObject { type = AIPool.SpawnableType.BoarVariantA, defaultPrefab = boar, startingPoolSize = 2 },
-            };
-            collectionObject.SetActive(true);
+            AIPool pool = GameRig.Pool(AIPool.SpawnableType.BoarVariantA, boar, 2);
 
             var spawnerObject = new GameObject("Spawner_Boars");
             spawnerObject.SetActive(false);

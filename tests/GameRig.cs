@@ -232,6 +232,20 @@ namespace Dragon.Tests
             return manager;
         }
 
+        /// <summary>The AI pool, with a collection holding size copies of the prefab for the spawnable type.</summary>
+        public static AIPool Pool(AIPool.SpawnableType type, BaseObject prefab, int size)
+        {
+            AIPool pool = Make<AIPool>("[AIPool]");
+            var collection = new GameObject("AIPoolCollection");
+            collection.SetActive(false);
+            collection.AddComponent<AIPoolCollection>().Entries = new[]
+            {
+                new AIPoolObject { type = type, defaultPrefab = prefab, startingPoolSize = size },
+            };
+            collection.SetActive(true);
+            return pool;
+        }
+
         /// <summary>The dialogue executor with its two plain dialogue boxes (speech and tutorial board).</summary>
         public static DialogueExecutor DialogueExecutor()
         {

@@ -118,14 +118,7 @@ namespace Dragon.Tests
             Set(mine, "dmgCollider", dmgCollider);
             Set(mine, "m_spawnType", AIPool.SpawnableType.Caltrop);
 
-            AIPool pool = Make<AIPool>("[AIPool]");
-            var collection = new GameObject("AIPoolCollection");
-            collection.SetActive(false);
-            collection.AddComponent<AIPoolCollection>().Entries = new[]
-            {
-                new AIPoolObject { type = AIPool.SpawnableType.Caltrop, defaultPrefab = mine, startingPoolSize = 1 },
-            };
-            collection.SetActive(true);
+            AIPool pool = GameRig.Pool(AIPool.SpawnableType.Caltrop, mine, 1);
 
             var trapperGo = new GameObject("Trapper");
             trapperGo.transform.position = new Vector3(6f, 0f, 3f);
