@@ -93,15 +93,7 @@ namespace Dragon.Tests
         /// <summary>A child object of parent holding new components of the given types, woken once they are all added.</summary>
         internal static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            GameObject go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.SetParent(parent.transform, false);
-            foreach (Type type in components)
-            {
-                go.AddComponent(type);
-            }
-            go.SetActive(true);
-            return go;
+            return Dragon.Host.BootScene.Child(parent, name, components);
         }
 
         /// <summary>A child object posting the Fabric event when triggered.</summary>
