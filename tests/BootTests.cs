@@ -17,11 +17,25 @@ namespace Dragon.Tests
     /// </summary>
     public class BootTests : EngineTest
     {
+        /// <summary>
+        /// The first launch writes the config and the save slots; the next launch loads them, and the music volume
+        /// saved in the config reaches the mixer.
+        /// </summary>
         [Fact]
-        public void TheIntroRunsToTheFrontendAndTheFirstLaunchWritesConfigAndSaveSlots()
+        public void TheIntroRunsToTheFrontendAndTheFirstLaunchWritesConfigAndSaveSlotsThatTheNextLaunchLoads()
         {
             List<string> errors = Boot(() => { });
             AssertBooted(errors);
+
+            string settings = Path.Combine(DataPath, "settings.dat");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"musicAudioVolume\": 1,", "\"musicAudioVolume\": 0.25,"));
+            EngineLoop.Reset();
+            ClearStaticEvents();
+            errors = Boot(() => { });
+            AssertBooted(errors);
+            float music;
+            Assert.True(Get<UnityEngine.Audio.AudioMixer>(AudioMixerManager.Instance, "m_audioMixer").GetFloat("m_musicVolume", out music));
+            Assert.Equal(-30f, music, 3);
         }
 
         /// <summary>
@@ -84,7 +98,7 @@ namespace Dragon.Tests
             Assert.True(game.HasInitializedPlatform);
             Assert.NotNull(DragonGlobalAccessor.PlayerProgress);
 
-            // The first launch finds no config, so the game writes the config, the slot index and every slot.
+            // The config, the slot index and every slot are on disk: a first launch finds none and writes them.
             Assert.True(File.Exists(Path.Combine(DataPath, "settings.dat")));
             Assert.True(File.Exists(Path.Combine(DataPath, "progressmanager.dat")));
             for (int slot = 0; slot < 3; slot++)

@@ -43,7 +43,7 @@ namespace Dragon.Tests
         /// The game's static events (airstrike, music, mixer, transition relays...) are joined by managers for the life of
         /// the process and outlive the engine reset: a fresh process has none.
         /// </summary>
-        private static void ClearStaticEvents()
+        protected static void ClearStaticEvents()
         {
             foreach (Type type in typeof(Sellaren.Dragon.DragonGame).Assembly.GetTypes())
             {
