@@ -22,7 +22,7 @@ namespace Sellaren
         private Animator m_animator;
         private readonly Dictionary<int, ParameterListeners> m_listeners = new Dictionary<int, ParameterListeners>();
 
-        public Animator Animator
+        private Animator Animator
         {
             get
             {

@@ -90,17 +90,6 @@ namespace Sellaren
 			m_platformManager.RegisterPlatformDependent(m_presenceManager);
 		}
 
-		protected override void Update()
-		{
-			base.Update();
-
-			// Nothing may restart the clock while paused; the scale is restored on resume.
-			if (m_isPaused && Time.timeScale != 0.0f)
-			{
-				Time.timeScale = 0.0f;
-			}
-		}
-
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();

@@ -124,7 +124,6 @@ namespace Sellaren
 			m_menuStack.Add(menu);
 
 			menu.OpenMenu(justOpened);
-			UpdateInputBar();
 
 			return menu;
 		}
@@ -227,8 +226,7 @@ namespace Sellaren
 
 		public void AddCheckpointMapMenu(CheckpointMapManager checkpointMap)
 		{
-			RemoveTileMapMenu();
-			RegisterMenu(checkpointMap);
+			AddTileMapMenu(checkpointMap);
 		}
 
 		public void RemoveTileMapMenu()
@@ -276,8 +274,6 @@ namespace Sellaren
 			{
 				currentMenu.OnGotFocus();
 			}
-
-			UpdateInputBar();
 		}
 	}
 }

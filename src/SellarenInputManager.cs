@@ -1197,7 +1197,7 @@ namespace Sellaren
                     bool popup = MenuManager.Instance.CurrentMenu is PopupDialog;
                     for (int i = 0; i < this.m_rewiredActions.Count; i++)
                     {
-                        if (this.WasActionPressed(this.m_rewiredActions[i]) || (popup && this.m_mainPlayer.GetButtonDown(this.m_rewiredActions[i])))
+                        if (this.m_mainPlayer.GetButtonDown(this.m_rewiredActions[i]) && (this.inputEnabled || popup))
                         {
                             ExecuteEvents.Execute<IInputActionHandler>(menu, new InputActionEventData(EventSystem.current, this.m_rewiredActions[i]), InputActionEventData.Execute);
                         }

@@ -18,11 +18,6 @@ namespace Sellaren
 			m_isInitialised = false;
 		}
 
-		protected override void Start()
-		{
-			base.Start();
-		}
-
 		public virtual void InitCamera()
 		{
 			m_isInitialised = true;

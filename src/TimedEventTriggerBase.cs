@@ -8,13 +8,6 @@ namespace Sellaren
 	/// </summary>
 	public class TimedEventTriggerBase : TriggerEvent
 	{
-		public List<TimedEvent.TimedTrigger> events = new List<TimedEvent.TimedTrigger>();
-
-		public override void Trigger(Collider collider, GameObject sender)
-		{
-			StartEvents(events, collider);
-		}
-
 		protected void StartEvents(List<TimedEvent.TimedTrigger> timedEvents, Collider collider)
 		{
 			if (timedEvents == null || timedEvents.Count == 0)

@@ -7,8 +7,6 @@ namespace Sellaren.Dragon
 	/// </summary>
 	public class DragonGlobalAccessor : GlobalAccessor
 	{
-		private static DragonCameraController s_cameraController;
-
 		public static bool IsQuitting { get; set; }
 
 		public static DragonGame DragonGame
@@ -55,16 +53,7 @@ namespace Sellaren.Dragon
 
 		public static DragonCameraController DragonCameraController
 		{
-			get
-			{
-				// The camera controller lives on the boot prefab; it is looked up once and again
-				// only after it has been destroyed.
-				if (s_cameraController == null)
-				{
-					s_cameraController = Object.FindObjectOfType<DragonCameraController>();
-				}
-				return s_cameraController;
-			}
+			get { return CameraController.Instance as DragonCameraController; }
 		}
 	}
 }
