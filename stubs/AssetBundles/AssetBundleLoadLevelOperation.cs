@@ -14,7 +14,7 @@ namespace AssetBundles
 
         public override bool IsDone()
         {
-            return m_request == null || m_request.isDone || m_request.progress >= 0.9f;
+            return m_request.isDone || m_request.progress >= 0.9f;
         }
 
         public override AsyncOperation GetAsyncOp()

@@ -18,7 +18,6 @@ namespace AssetBundles
         private static string s_baseDownloadingURL = string.Empty;
         private static bool s_initialized;
         private static readonly Dictionary<string, Dictionary<string, UnityEngine.Object>> s_assets = new Dictionary<string, Dictionary<string, UnityEngine.Object>>();
-        private static readonly Dictionary<string, int> s_referenceCounts = new Dictionary<string, int>();
 
         public static LogMode logMode
         {
@@ -38,13 +37,6 @@ namespace AssetBundles
             bundle[assetName] = asset;
         }
 
-        /// <summary>How many references hold a bundle loaded (0 when not loaded).</summary>
-        public static int GetReferenceCount(string assetBundleName)
-        {
-            int count;
-            return s_referenceCounts.TryGetValue(assetBundleName, out count) ? count : 0;
-        }
-
         public static void SetSourceAssetBundleURL(RuntimePlatform platform)
         {
             s_baseDownloadingURL = "AssetBundles/" + platform + "/";
@@ -58,9 +50,9 @@ namespace AssetBundles
             return new AssetBundleLoadManifestOperation();
         }
 
+        // Bundles are not files here, so there is nothing for a reference to hold loaded.
         public static void AddReferencesToAssetBundle(string assetBundleName)
         {
-            s_referenceCounts[assetBundleName] = GetReferenceCount(assetBundleName) + 1;
         }
 
         /// <summary>The asset registered under this bundle and name; a missing one logs an error and the operation gives null.</summary>
@@ -85,28 +77,18 @@ namespace AssetBundles
             {
                 Log(LogMode.JustErrors, "There is no asset with name \"" + assetName + "\" of type " + type + " in " + assetBundleName);
             }
-            else
-            {
-                AddReferencesToAssetBundle(assetBundleName);
-            }
 
             return new AssetBundleLoadAssetOperation(asset);
         }
 
         /// <summary>
         /// Loads the scene through the scene manager, holding activation until the caller allows
-        /// it when allowSceneActivation is false. The bundle gets a reference unless the caller
-        /// already added one (referenceAdded).
+        /// it when allowSceneActivation is false.
         /// </summary>
         public static AssetBundleLoadOperation LoadLevelAsync(string assetBundleName, string levelName, bool isAdditive, bool allowSceneActivation, bool referenceAdded)
         {
             CheckInitialized();
             Log(LogMode.All, "Loading " + levelName + " from " + assetBundleName + " bundle");
-
-            if (!referenceAdded)
-            {
-                AddReferencesToAssetBundle(assetBundleName);
-            }
 
             AsyncOperation request = SceneManager.LoadSceneAsync(levelName, isAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);
             if (request == null)
@@ -118,11 +100,10 @@ namespace AssetBundles
             return new AssetBundleLoadLevelOperation(request);
         }
 
-        /// <summary>Test reset: forgets registered assets, references and settings.</summary>
+        /// <summary>Test reset: forgets registered assets and settings.</summary>
         public static void Clear()
         {
             s_assets.Clear();
-            s_referenceCounts.Clear();
             s_initialized = false;
             s_baseDownloadingURL = string.Empty;
             s_logMode = LogMode.All;
