@@ -9,20 +9,14 @@ namespace Sellaren.Dragon
 	/// </summary>
 	public static class VideoSettingsInterface
 	{
-		private static ResolutionInfo s_resolution = null;
-		private static bool s_fullScreen = true;
-		private static bool s_antiAliasing = true;
-		private static ShadowQuality s_shadowQuality = ShadowQuality.All;
-		private static int s_textureQuality = 0;
-
 		/// <summary>
-		/// The display modes of the screen, lowest first, each listed once.
+		/// The display modes of the screen, lowest first, as the screen lists them.
 		/// </summary>
 		public static List<ResolutionInfo> GetAvailableResolutions()
 		{
 			List<ResolutionInfo> resolutions = new List<ResolutionInfo>();
 
-			Resolution[] displayModes = new Resolution[] { Screen.currentResolution };
+			Resolution[] displayModes = Screen.resolutions;
 
 			for (int i = 0; i < displayModes.Length; i++)
 			{
@@ -30,14 +24,8 @@ namespace Sellaren.Dragon
 				info.width = displayModes[i].width;
 				info.height = displayModes[i].height;
 				info.refreshRate = displayModes[i].refreshRate;
-
-				if (GetResolutionIndex(resolutions, info) < 0)
-				{
-					resolutions.Add(info);
-				}
+				resolutions.Add(info);
 			}
-
-			resolutions.Sort((a, b) => a.width != b.width ? a.width.CompareTo(b.width) : a.height != b.height ? a.height.CompareTo(b.height) : a.refreshRate.CompareTo(b.refreshRate));
 
 			return resolutions;
 		}
@@ -47,7 +35,7 @@ namespace Sellaren.Dragon
 		/// </summary>
 		public static int GetResolutionIndex(ResolutionInfo resolutionInfo)
 		{
-			return GetResolutionIndex(GetAvailableResolutions(), resolutionInfo);
+			return GetAvailableResolutions().IndexOf(resolutionInfo);
 		}
 
 		public static void SetVSync(bool vSync)
@@ -61,35 +49,30 @@ namespace Sellaren.Dragon
 		/// </summary>
 		public static void SetResolution(ResolutionInfo resolution, bool fullScreen)
 		{
-			List<ResolutionInfo> resolutions = GetAvailableResolutions();
-			int index = GetResolutionIndex(resolutions, resolution);
+			Resolution mode = Screen.currentResolution;
 
-			if (index < 0)
+			if (GetResolutionIndex(resolution) < 0)
 			{
 				Debug.LogWarning(string.Format("Resolution {0} is not available on this display; keeping the current resolution.", Describe(resolution)));
-
-				ResolutionInfo current = new ResolutionInfo();
-				current.width = Screen.currentResolution.width;
-				current.height = Screen.currentResolution.height;
-				current.refreshRate = Screen.currentResolution.refreshRate;
-				s_resolution = current;
 			}
 			else
 			{
-				s_resolution = resolutions[index];
+				mode.width = resolution.width;
+				mode.height = resolution.height;
+				mode.refreshRate = resolution.refreshRate;
 			}
 
-			s_fullScreen = fullScreen;
+			Screen.SetResolution(mode.width, mode.height, fullScreen, mode.refreshRate);
 		}
 
 		public static void SetAntiAliasing(bool antiAliasing)
 		{
-			s_antiAliasing = antiAliasing;
+			QualitySettings.antiAliasing = antiAliasing ? 2 : 0;
 		}
 
 		public static void SetShadowQuality(ShadowQuality shadowQuality)
 		{
-			s_shadowQuality = shadowQuality;
+			QualitySettings.shadows = shadowQuality;
 		}
 
 		/// <summary>
@@ -98,20 +81,7 @@ namespace Sellaren.Dragon
 		/// </summary>
 		public static void SetTextureQuality(int textureQuality)
 		{
-			s_textureQuality = Mathf.Max(0, textureQuality);
-		}
-
-		private static int GetResolutionIndex(List<ResolutionInfo> resolutions, ResolutionInfo resolutionInfo)
-		{
-			for (int i = 0; i < resolutions.Count; i++)
-			{
-				if (resolutions[i] == resolutionInfo)
-				{
-					return i;
-				}
-			}
-
-			return -1;
+			QualitySettings.masterTextureLimit = Mathf.Max(0, textureQuality);
 		}
 
 		private static string Describe(ResolutionInfo resolution)
