@@ -5,18 +5,15 @@ namespace Cinemachine
     {
         private readonly CinemachineBlendDefinition m_definition;
 
-        public CinemachineBlend(CinemachineVirtualCameraBase camA, CinemachineVirtualCameraBase camB, CinemachineBlendDefinition definition)
+        public CinemachineBlend(CinemachineVirtualCameraBase camA, CinemachineBlendDefinition definition)
         {
             CamA = camA;
-            CamB = camB;
             m_definition = definition;
             Duration = definition.m_Time;
             TimeInBlend = 0f;
         }
 
         public CinemachineVirtualCameraBase CamA { get; private set; }
-
-        public CinemachineVirtualCameraBase CamB { get; private set; }
 
         public float TimeInBlend { get; set; }
 

@@ -40,7 +40,7 @@ namespace Cinemachine
                 m_activeCamera = best;
                 if (previous != null && best != null && !m_DefaultBlend.IsCut)
                 {
-                    m_activeBlend = new CinemachineBlend(previous, best, m_DefaultBlend);
+                    m_activeBlend = new CinemachineBlend(previous, m_DefaultBlend);
                 }
                 else
                 {

@@ -12,7 +12,6 @@ namespace Fabric
         private string m_eventName;
 
         private bool m_isPlaying;
-        private float m_pitch = 1f;
 
         public bool IsComponentActive()
         {
@@ -21,7 +20,6 @@ namespace Fabric
 
         public void SetPitch(float pitch)
         {
-            m_pitch = pitch;
         }
 
         internal static void RouteEvent(string eventName, EventAction eventAction)

@@ -46,21 +46,15 @@ namespace Fabric
                 id = 1;
             }
 
-            lock (s_eventNames)
-            {
-                s_eventNames[id] = eventName;
-            }
+            s_eventNames[id] = eventName;
             return id;
         }
 
         /// <summary>The name an id was made from, or null for an id no name has produced.</summary>
         public static string GetEventNameFromID(int eventID)
         {
-            lock (s_eventNames)
-            {
-                string name;
-                return s_eventNames.TryGetValue(eventID, out name) ? name : null;
-            }
+            string name;
+            return s_eventNames.TryGetValue(eventID, out name) ? name : null;
         }
 
         public bool PostEvent(string eventName, EventAction eventAction)

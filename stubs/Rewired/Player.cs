@@ -5,14 +5,10 @@ namespace Rewired
 {
     public partial class Player
     {
-        private readonly int m_id;
-        private readonly string m_name;
         private readonly ControllerHelper m_controllers;
 
-        internal Player(int id, string name)
+        internal Player()
         {
-            m_id = id;
-            m_name = name;
             m_controllers = new ControllerHelper(this);
         }
 

@@ -13,7 +13,7 @@ namespace Rewired
             private readonly Dictionary<string, InputAction> m_actionsByName = new Dictionary<string, InputAction>();
             private readonly Dictionary<string, int> m_categories = new Dictionary<string, int>();
 
-            public void AddAction(int id, string name)
+            private void AddAction(int id, string name)
             {
                 InputAction action = new InputAction(id, name);
                 m_actionsById[id] = action;
@@ -29,7 +29,7 @@ namespace Rewired
                 }
             }
 
-            public void AddMapCategory(int id, string name)
+            private void AddMapCategory(int id, string name)
             {
                 m_categories[name] = id;
             }

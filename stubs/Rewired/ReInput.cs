@@ -48,9 +48,9 @@ namespace Rewired
             Shutdown();
             for (int i = 0; i < playerNames.Count; i++)
             {
-                s_players.Add(new Player(i, playerNames[i]));
+                s_players.Add(new Player());
             }
-            s_systemPlayer = new Player(9999999, "SYSTEM");
+            s_systemPlayer = new Player();
             s_controllerHelper.Reset();
             s_isReady = true;
         }

@@ -52,7 +52,6 @@ namespace TinyTween
 
             if (duration <= 0f)
             {
-                m_currentTime = 0f;
                 m_currentValue = end;
                 m_state = TweenState.Stopped;
                 return;
