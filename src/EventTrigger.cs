@@ -33,7 +33,7 @@ namespace Sellaren
 
 		protected virtual void OnTriggerExit(Collider collider)
 		{
-			if (enabled && exitHandlers.Count > 0)
+			if (enabled)
 			{
 				CallTriggers(m_handlersCallDelay, exitHandlers, collider);
 			}
