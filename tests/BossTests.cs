@@ -1,3 +1,4 @@
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -67,7 +68,7 @@ namespace Dragon.Tests
             GameRig.Game();
             Make<EventManager>();
             AIStateMachineBodyBossDragon prefab = EnemyAITests.Enemy<AIStateMachineBodyBossDragon, BaseAISight>("Goregutter", Vector3.zero);
-            prefab.transform.SetParent(GameRig.PrefabRoot.transform, false);
+            prefab.transform.SetParent(BootScene.PrefabRoot.transform, false);
             Animator prefabAnimator = prefab.GetComponent<Animator>();
             prefabAnimator.AddParameter("Boss Room Interaction 1", AnimatorControllerParameterType.Bool);
             prefabAnimator.AddParameter("Chain Broke", AnimatorControllerParameterType.Trigger);

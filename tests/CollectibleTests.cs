@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -73,7 +74,7 @@ namespace Dragon.Tests
             barGo.SetActive(true);
 
             // The terror mail prefab: the scroll's animator, images, text and sounds.
-            GameObject mailPrefab = Child(GameRig.PrefabRoot, "TerrorMail");
+            GameObject mailPrefab = Child(BootScene.PrefabRoot, "TerrorMail");
             Animator scroll = mailPrefab.AddComponent<Animator>();
             scroll.AddState("TerrorMailScroll_idle");
             TerrorMail mailFields = mailPrefab.AddComponent<TerrorMail>();
@@ -166,7 +167,7 @@ namespace Dragon.Tests
         public void AnEvolveEventMovesTheDragonToItsNextStageAndSwapsInThatStagesDragonWhereTheOldOneStood()
         {
             var (game, _) = Heroes.Game();
-            GameObject broadWing = Object.Instantiate(Get<GameObject>(game, "m_babyDragonPlayerPrefab"), GameRig.PrefabRoot.transform);
+            GameObject broadWing = Object.Instantiate(Get<GameObject>(game, "m_babyDragonPlayerPrefab"), BootScene.PrefabRoot.transform);
             broadWing.name = "BroadWingDragon";
             Set(game, "m_broadWingDragonPlayerPrefab", broadWing);
             Make<EventManager>();

@@ -55,7 +55,6 @@ namespace Dragon.Tests
             return go;
         }
 
-        /// <summary>A weapon with base damage and a first combo level, its combo damage collider a trigger in front.</summary>
         /// <summary>A shield that blocks all physical damage.</summary>
         public static Shield Shield()
         {
@@ -66,6 +65,7 @@ namespace Dragon.Tests
             return shield;
         }
 
+        /// <summary>A weapon with base damage and a first combo level, its combo damage collider a trigger in front.</summary>
         public static Weapon Weapon(Transform holder, float baseDamage, ElementalType element = ElementalType.None, float statusChance = 0f)
         {
             WeaponStats stats = ScriptableObject.CreateInstance<WeaponStats>();
@@ -109,12 +109,10 @@ namespace Dragon.Tests
         }
 
         /// <summary>A serialized class field the inspector would have filled with a default instance.</summary>
-        private static object NewField(object target, string field)
+        internal static void NewField(object target, string field)
         {
-            FieldInfo info = FindField(target.GetType(), field);
-            object value = Activator.CreateInstance(info.FieldType, true);
-            info.SetValue(target, value);
-            return value;
+            FieldInfo info = Dragon.Host.BootScene.FindField(target.GetType(), field);
+            info.SetValue(target, Activator.CreateInstance(info.FieldType, true));
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -13,11 +14,7 @@ namespace Dragon.Tests
         /// <summary>A dialogue box prefab: the box, the speaker's name, the typed text and the portraits.</summary>
         private static GameObject BoxPrefab(string name, params Sprite[] portraits)
         {
-            // Prefabs sit under an inactive root, so they never run themselves; their copies do.
-            var root = new GameObject("[Prefabs]");
-            root.SetActive(false);
-            var go = new GameObject(name);
-            go.transform.SetParent(root.transform, false);
+            GameObject go = Child(BootScene.PrefabRoot, name);
             var box = new GameObject("Box");
             box.transform.SetParent(go.transform, false);
             var nameText = new GameObject("Name").AddComponent<TextMeshProUGUI>();

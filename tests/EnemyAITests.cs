@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -51,11 +52,9 @@ namespace Dragon.Tests
         /// <summary>The boar prefab, under an inactive root so it never runs itself.</summary>
         private static AIStateMachineBodyEnemy Boar()
         {
-            var prefabRoot = new GameObject("[Prefabs]");
-            prefabRoot.SetActive(false);
             AIStateMachineBodyEnemy boar = Enemy("Boar", Vector3.zero);
             Set(boar, "m_spawnType", AIPool.SpawnableType.BoarVariantA);
-            boar.transform.SetParent(prefabRoot.transform, false);
+            boar.transform.SetParent(BootScene.PrefabRoot.transform, false);
             boar.gameObject.SetActive(true);
             return boar;
         }

@@ -131,25 +131,12 @@ namespace Dragon.Tests
         /// <summary>Sets a serialized field (public or private, on the type or a base) as the inspector would.</summary>
         internal static void Set(object target, string field, object value)
         {
-            FindField(target.GetType(), field).SetValue(target, value);
+            Dragon.Host.BootScene.Set(target, field, value);
         }
 
         internal static TValue Get<TValue>(object target, string field)
         {
-            return (TValue)FindField(target.GetType(), field).GetValue(target);
-        }
-
-        internal static FieldInfo FindField(Type type, string field)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    return info;
-                }
-            }
-            throw new MissingFieldException(type.Name, field);
+            return (TValue)Dragon.Host.BootScene.FindField(target.GetType(), field).GetValue(target);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -88,7 +89,7 @@ namespace Dragon.Tests
             Child(Child(human, "Rig"), "prop_l_jnt");
             GameObject mount = Child(root, "CameraMount");
             GameObject anchor = Child(Child(mount, "CameraPivot"), "CameraAnchor");
-            GameObject trail = Child(GameRig.PrefabRoot, "WingTrail", typeof(TrailRenderer));
+            GameObject trail = Child(BootScene.PrefabRoot, "WingTrail", typeof(TrailRenderer));
 
             Set(sky, "m_dragonObject", dragon);
             Set(sky, "m_dragonBodyObject", body);
@@ -99,7 +100,7 @@ namespace Dragon.Tests
             Set(sky, "m_dragonSeatTitanwingAnchor", Child(titanwing, "Seat").transform);
             Set(sky, "m_dragonLookAtTransform", Child(dragon, "LookAt").transform);
             Set(sky, "m_dragonCameraAnchorTransform", anchor.transform);
-            Set(sky, "m_mapPrefab", Child(GameRig.PrefabRoot, "SkyMap"));
+            Set(sky, "m_mapPrefab", Child(BootScene.PrefabRoot, "SkyMap"));
             Set(sky, "m_lightCloudsVFX", Child(root, "LightClouds", typeof(ParticleSystem), typeof(VFXObject)).GetComponent<VFXObject>());
             Set(sky, "m_darkCloudsVFX", Child(root, "DarkClouds", typeof(ParticleSystem), typeof(VFXObject)).GetComponent<VFXObject>());
             GameObject flightSound = Child(root, "SndFlight");

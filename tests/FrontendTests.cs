@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dragon.Host;
 using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
@@ -14,10 +15,7 @@ namespace Dragon.Tests
     {
         internal static GameObject SliderPrefab()
         {
-            GameObject prefabs = new GameObject("[Prefabs]");
-            prefabs.SetActive(false);
-            GameObject slider = new GameObject("OptionSlider");
-            slider.transform.SetParent(prefabs.transform, false);
+            GameObject slider = Child(BootScene.PrefabRoot, "OptionSlider");
             slider.AddComponent<Selectable>();
             OptionSlider option = slider.AddComponent<OptionSlider>();
             GameObject label = new GameObject("Label");

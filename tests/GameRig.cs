@@ -30,22 +30,7 @@ namespace Dragon.Tests
         /// </summary>
         public static GameObject Instance(Func<GameObject> build)
         {
-            _ = PrefabRoot;
             return UnityEngine.Object.Instantiate(build());
-        }
-
-        /// <summary>The inactive root the prefabs sit under (the host's), so they never run themselves.</summary>
-        public static GameObject PrefabRoot
-        {
-            get
-            {
-                if (BootScene.s_prefabRoot == null)
-                {
-                    BootScene.s_prefabRoot = new GameObject("[Prefabs]");
-                    BootScene.s_prefabRoot.SetActive(false);
-                }
-                return BootScene.s_prefabRoot;
-            }
         }
 
         /// <summary>The boot prefab's input manager, with another rumble library or button databases if given.</summary>
@@ -215,7 +200,7 @@ namespace Dragon.Tests
             Set(manager, "m_canvasGroup", managerGo.AddComponent<CanvasGroup>());
             managerGo.SetActive(true);
 
-            GameObject heart = Child(PrefabRoot, "Heart", typeof(Image));
+            GameObject heart = Child(BootScene.PrefabRoot, "Heart", typeof(Image));
             PlayerHeartIcon icon = heart.AddComponent<PlayerHeartIcon>();
             Set(icon, "m_image", heart.GetComponent<Image>());
             Set(icon, "m_sprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
@@ -254,7 +239,7 @@ namespace Dragon.Tests
             DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
             foreach (string field in new[] { "m_dialoguePrefab", "m_tutorialBoardPrefab" })
             {
-                GameObject box = Child(PrefabRoot, field);
+                GameObject box = Child(BootScene.PrefabRoot, field);
                 DialogueUI ui = box.AddComponent<DialogueUI>();
                 Set(ui, "m_box", Child(box, "Box"));
                 DialogueTextTyper typer = Child(box, "Text", typeof(TextMeshProUGUI)).AddComponent<DialogueTextTyper>();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dragon.Host;
 using Rewired;
 using Sellaren;
 using Sellaren.Dragon;
@@ -81,7 +82,7 @@ namespace Dragon.Tests
         /// <summary>A hero prefab: body, animator, movement (player and AI), combat, status, inventory, interactions, companion AI.</summary>
         private static GameObject Prefab(ExplorationCharacterType type, PlayerInventoryAsset inventory)
         {
-            GameObject go = Child(GameRig.PrefabRoot, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
+            GameObject go = Child(BootScene.PrefabRoot, type == ExplorationCharacterType.Human ? "Hiccup" : "Toothless");
             go.layer = LayerMask.NameToLayer("Player");
             go.tag = "Player";
 
@@ -159,7 +160,7 @@ namespace Dragon.Tests
 
         private static GameObject LandingPrefab()
         {
-            GameObject go = Child(GameRig.PrefabRoot, "LandingAndTakeOff");
+            GameObject go = Child(BootScene.PrefabRoot, "LandingAndTakeOff");
             DragonLandingAndTakeOffManager landing = go.AddComponent<DragonLandingAndTakeOffManager>();
             foreach (string clip in new[] { "m_landingAnimation", "m_takeOffAnimation", "m_takeOffFirstAnimation" })
             {

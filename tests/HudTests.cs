@@ -1,3 +1,4 @@
+using Dragon.Host;
 using Sellaren.Dragon;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,12 +9,10 @@ namespace Dragon.Tests
     /// <summary>J19, the HUD of the game UI prefab.</summary>
     public class HudTests : EngineTest
     {
-        /// <summary>The enemy bar prefab: a human, dragon and turret bar, each a red (damage) and a green (health) fill.</summary>
-        private static GameObject BarPrefab()
+        /// <summary>The enemy bar prefab (a human, dragon and turret bar, each a red (damage) and a green (health) fill) and the patch trap bar prefab.</summary>
+        private static (GameObject bar, GameObject trap) BarPrefabs()
         {
-            GameObject prefabs = new GameObject("[Prefabs]");
-            prefabs.SetActive(false);
-            GameObject bar = Child(prefabs, "EnemyHealthBar");
+            GameObject bar = Child(BootScene.PrefabRoot, "EnemyHealthBar");
             EnemyHealthBar healthBar = bar.AddComponent<EnemyHealthBar>();
             string[] kinds = { "Human", "Dragon", "Turret" };
             Image[] red = new Image[3], green = new Image[3];
@@ -26,9 +25,8 @@ namespace Dragon.Tests
             }
             Set(healthBar, "m_enemyHealthTakedamageRed", red);
             Set(healthBar, "m_enemyHealthFilledGreen", green);
-            GameObject trap = Child(prefabs, "PatchTrapHealthBar");
-            trap.AddComponent<PatchTrapHealthBar>();
-            return bar;
+            GameObject trap = Child(BootScene.PrefabRoot, "PatchTrapHealthBar", typeof(PatchTrapHealthBar));
+            return (bar, trap);
         }
 
         [Fact]
@@ -40,9 +38,9 @@ namespace Dragon.Tests
             GameObject managerObject = new GameObject("EnemyHealthBars");
             managerObject.SetActive(false);
             EnemyHealthBarManager bars = managerObject.AddComponent<EnemyHealthBarManager>();
-            GameObject barPrefab = BarPrefab();
+            var (barPrefab, trapPrefab) = BarPrefabs();
             Set(bars, "m_enemyHealthbarPrefab", barPrefab);
-            Set(bars, "m_patchTrapHealthBarPrefab", barPrefab.transform.parent.Find("PatchTrapHealthBar").gameObject);
+            Set(bars, "m_patchTrapHealthBarPrefab", trapPrefab);
             Set(bars, "m_poolSize", 2);
             Set(bars, "m_canvasGroup", managerObject.AddComponent<CanvasGroup>());
             managerObject.SetActive(true);

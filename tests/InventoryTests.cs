@@ -1,4 +1,4 @@
-using System.Reflection;
+using Dragon.Host;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
@@ -101,7 +101,7 @@ namespace Dragon.Tests
             var (game, pad) = Heroes.Game();
             var (human, _) = Heroes.Spawn(game, Vector3.zero, new Vector3(-4f, 0f, 0f));
 
-            GameObject prefab = Child(GameRig.PrefabRoot, "Caltrop", typeof(Rigidbody), typeof(SphereCollider));
+            GameObject prefab = Child(BootScene.PrefabRoot, "Caltrop", typeof(Rigidbody), typeof(SphereCollider));
             Mine mine = prefab.AddComponent<Mine>();
             GameObject trigger = Child(prefab, "Damage", typeof(SphereCollider));
             SphereCollider dmgCollider = trigger.GetComponent<SphereCollider>();
@@ -110,8 +110,7 @@ namespace Dragon.Tests
             MineReaction reaction = trigger.AddComponent<MineReaction>();
             MineStats stats = ScriptableObject.CreateInstance<MineStats>();
             stats.baseDamage = 3;
-            FieldInfo triggerInfo = FindField(typeof(MineStats), "m_triggerInfo");
-            triggerInfo.SetValue(stats, System.Activator.CreateInstance(triggerInfo.FieldType, true));
+            Fighters.NewField(stats, "m_triggerInfo");
             Set(reaction, "m_stats", stats);
             Set(reaction, "m_mine", mine);
             Set(mine, "m_reaction", reaction);

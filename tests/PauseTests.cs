@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -189,9 +190,7 @@ namespace Dragon.Tests
             Make<MenuManager>();
 
             // The credits prefab: its animator rolls the credits, then enters the end state.
-            GameObject prefabRoot = new GameObject("[Prefabs]");
-            prefabRoot.SetActive(false);
-            GameObject credits = Child(prefabRoot, "EndCredits", typeof(Animator));
+            GameObject credits = Child(BootScene.PrefabRoot, "EndCredits", typeof(Animator));
             Animator creditsAnimator = credits.GetComponent<Animator>();
             Dragon.Host.AnimatorControllerAsset.Create(creditsAnimator).State(creditsAnimator, "Roll", 2f, null, "End").State(creditsAnimator, "End", 1f);
             creditsAnimator.AddBehaviour(ScriptableObject.CreateInstance<EndCreditsGoToFrontEndBehaviour>(), "End");

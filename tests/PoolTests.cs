@@ -1,4 +1,5 @@
 using System.Linq;
+using Dragon.Host;
 using Sellaren.Dragon;
 using UnityEngine;
 using Xunit;
@@ -7,14 +8,10 @@ namespace Dragon.Tests
 {
     public class PoolTests : EngineTest
     {
-        // A VFX prefab: active itself but under an inactive root, so it never wakes; its copies do.
+        /// <summary>A VFX prefab: active itself but under the inactive prefab root, so it never wakes; its copies do.</summary>
         private static VFXObject Prefab(string name)
         {
-            var root = new GameObject("Prefabs");
-            root.SetActive(false);
-            var go = new GameObject(name);
-            go.transform.SetParent(root.transform, false);
-            return go.AddComponent<VFXObject>();
+            return Child(BootScene.PrefabRoot, name).AddComponent<VFXObject>();
         }
 
         [Fact]
