@@ -19,7 +19,8 @@ namespace Dragon.Host
         }
 
         private readonly List<StateData> m_states = new List<StateData>();
-        private string m_eventMethod = "HandleAnimationEvent";
+        private const string m_eventMethod = "HandleAnimationEvent";
+        private Animator m_animator;
         private int m_currentHash;
         private readonly HashSet<int> m_firedEvents = new HashSet<int>();
 
@@ -27,17 +28,18 @@ namespace Dragon.Host
         {
             AnimatorControllerAsset controller = CreateInstance<AnimatorControllerAsset>();
             animator.AddBehaviour(controller);
+            controller.m_animator = animator;
             return controller;
         }
 
         // Declares a state on the animator and in this controller. The first state declared is the entry state.
         // enterTrigger enters the state from any state; condition names a bool that must equal conditionValue too.
-        public AnimatorControllerAsset State(Animator animator, string name, float length, string enterTrigger = null, string next = null, string condition = null, bool conditionValue = true)
+        public AnimatorControllerAsset State(string name, float length, string enterTrigger = null, string next = null, string condition = null, bool conditionValue = true)
         {
-            animator.AddState(name, length);
+            m_animator.AddState(name, length);
             if (enterTrigger != null)
             {
-                animator.AddParameter(enterTrigger, AnimatorControllerParameterType.Trigger);
+                m_animator.AddParameter(enterTrigger, AnimatorControllerParameterType.Trigger);
             }
             m_states.Add(new StateData { Name = name, Hash = Animator.StringToHash(name), EnterTrigger = enterTrigger, Next = next, Condition = condition, ConditionValue = conditionValue });
             return this;

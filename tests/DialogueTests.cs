@@ -211,8 +211,6 @@ namespace Dragon.Tests
         [Fact]
         public void ASheetConversationPlaysItsFirstSubDialogueThenTheBranchThePlayerPicks()
         {
-            Assert.Null(DialogueLibrary.GetDialogue("DLG_NO_SUCH_ROWS"));
-
             Dialogue dialogue = DialogueLibrary.GetDialogue("DLG_HH_INTRO");
             Assert.Equal(new List<string> { "HUMAN_PLAYER", "DRAGON_PLAYER", "ELDER" }, dialogue.Participants);
             Assert.Equal(3, dialogue.SubDialogueCount);

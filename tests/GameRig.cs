@@ -36,8 +36,6 @@ namespace Dragon.Tests
         /// <summary>The boot prefab's input manager, with another rumble library or button databases if given.</summary>
         public static DragonInputManager Input(RumbleLibrary rumble = null, params ControllerButtonsDatabase[] buttons)
         {
-            ReInput.mapping.AddActions(typeof(RewiredConsts.Action));
-            ReInput.mapping.AddMapCategories(typeof(RewiredConsts.Category));
             return Instance(() =>
             {
                 GameObject prefab = BootScene.BuildInputManagerPrefab();

@@ -192,7 +192,7 @@ namespace Dragon.Tests
             // The credits prefab: its animator rolls the credits, then enters the end state.
             GameObject credits = Child(BootScene.PrefabRoot, "EndCredits", typeof(Animator));
             Animator creditsAnimator = credits.GetComponent<Animator>();
-            Dragon.Host.AnimatorControllerAsset.Create(creditsAnimator).State(creditsAnimator, "Roll", 2f, null, "End").State(creditsAnimator, "End", 1f);
+            Dragon.Host.AnimatorControllerAsset.Create(creditsAnimator).State("Roll", 2f, null, "End").State("End", 1f);
             creditsAnimator.AddBehaviour(ScriptableObject.CreateInstance<EndCreditsGoToFrontEndBehaviour>(), "End");
 
             GameObject endObject = new GameObject("TheEnd");

@@ -85,7 +85,6 @@ namespace Dragon.Tests
             Assert.Equal(new[] { "started Fade", "idle Fade", "finished Fade" }, reported);
             Assert.False(hud.IsTransitioning);
             Assert.False(hud.IsTransitionVisible());
-            TransitionLibrary.OnTransitionStarted = TransitionLibrary.OnTransitionIdle = TransitionLibrary.OnTransitionFinished = null;
         }
     }
 }
