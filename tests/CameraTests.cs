@@ -47,7 +47,6 @@ namespace Dragon.Tests
         [Fact]
         public void TheControllerPicksTheExplorationCameraWhoseZoomEventTweensTheFollowDistance()
         {
-            GameRig.Input();
             DragonGame game = GameRig.Game();
             Set(game, "m_gameState", GameState.Exploration);
             GameRig.Hud();

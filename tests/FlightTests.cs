@@ -22,10 +22,7 @@ namespace Dragon.Tests
         [Fact]
         public void AnIslandOffersItsBossLandingOnlyInTheBossObjectiveRangeAndOnlyUnlockedAreas()
         {
-            GameRig.Input();
-            DragonGame game = GameRig.Game();
-            game.InitStorage();
-            game.SetCurrentSaveSlot(0);
+            DragonGame game = GameRig.NewGame();
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
             progress.SetLastObjectiveCompleted(Objective.HavenholmeCampsiteFirstReturn);
 

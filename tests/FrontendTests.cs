@@ -95,7 +95,6 @@ namespace Dragon.Tests
         [Fact]
         public void TheOptionsPageShowsASliderPerVolumeFromTheSettingsAndSavesThemOnClose()
         {
-            GameRig.Input();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
             game.playerConfig.SetAudioVolume(VolumeTypes.Music, 0.3f);
@@ -124,7 +123,6 @@ namespace Dragon.Tests
             Assert.Null(menus.CurrentMenu);
 
             EngineLoop.Reset();
-            GameRig.Input();
             DragonGame next = GameRig.Game();
             GameRig.LoadProgress(next);
             Assert.Equal(0.7f, next.playerConfig.GetAudioVolume(VolumeTypes.Music), 3);

@@ -27,10 +27,7 @@ namespace Dragon.Tests
         [Fact]
         public void CheckpointsUnlockFromVisitedRegionsAndFastTravelStepsOverLockedOnes()
         {
-            GameRig.Input();
-            DragonGame game = GameRig.Game();
-            game.InitStorage();
-            game.SetCurrentSaveSlot(0);
+            DragonGame game = GameRig.NewGame();
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
 
             var iconPrefab = new GameObject("CheckpointIcon");
@@ -131,7 +128,6 @@ namespace Dragon.Tests
         [Fact]
         public void CompletingAnObjectiveSavesItAndTheHudBannerAndTheMapNameTheNextObjective()
         {
-            GameRig.Input();
             Make<Sellaren.EventManager>();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);

@@ -56,7 +56,6 @@ namespace Dragon.Tests
         [Fact]
         public void PausingStopsTimeAndOpensThePauseMenuAndItsPageResumingClosesThem()
         {
-            GameRig.Input();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
             new GameObject("[GameUI]").AddComponent<DragonGameUIManager>();

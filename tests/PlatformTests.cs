@@ -73,7 +73,6 @@ namespace Dragon.Tests
         [Fact]
         public void AchievementEventsCountProgressIntoTheSaveAndPresencesStack()
         {
-            GameRig.Input();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
 
@@ -100,7 +99,6 @@ namespace Dragon.Tests
 
             // The progress is in the manager's record, so the next launch has it.
             EngineLoop.Reset();
-            GameRig.Input();
             DragonGame next = GameRig.Game();
             GameRig.LoadProgress(next);
             AchievementData[] reloaded = Get<AchievementData[]>(next.playerProgressManager, "m_Achievements");
@@ -122,7 +120,6 @@ namespace Dragon.Tests
         [Fact]
         public void AFailedSaveShowsOneSystemDialogAtATimeUntilThePlayerConfirms()
         {
-            GameRig.Input();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
 

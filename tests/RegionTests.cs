@@ -13,10 +13,7 @@ namespace Dragon.Tests
         {
             SceneManager.LoadScene(SceneLoader.GetSceneNameFromScene(SceneLoader.Scene.Havenholm_Exploration));
             Run(1);
-            GameRig.Input();
-            DragonGame game = GameRig.Game();
-            game.InitStorage();
-            game.SetCurrentSaveSlot(0);
+            DragonGame game = GameRig.NewGame();
             PlayerProgress progress = DragonGlobalAccessor.PlayerProgress;
 
             GameObject managerObject = new GameObject("RegionManager");

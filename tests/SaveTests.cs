@@ -13,7 +13,6 @@ namespace Dragon.Tests
         public void ACheckpointReachedAutosavesTheSlotAndANewSessionLoadsIt()
         {
             SceneManager.RegisterBuildScenes("HH_ExplorationZone");
-            GameRig.Input();
             Make<Sellaren.EventManager>();
             DragonGame game = GameRig.Game();
             GameRig.LoadProgress(game);
@@ -45,7 +44,6 @@ namespace Dragon.Tests
             Assert.Contains("Checkpoint_Bridge", File.ReadAllText(Path.Combine(DataPath, "storageslot1.dat")));
             EngineLoop.Reset();
 
-            GameRig.Input();
             DragonGame next = GameRig.Game();
             GameRig.LoadProgress(next);
             PlayerProgressInfo reloaded = next.playerProgressManager.GetSlotInfo(1);
