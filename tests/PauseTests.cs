@@ -180,9 +180,9 @@ namespace Dragon.Tests
         [Fact]
         public void TheEndCreditsFadeInWithInputOffAndTheirEndHeadsToTheFrontend()
         {
-            TransitionHUD hud = SceneTests.MakeHUD(SceneTests.Profile("Fade"), SceneTests.Profile("Loading"));
             DragonInputManager input = GameRig.Input();
             DragonGame game = GameRig.Game();
+            TransitionHUD hud = UnityEngine.Object.FindObjectOfType<TransitionHUD>();
             GameRig.LoadProgress(game);
             game.SetCurrentSaveSlot(0);
             new GameObject("[GameUI]").AddComponent<DragonGameUIManager>();
@@ -207,13 +207,10 @@ namespace Dragon.Tests
             Assert.True(hud.IsTransitioning);
             Assert.False(input.inputEnabled);
 
-            // The fade's clip events, as its animator sends them.
-            hud.SendMessage("HandleAnimationEvent", "Started");
-            hud.SendMessage("HandleAnimationEvent", "Idle");
-            Run(5);
-            Assert.NotNull(GameObject.Find("EndCredits(Clone)"));
-            hud.SendMessage("HandleAnimationEvent", "Finished");
-            Assert.False(hud.IsTransitioning);
+            // The fade's animator covers the screen, then opens it once the credits are up.
+            Assert.True(RunUntil(() => GameObject.Find("EndCredits(Clone)") != null, 60), GameRig.Errors);
+            Assert.True(hud.IsTransitioning);
+            Assert.True(RunUntil(() => !hud.IsTransitioning, 60), GameRig.Errors);
             Assert.False(input.inputEnabled);
             Assert.True(game.IsInCreditsState());
 
