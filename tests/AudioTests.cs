@@ -1,4 +1,5 @@
 using System.Linq;
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -57,17 +58,11 @@ namespace Dragon.Tests
         [Fact]
         public void NestedSnapshotsPopBackToTheDefaultAndVolumesMapOntoTheMixerRange()
         {
-            var mixer = new AudioMixer();
+            AudioMixerManager manager = GameRig.Instance(BootScene.BuildAudioPrefab).GetComponent<AudioMixerManager>();
+            AudioMixer mixer = Get<AudioMixer>(manager, "m_audioMixer");
             AudioMixerSnapshot normal = mixer.FindSnapshot("Default");
             AudioMixerSnapshot loading = mixer.FindSnapshot("Loading");
             AudioMixerSnapshot death = mixer.FindSnapshot("Death");
-            var go = new GameObject("[Audio]");
-            go.SetActive(false);
-            AudioMixerManager manager = go.AddComponent<AudioMixerManager>();
-            Set(manager, "m_audioMixer", mixer);
-            Set(manager, "m_defaultSnapshot", normal);
-            Set(manager, "m_minMaxVolumeLevels", new Vector2(-40f, 0f));
-            go.SetActive(true);
             Run(1);
 
             MixerEvents.PushMixerSnapshot(death, 0.5f);

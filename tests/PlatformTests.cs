@@ -1,5 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
+using Dragon.Host;
 using Sellaren;
 using Sellaren.Dragon;
 using TMPro;
@@ -127,16 +127,8 @@ namespace Dragon.Tests
             GameObject menus = new GameObject("[Menus]");
             menus.SetActive(false);
             menus.AddComponent<EventSystem>();
-            GameObject popupObject = new GameObject("PopupDialog");
-            popupObject.transform.SetParent(menus.transform, false);
-            PopupDialog popup = popupObject.AddComponent<PopupDialog>();
-            Localizable body = Localized(popupObject, "Body");
-            Set(popup, "m_bodyText", body);
-            Set(popup, "m_titleText", Localized(popupObject, "Title"));
-            Set(popup, "m_okActions", new List<PopUpMenuActionDef>
-            {
-                new PopUpMenuActionDef { inputActionTagIndex = new InputActionTagIndex(RewiredConsts.Action.Confirm), popUpResult = PopUpDialogResult.Confirm },
-            });
+            PopupDialog popup = BootScene.BuildPopupDialog(menus);
+            Localizable body = Get<Localizable>(popup, "m_bodyText");
             MenuManager manager = menus.AddComponent<MenuManager>();
             menus.SetActive(true);
             Run(1);
@@ -157,19 +149,6 @@ namespace Dragon.Tests
             Confirm(popup);
             Run(5);
             Assert.Null(manager.CurrentMenu);
-        }
-
-        private static Localizable Localized(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.SetParent(parent.transform, false);
-            TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
-            Localizable localizable = go.AddComponent<Localizable>();
-            Set(localizable, "m_text", text);
-            Set(localizable, "m_translateAutomatically", false);
-            go.SetActive(true);
-            return localizable;
         }
 
         private static void Confirm(PopupDialog popup)
