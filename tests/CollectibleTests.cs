@@ -150,9 +150,7 @@ namespace Dragon.Tests
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "VO/Grimmel/Greeting");
             Assert.False(gate.GetComponent<Animator>().GetBool("Open"));
 
-            pad.Press(RewiredConsts.Action.Confirm);
-            Run(2);
-            pad.Release(RewiredConsts.Action.Confirm);
+            Press(pad, RewiredConsts.Action.Confirm);
             Assert.True(mail.GetComponent<Animator>().GetBool("Hide"));
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/TerrorMail/Close");
             Assert.True(RunUntil(() => menus.CurrentMenu == null, 90), GameRig.Errors);

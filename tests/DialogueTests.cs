@@ -128,10 +128,7 @@ namespace Dragon.Tests
                 Assert.True(RunUntil(() => !text.text.Contains("<color=#00000000>") || text.text.EndsWith("<color=#00000000></color>"), 600), GameRig.Errors);
                 lines.Add(text.text.Substring(0, text.text.IndexOf('<')));
                 Run(70);
-                pad.Press(RewiredConsts.Action.Confirm);
-                Run(2);
-                pad.Release(RewiredConsts.Action.Confirm);
-                Run(2);
+                Press(pad, RewiredConsts.Action.Confirm);
             }
 
             Assert.Equal(new[] { "Our camp is burning! We have to help them.", "Stay close to me, little one.", "Do we go in now?", "Then follow the river to the gate." }, lines);

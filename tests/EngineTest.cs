@@ -82,6 +82,15 @@ namespace Dragon.Tests
             return done();
         }
 
+        /// <summary>Presses the action's button for two frames, then releases it for two, as a player taps it.</summary>
+        internal static void Press(Rewired.Controller controller, int action)
+        {
+            controller.Press(action);
+            Run(2);
+            controller.Release(action);
+            Run(2);
+        }
+
         /// <summary>A new game object holding a new component of type T, as a scene would.</summary>
         internal static T Make<T>(string name = null, bool active = true) where T : Component
         {

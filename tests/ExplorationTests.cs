@@ -42,16 +42,11 @@ namespace Dragon.Tests
             chestGo.AddComponent<BoxCollider>().size = new Vector3(1f, 3f, 1f);
             chestGo.AddComponent<LootChest>();
             Run(1);
-            pad.Press(RewiredConsts.Action.Interact);
-            Run(2);
-            pad.Release(RewiredConsts.Action.Interact);
+            Press(pad, RewiredConsts.Action.Interact);
             Assert.True(human.GetComponent<Animator>().GetBool("Open Chest"));
-            Run(2);
 
             // Switch: the dragon takes the stick, the human's AI takes over.
-            pad.Press(RewiredConsts.Action.SwitchPlayer);
-            Run(2);
-            pad.Release(RewiredConsts.Action.SwitchPlayer);
+            Press(pad, RewiredConsts.Action.SwitchPlayer);
             Assert.Equal(ExplorationCharacterType.Dragon, game.CurrentExplorationCharacterType);
             Assert.True(dragon.IsPlayerControlled);
             Assert.False(human.IsPlayerControlled);

@@ -56,14 +56,6 @@ namespace Dragon.Tests
             return (frontend, pad, requested);
         }
 
-        private static void Press(Joystick pad, int action)
-        {
-            pad.Press(action);
-            Run(2);
-            pad.Release(action);
-            Run(2);
-        }
-
         [Fact]
         public void OnceProgressHasLoadedConfirmStartsANewGameAndPauseContinuesTheSavedCheckpoint()
         {

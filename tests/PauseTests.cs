@@ -160,9 +160,7 @@ namespace Dragon.Tests
             Assert.True(human.IsKnockedOut);
             Assert.False(gate.activeSelf);
 
-            pad.Press(RewiredConsts.Action.Confirm);
-            Run(2);
-            pad.Release(RewiredConsts.Action.Confirm);
+            Press(pad, RewiredConsts.Action.Confirm);
             Assert.Contains(Fabric.EventManager.PostedEvents, e => e.EventName == "UI/Retry");
             Assert.True(RunUntil(() => menus.CurrentMenu == null, 120), GameRig.Errors);
             Assert.False(human.IsKnockedOut);

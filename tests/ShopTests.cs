@@ -137,9 +137,7 @@ namespace Dragon.Tests
             Assert.True(Get<GameObject>(viking, "m_isUnlockedIcon").activeSelf);
 
             // Confirm on the owned helmet, then on one the ores do not cover, only sounds the error.
-            pad.Press(RewiredConsts.Action.Confirm);
-            Run(2);
-            pad.Release(RewiredConsts.Action.Confirm);
+            Press(pad, RewiredConsts.Action.Confirm);
             winged.Selectable.Select();
             Assert.Equal("TID_SHOP_NOT_ENOUGH_ORES", Get<TextMeshProUGUI>(crafting, "m_canPurchaceText").text);
             Assert.True(Get<GameObject>(crafting, "m_buyButtonObject").activeSelf);

@@ -12,14 +12,6 @@ namespace Dragon.Tests
     /// </summary>
     public class TitleTests : EngineTest
     {
-        private static void Tap(Keyboard keyboard)
-        {
-            keyboard.Press(RewiredConsts.Action.Confirm);
-            Run(3);
-            keyboard.Release(RewiredConsts.Action.Confirm);
-            Run(2);
-        }
-
         [Fact]
         public void ThePressAtTheTitleIsIgnoredAtFirstThenLoadsProgressUnderAFadeAndClosesTheTitle()
         {
@@ -31,14 +23,14 @@ namespace Dragon.Tests
             Keyboard keyboard = ReInput.controllers.Keyboard;
 
             // A press held over from the intro does nothing: the title waits a moment before it listens.
-            Tap(keyboard);
+            Press(keyboard, RewiredConsts.Action.Confirm);
             Assert.Null(DragonGlobalAccessor.PlayerProgress);
             Assert.Same(title, MenuManager.Instance.CurrentMenu);
 
             // A press once it listens: input is off while the fade covers the screen and progress loads, then
             // the title closes and input comes back when the fade is gone.
             Run(90);
-            Tap(keyboard);
+            Press(keyboard, RewiredConsts.Action.Confirm);
             Assert.False(GlobalAccessor.InputManager.inputEnabled);
             Assert.True(RunUntil(() => MenuManager.Instance.CurrentMenu == null, 600));
             Assert.NotNull(DragonGlobalAccessor.PlayerProgress);
