@@ -10,7 +10,7 @@ namespace Dragon.Tests
 {
     public class AudioTests : EngineTest
     {
-        private static MusicEventTrigger MusicTrigger(string musicEvent, bool start)
+        internal static MusicEventTrigger MusicTrigger(string musicEvent, bool start)
         {
             var go = new GameObject("Music " + musicEvent);
             go.SetActive(false);

@@ -102,13 +102,7 @@ namespace Dragon.Tests
             game.playerProgress.SetCheckpoint(SceneLoader.Scene.Havenholm_Exploration, Heroes.Checkpoint);
             Sellaren.Dragon.Player human = Heroes.Spawn(game, new Vector3(0f, 0f, 0f), new Vector3(3f, 0f, 0f)).human;
 
-            GameObject musicObject = new GameObject("DeathMusic");
-            musicObject.SetActive(false);
-            MusicEventTrigger deathMusic = musicObject.AddComponent<MusicEventTrigger>();
-            Set(deathMusic, "m_musicEvent", "Music/Death");
-            Set(deathMusic, "m_isMusicStart", true);
-            musicObject.SetActive(true);
-            Set(game, "m_deathMusicTrigger", deathMusic);
+            Set(game, "m_deathMusicTrigger", AudioTests.MusicTrigger("Music/Death", true));
             Make<MusicSystemController>();
 
             // The game over menu of the UI prefab, its animator holding the close clip.
