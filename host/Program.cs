@@ -1,5 +1,5 @@
 // The start: does Unity's part of the launch (the Intro scene and the prefabs, see BootScene), then runs the player
-// loop at 60 frames a second until the game quits or the frame count given as the first argument is reached.
+// loop at 60 frames a second until the frame count given as the first argument is reached.
 using System;
 using Sellaren.Dragon;
 using UnityEngine;
@@ -20,7 +20,7 @@ namespace Dragon.Host
 
             BootScene.Build();
             int frame = 0;
-            while (frame < frames && !EngineLoop.QuitRequested)
+            while (frame < frames)
             {
                 BootScene.PressKeyAtTitle();
                 EngineLoop.Frame(1f / 60f);

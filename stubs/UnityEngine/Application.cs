@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        internal static bool isQuitting;
-
         public static string version { get; internal set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
 

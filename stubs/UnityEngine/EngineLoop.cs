@@ -33,8 +33,6 @@ namespace UnityEngine
         internal static double s_UnscaledTime;
         private static double s_FixedTime;
 
-        public static bool QuitRequested;
-
         internal static int CurrentSceneHandle;
 
         // Raised after each fixed step's FixedUpdate messages.
@@ -114,8 +112,6 @@ namespace UnityEngine
             s_UnscaledTime = 0;
             s_FixedTime = 0;
             Time.ResetClock();
-            QuitRequested = false;
-            Application.isQuitting = false;
             Application.ClearLogHandlers();
             CurrentSceneHandle = 0;
             Action onReset = OnReset;
