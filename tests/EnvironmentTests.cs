@@ -60,9 +60,6 @@ namespace Dragon.Tests
         [Fact]
         public void FogModifierOverridesFogWhileEnabledAndCausticsReachTheMaterial()
         {
-            RenderSettings.fog = false;
-            RenderSettings.fogDensity = 0.01f;
-            RenderSettings.fogColor = Color.gray;
             var fog = Make<FogModifier>();
             Assert.True(RenderSettings.fog);
             Assert.Equal(0.065f, RenderSettings.fogDensity);

@@ -31,6 +31,7 @@ namespace UnityEngine
             Physics.Clear();
             EventSystem.ClearAll();
             SceneManager.Reset();
+            RenderSettings.Reset();
         }
     }
 }

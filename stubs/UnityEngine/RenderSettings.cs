@@ -8,5 +8,12 @@ namespace UnityEngine
         public static float fogDensity { get; set; } = 0.01f;
 
         public static Color fogColor { get; set; } = Color.gray;
+
+        internal static void Reset()
+        {
+            fog = false;
+            fogDensity = 0.01f;
+            fogColor = Color.gray;
+        }
     }
 }
