@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop (Time, fixed steps, messages, coroutines, Invoke, deferred destroys) and Instantiate's cloning.
+// Stand-in for the Unity engine: the player loop (Time, fixed steps, messages, coroutines, deferred destroys) and Instantiate's cloning.
 using System;
 using System.Linq;
 using System.Collections;
@@ -16,17 +16,9 @@ namespace UnityEngine
             public double time;
         }
 
-        private sealed class PendingInvoke
-        {
-            public MonoBehaviour target;
-            public string methodName;
-            public double time;
-        }
-
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
-        private static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
         private static readonly HashSet<Object> s_Destroying = new HashSet<Object>();
 
         internal static double s_Time;
@@ -77,7 +69,6 @@ namespace UnityEngine
             RunStarts();
             RunMessage("Update");
             RunCoroutines(false);
-            RunInvokes();
             Action<float> afterUpdate = AfterUpdate;
             if (afterUpdate != null)
                 afterUpdate(scaled);
@@ -106,7 +97,6 @@ namespace UnityEngine
             s_Behaviours.Clear();
             s_Coroutines.Clear();
             s_Destroys.Clear();
-            s_Invokes.Clear();
             s_Destroying.Clear();
             s_Time = 0;
             s_UnscaledTime = 0;
@@ -160,30 +150,6 @@ namespace UnityEngine
             {
                 if (c.IsReady(endOfFrame))
                     c.Step();
-            }
-        }
-
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour target, string methodName, float time)
-        {
-            s_Invokes.Add(new PendingInvoke { target = target, methodName = methodName, time = s_Time + time });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string methodName)
-        {
-            s_Invokes.RemoveAll(i => i.target == (object)target && (methodName == null || i.methodName == methodName));
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (PendingInvoke invoke in s_Invokes.ToArray())
-            {
-                if (invoke.time > s_Time + 1e-6 || !s_Invokes.Contains(invoke))
-                    continue;
-                s_Invokes.Remove(invoke);
-                if (!invoke.target.m_Destroyed)
-                    invoke.target.CallMessage(invoke.methodName, null, false);
             }
         }
 
@@ -272,7 +238,6 @@ namespace UnityEngine
                 mb.StopAllCoroutines();
                 if (mb.m_Awoken)
                     mb.CallMessage("OnDestroy", null, false);
-                CancelInvoke(mb, null);
             }
             component.m_Destroyed = true;
             if ((object)component.m_GameObject != null)
@@ -303,7 +268,6 @@ namespace UnityEngine
                     if ((object)mb == null || mb.m_Destroyed)
                         continue;
                     mb.StopAllCoroutines();
-                    CancelInvoke(mb, null);
                     if (mb.m_Awoken)
                         mb.CallMessage("OnDestroy", null, false);
                 }

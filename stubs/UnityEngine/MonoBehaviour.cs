@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.MonoBehaviour (reflection messages, coroutines, Invoke).
+// Stand-in for the Unity engine: UnityEngine.MonoBehaviour (reflection messages, coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -145,13 +145,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in m_Coroutines.ToArray())
                 c.Stop();
-        }
-
-        // ---- Invoke ----
-
-        public void Invoke(string methodName, float time)
-        {
-            EngineLoop.AddInvoke(this, methodName, time);
         }
     }
 }
