@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine's yield instructions (YieldInstruction, WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, WaitWhile, CustomYieldInstruction, AsyncOperation) and Coroutine.
+// Stand-in for the Unity engine: UnityEngine's yield instructions (YieldInstruction, WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, WaitWhile, CustomYieldInstruction, AsyncOperation) and Coroutine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,21 +69,6 @@ namespace UnityEngine
         internal void Begin()
         {
             m_WaitUntilTime = EngineLoop.s_UnscaledTime + waitTime;
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
         }
     }
 
