@@ -44,7 +44,7 @@ namespace UnityEngine
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        private double m_WaitUntilTime = -1;
+        private double m_WaitUntilTime;
 
         public WaitForSecondsRealtime(float time)
         {
@@ -55,17 +55,10 @@ namespace UnityEngine
 
         public override bool keepWaiting
         {
-            get
-            {
-                if (m_WaitUntilTime < 0)
-                    m_WaitUntilTime = EngineLoop.s_UnscaledTime + waitTime;
-                if (EngineLoop.s_UnscaledTime + 1e-6 < m_WaitUntilTime)
-                    return true;
-                m_WaitUntilTime = -1;
-                return false;
-            }
+            get { return EngineLoop.s_UnscaledTime + 1e-6 < m_WaitUntilTime; }
         }
 
+        // Called when a coroutine yields it: the wait starts then.
         internal void Begin()
         {
             m_WaitUntilTime = EngineLoop.s_UnscaledTime + waitTime;
@@ -187,15 +180,11 @@ namespace UnityEngine
                     continue;
                 }
                 object current = top.Current;
-                if (current is CustomYieldInstruction custom && !(current is WaitForSecondsRealtime))
+                if (current is CustomYieldInstruction custom)
                 {
+                    if (current is WaitForSecondsRealtime realtime)
+                        realtime.Begin();
                     SetWait(WaitKind.Custom, custom);
-                    return;
-                }
-                if (current is WaitForSecondsRealtime realtime)
-                {
-                    realtime.Begin();
-                    SetWait(WaitKind.Custom, realtime);
                     return;
                 }
                 IEnumerator nested = current as IEnumerator;
