@@ -3,6 +3,5 @@ namespace UnityEngine.Playables
 {
     public interface IPlayable
     {
-        PlayableHandle GetHandle();
     }
 }

@@ -5,11 +5,6 @@ namespace UnityEngine.Playables
     {
         public static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
         {
-            PlayableHandle handle = playable.GetHandle();
-            if (handle != null)
-            {
-                handle.m_InputCount = value;
-            }
         }
     }
 }

@@ -1,13 +1,11 @@
-// Stand-in for the Unity engine: UnityEngine.Playables.PlayableGraph (holds the table that resolves scene references).
+// Stand-in for the Unity engine: UnityEngine.Playables.PlayableGraph (no scene reference table, so nothing resolves).
 namespace UnityEngine.Playables
 {
     public struct PlayableGraph
     {
-        private readonly IExposedPropertyTable m_Resolver;
-
         public IExposedPropertyTable GetResolver()
         {
-            return m_Resolver;
+            return null;
         }
     }
 }

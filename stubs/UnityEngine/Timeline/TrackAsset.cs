@@ -13,9 +13,6 @@ namespace UnityEngine.Timeline
             return m_Clips.ToArray();
         }
 
-        public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
-        {
-            return Playable.Create(graph, inputCount);
-        }
+        public abstract Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount);
     }
 }
