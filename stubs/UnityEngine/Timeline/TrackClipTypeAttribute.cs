@@ -6,11 +6,8 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class TrackClipTypeAttribute : Attribute
     {
-        public readonly Type clipClass;
-
         public TrackClipTypeAttribute(Type clipClass)
         {
-            this.clipClass = clipClass;
         }
     }
 }

@@ -6,11 +6,8 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class)]
     public class TrackMediaTypeAttribute : Attribute
     {
-        public readonly TimelineAsset.MediaType m_MediaType;
-
         public TrackMediaTypeAttribute(TimelineAsset.MediaType mt)
         {
-            m_MediaType = mt;
         }
     }
 }
