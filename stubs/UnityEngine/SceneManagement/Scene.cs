@@ -14,15 +14,5 @@ namespace UnityEngine.SceneManagement
         {
             get { return SceneManager.NameOf(m_Handle); }
         }
-
-        public override bool Equals(object other)
-        {
-            return other is Scene && ((Scene)other).m_Handle == m_Handle;
-        }
-
-        public override int GetHashCode()
-        {
-            return m_Handle;
-        }
     }
 }
