@@ -1,17 +1,12 @@
-// Stand-in for the Unity engine: UnityEngine.SkinnedMeshRenderer (keeps its mesh and blend shape weights).
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine: UnityEngine.SkinnedMeshRenderer (keeps its mesh; nothing is drawn, so blend shape weights are not kept).
 namespace UnityEngine
 {
     public class SkinnedMeshRenderer : Renderer
     {
-        private readonly Dictionary<int, float> m_BlendShapeWeights = new Dictionary<int, float>();
-
         public Mesh sharedMesh { get; set; }
 
         public void SetBlendShapeWeight(int index, float value)
         {
-            m_BlendShapeWeights[index] = value;
         }
     }
 }
