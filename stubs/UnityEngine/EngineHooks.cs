@@ -23,7 +23,7 @@ namespace UnityEngine
             Animator.AdvanceAll(deltaTime);
             Animation.AdvanceAll(deltaTime);
             ParticleSystem.AdvanceAll(deltaTime);
-            SceneManager.Advance(deltaTime);
+            SceneManager.Advance();
         }
 
         private static void OnReset()

@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         // For a host or test: the scenes of the build, in build index order. The first is the scene the run starts in.
         public static void RegisterBuildScenes(params string[] sceneNames)
@@ -80,7 +79,7 @@ namespace UnityEngine.SceneManagement
         }
 
         // Runs after each frame's update: moves the first waiting operation on when its frame has come.
-        internal static void Advance(float deltaTime)
+        internal static void Advance()
         {
             EnsureStarted();
             while (s_Pending.Count > 0)
@@ -108,7 +107,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Clear();
             sceneLoaded = null;
             sceneUnloaded = null;
-            activeSceneChanged = null;
         }
 
         private static void Finish(AsyncOperation operation)
@@ -182,14 +180,8 @@ namespace UnityEngine.SceneManagement
             {
                 return;
             }
-            Scene previous = new Scene(s_ActiveHandle);
             s_ActiveHandle = handle;
             EngineLoop.CurrentSceneHandle = handle;
-            UnityAction<Scene, Scene> handler = activeSceneChanged;
-            if (handler != null)
-            {
-                handler(previous, new Scene(handle));
-            }
         }
 
         // The scene the run starts in (handle 1) also holds the objects made before the SceneManager was first used,
