@@ -10,15 +10,9 @@ namespace UnityEngine
 {
     public static partial class EngineLoop
     {
-        private struct PendingDestroy
-        {
-            public Object target;
-            public double time;
-        }
-
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
+        private static readonly List<Object> s_Destroys = new List<Object>();
         private static readonly HashSet<Object> s_Destroying = new HashSet<Object>();
 
         internal static double s_Time;
@@ -173,19 +167,17 @@ namespace UnityEngine
             return component;
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            s_Destroys.Add(new PendingDestroy { target = obj, time = s_Time + Math.Max(0f, delay) });
+            s_Destroys.Add(obj);
         }
 
         private static void RunDestroys()
         {
-            foreach (PendingDestroy pending in s_Destroys.ToArray())
+            foreach (Object target in s_Destroys.ToArray())
             {
-                if (pending.time > s_Time + 1e-6)
-                    continue;
-                s_Destroys.Remove(pending);
-                DestroyNow(pending.target);
+                s_Destroys.Remove(target);
+                DestroyNow(target);
             }
         }
 
