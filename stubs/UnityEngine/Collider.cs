@@ -35,24 +35,9 @@ namespace UnityEngine
             min = max = transform.position;
         }
 
-        internal Vector3 LossyScale()
-        {
-            Vector3 scale = Vector3.one;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                scale = Vector3.Scale(scale, t.localScale);
-            }
-            return scale;
-        }
-
-        internal Vector3 LocalToWorld(Vector3 localPoint)
-        {
-            return transform.position + transform.rotation * Vector3.Scale(LossyScale(), localPoint);
-        }
-
         internal float MaxAbsScale()
         {
-            Vector3 s = LossyScale();
+            Vector3 s = transform.lossyScale;
             return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
         }
 
@@ -60,10 +45,10 @@ namespace UnityEngine
         internal void BoxToWorld(Vector3 localCenter, Vector3 localSize, out Vector3 min, out Vector3 max)
         {
             Vector3 half = localSize * 0.5f;
-            min = max = LocalToWorld(localCenter);
+            min = max = transform.TransformPoint(localCenter);
             for (int i = 0; i < 8; i++)
             {
-                Vector3 corner = LocalToWorld(localCenter + new Vector3(
+                Vector3 corner = transform.TransformPoint(localCenter + new Vector3(
                     (i & 1) == 0 ? -half.x : half.x,
                     (i & 2) == 0 ? -half.y : half.y,
                     (i & 4) == 0 ? -half.z : half.z));

@@ -15,7 +15,7 @@ namespace UnityEngine
         internal override void GetWorldBounds(out Vector3 min, out Vector3 max)
         {
             float r = m_Radius * MaxAbsScale();
-            Vector3 c = LocalToWorld(m_Center);
+            Vector3 c = transform.TransformPoint(m_Center);
             Vector3 extents = new Vector3(r, r, r);
             min = c - extents;
             max = c + extents;
