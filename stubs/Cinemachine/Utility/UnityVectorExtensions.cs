@@ -14,7 +14,7 @@ namespace Cinemachine.Utility
 
         public static Vector3 ProjectOntoPlane(this Vector3 vector, Vector3 planeNormal)
         {
-            return vector - Vector3.Dot(vector, planeNormal) * planeNormal;
+            return Vector3.ProjectOnPlane(vector, planeNormal);
         }
 
         public static float SignedAngle(this Vector3 from, Vector3 to, Vector3 refNormal)
