@@ -32,6 +32,7 @@ namespace UnityEngine
             EventSystem.ClearAll();
             SceneManager.Reset();
             RenderSettings.Reset();
+            UI.Graphic.ResetDefaultMaterial();
         }
     }
 }
