@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the engine's own per-step work for physics, animation, navigation, particles, scene
+// Stand-in for the Unity engine: the engine's own per-step work for physics, animation, navigation, scene
 // loading and UI, hooked into the player loop (EngineLoop) when the stand-in assembly loads.
 using System.Runtime.CompilerServices;
 using UnityEngine.AI;
@@ -22,7 +22,6 @@ namespace UnityEngine
             NavMeshAgent.AdvanceAll(deltaTime);
             Animator.AdvanceAll(deltaTime);
             Animation.AdvanceAll(deltaTime);
-            ParticleSystem.AdvanceAll(deltaTime);
             SceneManager.Advance();
         }
 

@@ -1,12 +1,9 @@
-// Stand-in for the Unity engine: UnityEngine.ParticleSystem (plays for its duration; nothing is emitted).
+// Stand-in for the Unity engine: UnityEngine.ParticleSystem (a looping system of Unity's default 5 s that plays until stopped; nothing is emitted).
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        private bool m_Loop = true;
-        private float m_Duration = 5f;
         private bool m_IsPlaying;
-        private float m_Time;
 
         public bool isPlaying
         {
@@ -15,15 +12,11 @@ namespace UnityEngine
 
         public MainModule main
         {
-            get { return new MainModule(this); }
+            get { return new MainModule(); }
         }
 
         public void Play()
         {
-            if (!m_IsPlaying)
-            {
-                m_Time = 0f;
-            }
             m_IsPlaying = true;
         }
 
@@ -32,43 +25,16 @@ namespace UnityEngine
             m_IsPlaying = false;
         }
 
-        internal static void AdvanceAll(float deltaTime)
-        {
-            foreach (GameObject go in GameObject.LiveGameObjects)
-            {
-                foreach (ParticleSystem system in go.GetComponents<ParticleSystem>())
-                {
-                    if (system != null && system.m_IsPlaying && go.activeInHierarchy)
-                    {
-                        system.m_Time += deltaTime;
-                        if (!system.m_Loop && system.m_Time >= system.m_Duration)
-                        {
-                            system.m_IsPlaying = false;
-                        }
-                    }
-                }
-            }
-        }
-
         public struct MainModule
         {
-            private readonly ParticleSystem m_System;
-
-            internal MainModule(ParticleSystem system)
-            {
-                m_System = system;
-            }
-
             public bool loop
             {
-                get { return m_System.m_Loop; }
-                set { m_System.m_Loop = value; }
+                get { return true; }
             }
 
             public float duration
             {
-                get { return m_System.m_Duration; }
-                set { m_System.m_Duration = value; }
+                get { return 5f; }
             }
         }
     }
