@@ -10,9 +10,6 @@ namespace UnityEngine.Audio
 
         public AudioMixerUpdateMode updateMode { get; set; }
 
-        // The snapshot last transitioned to.
-        internal AudioMixerSnapshot CurrentSnapshot { get; set; }
-
         public bool SetFloat(string name, float value)
         {
             m_Parameters[name] = value;
@@ -30,7 +27,7 @@ namespace UnityEngine.Audio
             AudioMixerSnapshot snapshot;
             if (!m_Snapshots.TryGetValue(name, out snapshot))
             {
-                snapshot = new AudioMixerSnapshot(this);
+                snapshot = new AudioMixerSnapshot();
                 snapshot.name = name;
                 m_Snapshots.Add(name, snapshot);
             }
