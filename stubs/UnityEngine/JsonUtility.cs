@@ -53,7 +53,7 @@ namespace UnityEngine
             object result = NewInstance(type);
             using (JsonDocument document = JsonDocument.Parse(json))
             {
-                result = ReadFields(document.RootElement, result, 0);
+                result = ReadFields(document.RootElement, result);
             }
             return result;
         }
@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             using (JsonDocument document = JsonDocument.Parse(json))
             {
-                ReadFields(document.RootElement, objectToOverwrite, 0);
+                ReadFields(document.RootElement, objectToOverwrite);
             }
         }
 
@@ -256,7 +256,7 @@ namespace UnityEngine
             return NewInstance(type);
         }
 
-        private static object ReadFields(JsonElement element, object target, int depth)
+        private static object ReadFields(JsonElement element, object target)
         {
             if (element.ValueKind != JsonValueKind.Object)
             {
@@ -276,7 +276,7 @@ namespace UnityEngine
                 }
                 object current = field.GetValue(target);
                 object read;
-                if (TryRead(value, field.FieldType, current, depth, out read))
+                if (TryRead(value, field.FieldType, current, out read))
                 {
                     field.SetValue(target, read);
                 }
@@ -284,7 +284,7 @@ namespace UnityEngine
             return target;
         }
 
-        private static bool TryRead(JsonElement value, Type type, object current, int depth, out object result)
+        private static bool TryRead(JsonElement value, Type type, object current, out object result)
         {
             result = null;
             try
@@ -349,7 +349,7 @@ namespace UnityEngine
                     foreach (JsonElement item in value.EnumerateArray())
                     {
                         object read;
-                        TryRead(item, element, NewInstanceOrNull(element), depth + 1, out read);
+                        TryRead(item, element, NewInstanceOrNull(element), out read);
                         items.Add(read);
                     }
                     IList list;
@@ -377,7 +377,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                result = ReadFields(value, current ?? NewInstance(type), depth + 1);
+                result = ReadFields(value, current ?? NewInstance(type));
                 return true;
             }
             catch (FormatException)
