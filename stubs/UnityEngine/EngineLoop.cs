@@ -149,19 +149,25 @@ namespace UnityEngine
 
         // ---- creation and destruction ----
 
-        internal static Component CreateComponentInstance(Type type)
+        // A new instance through the type's parameterless constructor (of any visibility); without one, an
+        // uninitialized instance, as Unity's serializer makes.
+        internal static object NewInstance(Type type)
         {
-            Component component;
             try
             {
-                component = (Component)Activator.CreateInstance(type, true);
+                return Activator.CreateInstance(type, true);
             }
             catch (MissingMethodException)
             {
-                component = (Component)RuntimeHelpers.GetUninitializedObject(type);
-                if (component is Behaviour)
-                    ((Behaviour)component).m_Enabled = true;
+                return RuntimeHelpers.GetUninitializedObject(type);
             }
+        }
+
+        internal static Component CreateComponentInstance(Type type)
+        {
+            Component component = (Component)NewInstance(type);
+            if (component is Behaviour)
+                ((Behaviour)component).m_Enabled = true;
             if (type.Assembly != typeof(Object).Assembly)
                 EngineCloner.FillSerializedDefaults(component, 0);
             return component;
@@ -464,15 +470,7 @@ namespace UnityEngine
             }
             if (IsSerializableClass(type))
             {
-                object copy;
-                try
-                {
-                    copy = Activator.CreateInstance(type, true);
-                }
-                catch (MissingMethodException)
-                {
-                    copy = RuntimeHelpers.GetUninitializedObject(type);
-                }
+                object copy = EngineLoop.NewInstance(type);
                 CopyFields(value, copy, map, depth + 1);
                 return copy;
             }
@@ -498,15 +496,7 @@ namespace UnityEngine
                         field.SetValue(target, Activator.CreateInstance(type));
                     else if (IsSerializableClass(type) && depth < MaxDepth)
                     {
-                        object value;
-                        try
-                        {
-                            value = Activator.CreateInstance(type, true);
-                        }
-                        catch (MissingMethodException)
-                        {
-                            value = RuntimeHelpers.GetUninitializedObject(type);
-                        }
+                        object value = EngineLoop.NewInstance(type);
                         FillSerializedDefaults(value, depth + 1);
                         field.SetValue(target, value);
                     }

@@ -50,7 +50,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             }
-            object result = NewInstance(type);
+            object result = EngineLoop.NewInstance(type);
             using (JsonDocument document = JsonDocument.Parse(json))
             {
                 result = ReadFields(document.RootElement, result);
@@ -150,19 +150,6 @@ namespace UnityEngine
             return null;
         }
 
-        private static object NewInstance(Type type)
-        {
-            if (type.IsValueType)
-            {
-                return Activator.CreateInstance(type);
-            }
-            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                return Activator.CreateInstance(type, true);
-            }
-            return RuntimeHelpers.GetUninitializedObject(type);
-        }
-
         private static void WriteFields(Utf8JsonWriter writer, object obj, int depth)
         {
             writer.WriteStartObject();
@@ -243,7 +230,7 @@ namespace UnityEngine
             else
             {
                 // A null serializable class is written as a new instance, as Unity does.
-                WriteFields(writer, value ?? NewInstance(type), depth + 1);
+                WriteFields(writer, value ?? EngineLoop.NewInstance(type), depth + 1);
             }
         }
 
@@ -253,7 +240,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            return NewInstance(type);
+            return EngineLoop.NewInstance(type);
         }
 
         private static object ReadFields(JsonElement element, object target)
@@ -377,7 +364,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                result = ReadFields(value, current ?? NewInstance(type));
+                result = ReadFields(value, current ?? EngineLoop.NewInstance(type));
                 return true;
             }
             catch (FormatException)
