@@ -335,22 +335,20 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            int receivers = activeInHierarchy ? InvokeMessage(methodName, value, false) : 0;
+            int receivers = activeInHierarchy ? InvokeMessage(methodName, value) : 0;
             if (receivers == 0 && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // Calls the named method (no argument, or one that takes arg) on the MonoBehaviours of this object.
         // Returns how many received it.
-        internal int InvokeMessage(string methodName, object arg, bool enabledOnly)
+        internal int InvokeMessage(string methodName, object arg)
         {
             int receivers = 0;
             foreach (Component c in ComponentsSnapshot())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
                 if ((object)mb == null || mb.m_Destroyed)
-                    continue;
-                if (enabledOnly && !mb.isActiveAndEnabled)
                     continue;
                 if (mb.CallMessage(methodName, arg, true))
                     receivers++;
