@@ -172,11 +172,8 @@ namespace UnityEngine
 
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (required != null && !required.IsAbstract && GetComponent(required) == null)
-                        AddComponent(required);
-                }
+                if (!req.m_Type0.IsAbstract && GetComponent(req.m_Type0) == null)
+                    AddComponent(req.m_Type0);
             }
 
             Component component = EngineLoop.CreateComponentInstance(componentType);
