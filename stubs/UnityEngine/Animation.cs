@@ -31,21 +31,11 @@ namespace UnityEngine
 
         internal static void AdvanceAll(float deltaTime)
         {
-            foreach (GameObject go in GameObject.LiveGameObjects)
+            foreach (Animation animation in EngineHooks.EnabledOnActiveObjects<Animation>())
             {
-                if (!go.activeInHierarchy)
+                foreach (AnimationState state in animation.m_States.Values)
                 {
-                    continue;
-                }
-                foreach (Animation animation in go.GetComponents<Animation>())
-                {
-                    if (animation != null && animation.enabled)
-                    {
-                        foreach (AnimationState state in animation.m_States.Values)
-                        {
-                            state.Advance(deltaTime);
-                        }
-                    }
+                    state.Advance(deltaTime);
                 }
             }
         }

@@ -324,19 +324,9 @@ namespace UnityEngine
 
         internal static void AdvanceAll(float deltaTime)
         {
-            foreach (GameObject go in GameObject.LiveGameObjects)
+            foreach (Animator animator in EngineHooks.EnabledOnActiveObjects<Animator>())
             {
-                if (!go.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Animator animator in go.GetComponents<Animator>())
-                {
-                    if (animator != null && animator.enabled)
-                    {
-                        animator.Update(deltaTime);
-                    }
-                }
+                animator.Update(deltaTime);
             }
         }
 

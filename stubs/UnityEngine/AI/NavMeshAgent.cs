@@ -75,19 +75,9 @@ namespace UnityEngine.AI
 
         internal static void AdvanceAll(float deltaTime)
         {
-            foreach (GameObject go in GameObject.LiveGameObjects)
+            foreach (NavMeshAgent agent in EngineHooks.EnabledOnActiveObjects<NavMeshAgent>())
             {
-                if (!go.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (NavMeshAgent agent in go.GetComponents<NavMeshAgent>())
-                {
-                    if (agent != null && agent.enabled)
-                    {
-                        agent.Advance(deltaTime);
-                    }
-                }
+                agent.Advance(deltaTime);
             }
         }
 
