@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public Material sharedMaterial
         {
-            get { return m_SharedMaterials.Length > 0 ? m_SharedMaterials[0] : null; }
             set
             {
                 if (m_SharedMaterials.Length == 0)
@@ -35,11 +34,6 @@ namespace UnityEngine
                 Material[] own = materials;
                 return own.Length > 0 ? own[0] : null;
             }
-            set
-            {
-                sharedMaterial = value;
-                m_Instanced = true;
-            }
         }
 
         public Material[] materials
@@ -58,11 +52,6 @@ namespace UnityEngine
                     m_Instanced = true;
                 }
                 return (Material[])m_SharedMaterials.Clone();
-            }
-            set
-            {
-                m_SharedMaterials = value != null ? (Material[])value.Clone() : new Material[0];
-                m_Instanced = true;
             }
         }
 
