@@ -3,6 +3,6 @@ namespace UnityEngine
 {
     public class MeshFilter : Component
     {
-        public Mesh mesh { get; set; }
+        public Mesh mesh { set { } }
     }
 }

@@ -10,16 +10,14 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = ~0;
 
-        private static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
         private static Dictionary<ContactPair, bool> s_Contacts = new Dictionary<ContactPair, bool>();
 
         public static Vector3 gravity
         {
-            get { return s_Gravity; }
-            set { s_Gravity = value; }
+            get { return new Vector3(0f, -9.81f, 0f); }
         }
 
-        public static bool queriesHitTriggers { get; set; } = true;
+        public const bool queriesHitTriggers = true;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {

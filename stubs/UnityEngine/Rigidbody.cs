@@ -8,7 +8,6 @@ namespace UnityEngine
         private Vector3 m_Velocity = Vector3.zero;
         private Vector3 m_AngularVelocity = Vector3.zero;
         private bool m_IsKinematic;
-        private bool m_UseGravity = true;
         private RigidbodyConstraints m_Constraints = RigidbodyConstraints.None;
 
         public Vector3 velocity
@@ -29,11 +28,10 @@ namespace UnityEngine
             set { m_IsKinematic = value; }
         }
 
-        // Kept as set; the stand-in applies no forces beyond what code sets.
+        // Not kept: the stand-in applies no forces beyond what code sets.
         public bool useGravity
         {
-            get { return m_UseGravity; }
-            set { m_UseGravity = value; }
+            set { }
         }
 
         public RigidbodyConstraints constraints

@@ -10,7 +10,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float fixedTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get { return 0.02f; } }
         public static int frameCount { get; internal set; }
 
         // The player loop's clock, unaffected by timeScale, as the stand-in has no wall clock of its own.
@@ -33,7 +33,6 @@ namespace UnityEngine
             time = 0f;
             unscaledTime = 0f;
             fixedTime = 0f;
-            fixedDeltaTime = 0.02f;
             frameCount = 0;
         }
     }

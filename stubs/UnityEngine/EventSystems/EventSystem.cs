@@ -13,14 +13,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return s_Systems.Count > 0 ? s_Systems[0] : null; }
-            set
-            {
-                if (value != null)
-                {
-                    s_Systems.Remove(value);
-                    s_Systems.Insert(0, value);
-                }
-            }
         }
 
         public GameObject currentSelectedGameObject
