@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 }

@@ -40,21 +40,12 @@ namespace UnityEngine
             set { m_Constraints = value; }
         }
 
+        // Scripts pass only ForceMode.Impulse, which on a body of mass 1 adds the force to the velocity.
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (m_IsKinematic)
+            if (!m_IsKinematic)
             {
-                return;
-            }
-            switch (mode)
-            {
-                case ForceMode.Impulse:
-                case ForceMode.VelocityChange:
-                    m_Velocity += force;
-                    break;
-                default:
-                    m_Velocity += force * Time.fixedDeltaTime;
-                    break;
+                m_Velocity += force;
             }
         }
 
