@@ -155,7 +155,7 @@ namespace UnityEngine
             writer.WriteStartObject();
             if (obj is LayerMask)
             {
-                writer.WriteNumber("m_Bits", ((LayerMask)obj).value);
+                writer.WriteNumber("m_Bits", (LayerMask)obj);
             }
             else
             {
