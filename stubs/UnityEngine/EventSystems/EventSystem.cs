@@ -26,13 +26,8 @@ namespace UnityEngine.EventSystems
             get { return m_SelectionGuard; }
         }
 
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
         // Sends OnDeselect to the object that had the selection and OnSelect to the new one.
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        public void SetSelectedGameObject(GameObject selected)
         {
             if (m_SelectionGuard)
             {
@@ -45,9 +40,10 @@ namespace UnityEngine.EventSystems
                 m_SelectionGuard = false;
                 return;
             }
-            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+            BaseEventData eventData = new BaseEventData(this);
+            ExecuteEvents.Execute(m_CurrentSelected, eventData, ExecuteEvents.deselectHandler);
             m_CurrentSelected = selected;
-            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+            ExecuteEvents.Execute(m_CurrentSelected, eventData, ExecuteEvents.selectHandler);
             m_SelectionGuard = false;
         }
 
