@@ -214,7 +214,7 @@ namespace UnityEngine
             State target = stateNameHash == 0 ? l.Current : l.Find(stateNameHash);
             if (target == null)
             {
-                target = new State(stateNameHash, l.Name);
+                target = new State(stateNameHash);
                 l.States.Add(target);
             }
             l.Pending = target;
@@ -406,7 +406,7 @@ namespace UnityEngine
             }
 
             // A state known only by the hash it was played with.
-            public State(int hash, string layerName)
+            public State(int hash)
             {
                 ShortHash = hash;
                 FullPathHash = hash;

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        public static string version { get; internal set; } = "1.0";
+        public static string version { get; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
 
         public static RuntimePlatform platform

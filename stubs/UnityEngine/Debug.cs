@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get; internal set; } = true;
+        public static bool isDebugBuild { get; } = true;
 
         public static void Log(object message) { Write(LogType.Log, message, null); }
         public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
