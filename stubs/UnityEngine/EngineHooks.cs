@@ -47,7 +47,6 @@ namespace UnityEngine
             EventSystem.ClearAll();
             SceneManager.Reset();
             RenderSettings.Reset();
-            UI.Graphic.ResetDefaultMaterial();
         }
     }
 }
