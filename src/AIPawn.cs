@@ -107,6 +107,11 @@ namespace Sellaren
 
         protected override void OnDestroy()
         {
+            // The loader may already be gone at scene unload, and its bank objects with it.
+            if (Singleton<AudioBankLoader>.HasInstance)
+            {
+                this.UnloadAudioBanks();
+            }
             base.OnDestroy();
         }
 
