@@ -27,7 +27,7 @@ namespace Sellaren
 			float animationTime = time * info.length;
 
 			// Set the time inside the animator
-			animator.Play(0, 0, animationTime);
+			animator.Play(0, 0, time);
 			// Stops playback so the previewed pose is not advanced afterwards.
 			animator.StopPlayback();
 
@@ -48,7 +48,7 @@ namespace Sellaren
 			{
 				Animator animator = GetComponent<Animator>();
 				// Restarts the state at index 0 on the default layer.
-				animator.Play(0);
+				animator.Play(0, 0, 0f);
 			}
 		}
 	}
