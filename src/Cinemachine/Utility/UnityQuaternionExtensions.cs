@@ -75,7 +75,7 @@ namespace Cinemachine.Utility
                 if (flatForward.AlmostZero())
                 {
                     // We can't see any of worldUp.  We are looking along our own up or down direction
-                    if (Vector3.Dot(flatForward, observerUp) > 0)
+                    if (Vector3.Dot(Vector3.forward, observerUp) > 0)
                         flatForward = Vector3.down.ProjectOntoPlane(observerUp);
                     else
                         flatForward = Vector3.up.ProjectOntoPlane(observerUp);
