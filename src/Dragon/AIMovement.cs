@@ -335,6 +335,11 @@ namespace Sellaren.Dragon
             m_rotatingTowardTargetCount = 0;
             EndRotateTowardTarget();
             m_standStillCount = 0;
+            m_isBeingKnockedBack = false;
+            if (m_animatorController != null)
+            {
+                m_animatorController.SetBeingKnockedBack(false);
+            }
             EndDodge();
             EndRush();
             EndStandStill();
@@ -726,9 +731,9 @@ namespace Sellaren.Dragon
 
         public void StopLookAts()
         {
-            // EndLookAtDialog lowers the counter the loop reads, so this runs about half as many
-            // times as the starting count. Once the count reaches zero, all state is reset.
-            for (int i = 0; i < m_rotatingTowardTargetCount; i++)
+            // EndLookAtDialog lowers the counter the loop reads, so this runs until the count
+            // reaches zero. Once the count reaches zero, all state is reset.
+            while (m_rotatingTowardTargetCount > 0)
             {
                 EndLookAtDialog();
             }
@@ -1038,9 +1043,10 @@ namespace Sellaren.Dragon
             if (m_usingNavmesh )
             {
 
-                // This loops until a sample succeeds, all within one frame. If no walkable area
-                // lies within 5 units of any candidate point, the frame never returns.
-                while (!found)
+                // This loops until a sample succeeds or the attempts run out, all within one
+                // frame. The attempt count follows the width of the angle range.
+                int attempts = Mathf.Abs(m_maxAttackAngle - m_minAttackAngle) + 1;
+                while (!found && attempts-- > 0)
                 {
                     // The attack-angle range is reused here to spread flee directions, rotated off
                     // the character's current forward rather than away from the threat.
