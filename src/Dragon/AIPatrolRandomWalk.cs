@@ -28,9 +28,10 @@ namespace Sellaren.Dragon {
             }
             else {
                 bool validSpot = false;
-                // Retries with no limit until the point lies farther than m_minRangeFromCharacter
-                // from the character. x and z are scaled by separate random factors.
-                while (!validSpot) {
+                // Retries up to 30 times until the point lies farther than m_minRangeFromCharacter
+                // from the character; if none does, the last sample is used. x and z are scaled by
+                // separate random factors.
+                for (int attempt = 0; attempt < 30 && !validSpot; attempt++) {
                     Vector2 circle = UnityEngine.Random.insideUnitCircle;
                     pos = new Vector3(circle.x * UnityEngine.Random.Range(0, m_walkAreaFromStartPosition),
                         0,
