@@ -1108,11 +1108,13 @@ namespace Sellaren.Dragon
 		private YieldableEvent m_yieldableEventInstance;
 
 		/// <summary>
-		/// Only sets animator parameters; the callback and instance arguments are not stored, so
-		/// EndEmote's callback fields stay as they are here.
+		/// Sets animator parameters and stores the callback and instance so EndEmote can invoke
+		/// the callback.
 		/// </summary>
 		public override void TriggerEmote(DialogEmotes emote, YieldableEvent.OnEventCompletedHandler callback = null, YieldableEvent instance = null)
 		{
+			m_emoteCallback = callback;
+			m_yieldableEventInstance = instance;
 			m_characterAnimatorController.SetEmoteType((int)emote);
 			m_characterAnimatorController.SetEmote(true);
 		}
