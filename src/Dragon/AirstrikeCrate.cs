@@ -30,9 +30,9 @@ public class AirstrikeCrate : DragonDestructible
 
     private void Update()
     {
-        if (m_rigidbody != null && m_rigidbody.IsSleeping())
+        if (m_rigidbody != null && m_rigidbody.useGravity && m_rigidbody.IsSleeping())
         {
-			// Once the crate comes to rest its rigidbody is removed, so it never moves again. The
+			// Once the crate comes to rest under gravity its rigidbody is removed, so it never moves again. The
 			// null check stops this from repeating.
 			Destroy(m_rigidbody);
         }

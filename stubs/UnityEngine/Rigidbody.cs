@@ -8,6 +8,7 @@ namespace UnityEngine
         private Vector3 m_Velocity = Vector3.zero;
         private Vector3 m_AngularVelocity = Vector3.zero;
         private bool m_IsKinematic;
+        private bool m_UseGravity = true;
         private RigidbodyConstraints m_Constraints = RigidbodyConstraints.None;
 
         public Vector3 velocity
@@ -28,10 +29,11 @@ namespace UnityEngine
             set { m_IsKinematic = value; }
         }
 
-        // Not kept: the stand-in applies no forces beyond what code sets.
+        // Kept for scripts that read it back; the stand-in applies no forces beyond what code sets.
         public bool useGravity
         {
-            set { }
+            get { return m_UseGravity; }
+            set { m_UseGravity = value; }
         }
 
         public RigidbodyConstraints constraints
