@@ -167,6 +167,7 @@ namespace Sellaren.Dragon
             if (activeEnemyFound == true)
             {
                 AirstrikeComplete();
+                m_startFiring = false;
                 return;
             }
             AttackTarget();
