@@ -7,7 +7,7 @@ namespace Sellaren.Dragon
 	[Serializable]
 	public class BanterSequence
 	{
-		[SerializeField] private string m_identifier = new Guid().ToString();
+		[SerializeField] private string m_identifier = Guid.NewGuid().ToString();
 		[SerializeField] private List<BanterAction> m_actions;
 
 		private Queue<BanterAction> m_queue;
