@@ -507,7 +507,7 @@ namespace Sellaren.Dragon {
                 {
                    
                     //first iteraiton
-                    if (!m_visableEnemies[i].IsKnockedOut() || !m_visableEnemies[i].IsVisible)
+                    if (!m_visableEnemies[i].IsKnockedOut() && m_visableEnemies[i].IsVisible)
                     {
                         enemy = m_visableEnemies[i];
                         distance = Vector3.Distance(transform.position, enemy.transform.position);
@@ -530,7 +530,7 @@ namespace Sellaren.Dragon {
                         // offset of 1, it must be under 9.
                         if (distance > tempD + m_minOffsetForClosestEnemy)
                         {
-                            if (!m_visableEnemies[index].IsKnockedOut() || !m_visableEnemies[index].IsVisible)
+                            if (!m_visableEnemies[index].IsKnockedOut() && m_visableEnemies[index].IsVisible)
                             {
                                 enemy = m_visableEnemies[index];
                                 distance = tempD;
