@@ -105,11 +105,13 @@ namespace Sellaren.Dragon
                 if (Trap)
                 {
                     m_Bossspawnables.Add(Trap);
-                    // Unlike the dragon branch, this loop has no null check on the interaction
-                    // slots.
+                    // As in the dragon branch, empty interaction slots are skipped.
                     for (int I = 0; I < m_interactions.Length; I++)
                     {
-                        m_interactions[I].addBoss(Trap);
+                        if (m_interactions[I] != null)
+                        {
+                            m_interactions[I].addBoss(Trap);
+                        }
                     }
                     return;
                 }
