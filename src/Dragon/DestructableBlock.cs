@@ -31,7 +31,16 @@ namespace Sellaren.Dragon
 
 		public override void OnHit(Transform sender, int damage)
 		{
-			m_maxHealth -= damage;
+			// A block already at 0 or below is left as it is, as in OnInteract.
+			if (m_currentHealth <= 0)
+			{
+				return;
+			}
+			m_currentHealth = Mathf.Max(m_currentHealth - damage, 0);
+			if (m_currentHealth == 0)
+			{
+				SetPuzzleState(PuzzleState.PuzzleComplete);
+			}
 		}
 
 		protected override void Awake()
