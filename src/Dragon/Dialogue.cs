@@ -41,7 +41,7 @@ namespace Sellaren.Dragon
         /// </summary>
         public bool Finished
         {
-            get { return m_nodeQueue.Count == 0; }
+            get { return m_nodeQueue == null || m_nodeQueue.Count == 0; }
         }
         public int LineCount
         {
