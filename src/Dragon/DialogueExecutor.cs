@@ -223,6 +223,14 @@ namespace Sellaren.Dragon
                 nonCurrentPlayer.Heal(DragonGlobalAccessor.DragonGame.ReviveHealth);
             }
 
+            // A rejected call returns before the staged timers, style and saving flag of the
+            // running dialogue are touched.
+            if (Executing)
+            {
+                Debug.LogWarning("A dialogue was triggered whilst another was already executing.");
+                return;
+            }
+
             m_needSaving = needSaving;
             m_style = style;
 
@@ -233,14 +241,6 @@ namespace Sellaren.Dragon
             else
             {
                 m_stagedEventTimers.Clear();
-            }
-
-            // The staged timers are cleared and the style and saving flags overwritten before this
-            // check, so a rejected call still changes those values for the running dialogue.
-            if (Executing)
-            {
-                Debug.LogWarning("A dialogue was triggered whilst another was already executing.");
-                return;
             }
 
             ExecuteDialogue(dialogueID, skipInitializationOfAI, shouldHideDialogue);
@@ -378,8 +378,9 @@ namespace Sellaren.Dragon
             if (id < m_mountedAudio.Count && m_mountedAudio[id] != null)
             {
                 GenericTimer timer = new GenericTimer();
+                string audioID = m_mountedAudio[id].audioID;
                 timer.Start(m_mountedAudio[id].delay, new Action(()=> {
-                    int triggerID = Fabric.EventManager.GetIDFromEventName(m_mountedAudio[id].audioID);
+                    int triggerID = Fabric.EventManager.GetIDFromEventName(audioID);
 
                     DialogueParticipant activeParticipant = DialogueCharacterLibrary.GetDialogueParticipant(m_currentNode.Participant);
                     GameObject gameObject = activeParticipant != null ? activeParticipant.runtimeBaseGameObject : this.gameObject;
@@ -997,7 +998,8 @@ namespace Sellaren.Dragon
         /// </summary>
         private void OnDialogueHidden(DialogueNode node)
         {
-            m_faceController.ResetParticipants();
+            if (m_faceController != null)
+                m_faceController.ResetParticipants();
 
             if (m_dialogue.Finished)
             {
@@ -1014,6 +1016,7 @@ namespace Sellaren.Dragon
                 }
                 else
                 {
+                    ExecutorState = DialogueExecutorState.Idle;
                     CleanExecutor();
                     FinalizeDialogue();
                 }
