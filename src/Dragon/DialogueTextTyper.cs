@@ -236,8 +236,8 @@ namespace Sellaren.Dragon
             // out character by character.
             if (m_workingString[m_textLength] == '<')
             {
-                // Substring(.., 7) throws if fewer than seven characters remain after '<'.
-                string spriteCheck = m_workingString.Substring(m_textLength, 7);
+                // Near the end of the line, fewer than seven characters may remain from '<'.
+                string spriteCheck = m_workingString.Substring(m_textLength, Math.Min(7, m_workingString.Length - m_textLength));
                 if (spriteCheck == "<sprite")
                 {
                     string sprite = string.Empty;
@@ -306,6 +306,7 @@ namespace Sellaren.Dragon
             {
                 // Tags sitting after the last character, keyed at the text length, fire only here.
                 PerformMetaAction(m_workingString.Length);
+                m_textLength++;
                 Complete();
             }
         }
@@ -388,6 +389,13 @@ namespace Sellaren.Dragon
             {
                 TypeLetter();
                 m_timer.Stop();
+            }
+
+            if (m_textLength == m_workingString.Length - 1)
+            {
+                // Typing the final character runs trailing tags and completes the line.
+                TypeLetter();
+                return;
             }
 
             if (OnTypingFinished != null)
