@@ -195,8 +195,8 @@ namespace Sellaren.Dragon
 
             damageInfo.ownerOfAttack = transform;
             // The AttackStrength modifier is applied here, after the raw damage is picked.
-            // m_status is dereferenced here even on the paths above that check it for null.
-            damage = Mathf.RoundToInt(rawDamage * m_status.GetModifier(ItemBonusStat.AttackStrength));
+            // Without a status component, the raw damage is used unscaled.
+            damage = Mathf.RoundToInt(rawDamage * (m_status != null ? m_status.GetModifier(ItemBonusStat.AttackStrength) : 1f));
         }
 
         protected override bool IsHeavyAttack()
@@ -311,6 +311,11 @@ namespace Sellaren.Dragon
 
         protected override float GetElementalResistance(DamageInfo damageInfo)
         {
+            if (m_currentDefenceStats == null)
+            {
+                return 1f;
+            }
+
             // Any element outside these four, including a combined flag value, takes unmodified
             // damage.
             switch (damageInfo.elementalType)
@@ -450,12 +455,9 @@ namespace Sellaren.Dragon
 
             int damage = 0;
             DamageInfo damageInfo = new DamageInfo();
-            // GetDamageInfo already applies AttackStrength, so the extra line below scales it a
-            // second time. For example, 10 damage with a modifier of 1.5 comes out as 15 and then
-            // 23.
+            // GetDamageInfo already applies AttackStrength, so the damage is used as returned.
             GetDamageInfo(ref damage, ref damageInfo);
             damageInfo.ownerOfAttack = transform;
-            damage = Mathf.RoundToInt(damage * m_status.GetModifier(ItemBonusStat.AttackStrength));
             dragonAttack.SetDamageInfo(damage, damageInfo);
             dragonAttack.gameObject.layer = m_attackLayer;
 
