@@ -2001,9 +2001,9 @@ namespace Sellaren.Dragon
 
         private void OnTeleportTransitionIdle(TransitionProfile profile)
         {
-            // Unsubscribe first so this handler runs only once per started fade, even though
-            // MovePlayerAwayFromColliders may subscribe again on later frames.
+            // Unsubscribe first so this handler runs only once per started fade.
             TransitionLibrary.OnTransitionIdle -= OnTeleportTransitionIdle;
+            m_timeSincestartingColliding = 0f;
             Vector3 tDistanceToMove = new Vector3(0f, 500f, 0f);
             transform.position = transform.position + tDistanceToMove;
             TransitionLibrary.FinishTransition(profile);
@@ -2021,9 +2021,12 @@ namespace Sellaren.Dragon
             // idle, OnTeleportTransitionIdle lifts the player 500 units.
             if (m_timeSincestartingColliding >= m_timeBeforeSafeTeleport)
             {
-                TransitionProfile tTransitionAnim = TransitionLibrary.GetProfileFromIdentifier("Fade");
-                TransitionLibrary.OnTransitionIdle += OnTeleportTransitionIdle;
-                TransitionLibrary.StartTransition(tTransitionAnim, LoadingScreenType.FRONTEND);
+                if (m_timeSincestartingColliding - Time.deltaTime < m_timeBeforeSafeTeleport)
+                {
+                    TransitionProfile tTransitionAnim = TransitionLibrary.GetProfileFromIdentifier("Fade");
+                    TransitionLibrary.OnTransitionIdle += OnTeleportTransitionIdle;
+                    TransitionLibrary.StartTransition(tTransitionAnim, LoadingScreenType.FRONTEND);
+                }
 
             }
             else
