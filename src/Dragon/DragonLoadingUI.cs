@@ -122,8 +122,9 @@ namespace Sellaren.Dragon
 
         IEnumerator DelayedClose()
         {
-            while(!m_finishedOneTip)
+            while(!m_finishedOneTip && m_timeForNextTip > 0.0f)
             {
+                m_timeForNextTip -= Time.unscaledDeltaTime;
                 yield return null;
             }
 
