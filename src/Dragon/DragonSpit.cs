@@ -151,9 +151,8 @@ public class DragonSpit : BaseDragonAttack
         if (m_target != null)
         {
             Vector3 targetVector = m_target.position - transform.position;
-            // The target's y is replaced with the projectile's own height, which still leaves a
-            // vertical part unless the projectile is at y 0.
-            targetVector.y = transform.position.y;
+            // The vertical part is removed so the homing stays horizontal at any height.
+            targetVector.y = 0f;
             targetVector.Normalize();
 
             // The turn per frame is capped by the homing speed, so fast targets can outrun the
