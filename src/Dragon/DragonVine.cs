@@ -316,7 +316,7 @@ namespace Sellaren.Dragon
                     Grow(spawner, spawn);
                 }
             }
-            else if (m_spawnCount == 0) //reset condition
+            else if (m_spawnCount == 0 && m_coreSpawners.Count > 0) //reset condition
             {
                 // Everything has been burnt back, so refill from the seeds and try again at once.
                 // The early return is there because the recursive call already starts the timer.
@@ -447,7 +447,7 @@ namespace Sellaren.Dragon
                 {
                     int column = m_nodeMappingPersistant[index][i];
 
-                    if (!m_nodeMappingDynamic[column].Contains(index))
+                    if (!m_nodeMappingDynamic[column].Contains(index) && m_tiles[index].CurrentState != BinaryGatedAction.BinaryState.Untriggered)
                     {
                         m_nodeMappingDynamic[column].Add(index);
 
