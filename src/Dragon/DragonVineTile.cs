@@ -312,6 +312,8 @@ namespace Sellaren.Dragon
             if (forced)
             {
                 // A forced grow sets the end value at once, with no sound.
+                m_isAnimating = false;
+                m_currentTime = 0;
                 m_shaderAnimator.Animate = 0;
             }
             else
