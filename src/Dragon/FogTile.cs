@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Sellaren.Dragon
@@ -29,6 +30,8 @@ namespace Sellaren.Dragon
 		private float m_currentTargetAnimValue;
 
 		private float m_currentTime;
+
+		private readonly List<Player> m_playersInside = new List<Player>();
 
 		/// <summary>
 		/// An elemental attack that matches, or that hits fog already cleared, passes through.
@@ -93,6 +96,14 @@ namespace Sellaren.Dragon
 			base.OnTriggered();
 			if ((bool)m_collider)
 			{
+				foreach (Player player in m_playersInside)
+				{
+					if (player != null)
+					{
+						player.RegisterFogBlocker(false);
+					}
+				}
+				m_playersInside.Clear();
 				m_collider.enabled = false;
 			}
 			StartShrinkAnimation();
@@ -122,6 +133,7 @@ namespace Sellaren.Dragon
 			Player component = other.gameObject.GetComponent<Player>();
 			if (component != null)
 			{
+				m_playersInside.Add(component);
 				component.RegisterFogBlocker(true);
 			}
 		}
@@ -131,6 +143,7 @@ namespace Sellaren.Dragon
 			Player component = other.gameObject.GetComponent<Player>();
 			if (component != null)
 			{
+				m_playersInside.Remove(component);
 				component.RegisterFogBlocker(false);
 			}
 		}
