@@ -30,7 +30,7 @@ namespace Sellaren.Dragon
 
         public void Start(float duration, params object[] args)
         {
-            Start(duration, m_callback, new object[] { });
+            Start(duration, m_callback, args);
         }
 
         public void Start(float duration, Delegate callback, params object[] args)
