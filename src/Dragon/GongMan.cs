@@ -47,9 +47,8 @@ namespace Sellaren.Dragon
 				}
 				else
 				{
-					// XOR clears the flag only if it is set; an uncomplete for a side never added
-					// would set it instead.
-					m_puzzleElements ^= element;
+					// Clears the flag; an uncomplete for a side never added leaves it unset.
+					m_puzzleElements &= ~element;
 					// With Left still set, the gong keeps pointing left; 0 is used only when no
 					// side remains.
 					if (ContainsElement(PuzzleElement.Left))
@@ -107,7 +106,11 @@ namespace Sellaren.Dragon
 				// replace the first pending swing.
 				m_delayTimer.Start(m_delay, new Action(delegate
 				{
-					SetElement(element, true);
+					// A puzzle uncompleted during the delay gets no swing.
+					if (puzzle.PuzzleStatus == PuzzleState.PuzzleComplete)
+					{
+						SetElement(element, true);
+					}
 				}), new object[0]);
 			}
 		}
