@@ -116,7 +116,7 @@ namespace Sellaren.Dragon
             m_vcam.Follow = m_targetTransform;
             m_currentPlayer = null;
             m_previousPlayerPosition = Vector3.zero;
-            m_switchPlayerTimer = 0;
+            m_switchPlayerTimer = -1;
             if (DragonGlobalAccessor.DragonGame != null)
             {
                 StopAllCoroutines();
@@ -180,6 +180,7 @@ namespace Sellaren.Dragon
                 Player player = DragonGlobalAccessor.DragonGame.GetCurrentExplorationPlayer();
                 if (player == null)
                 {
+                    m_currentPlayer = null;
                     StopAllCoroutines();
                     StartCoroutine(TryFollowPlayer());
                 }
