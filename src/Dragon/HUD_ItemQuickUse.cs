@@ -87,6 +87,21 @@ namespace Sellaren.Dragon
 
         protected override void OnDestroy()
         {
+            DragonGame game = DragonGlobalAccessor.DragonGame;
+            if (game != null)
+            {
+                game.OnPlayerProgressLoadComplete -= DelayedStart;
+                Player humanPlayer = game.GetExplorationPlayerOfType(ExplorationCharacterType.Human);
+                if (humanPlayer != null && humanPlayer.GetCombatHandler() != null)
+                {
+                    humanPlayer.GetCombatHandler().OnHealthChanged -= OnPlayerHealthChanged;
+                }
+                Player dragonPlayer = game.GetExplorationPlayerOfType(ExplorationCharacterType.Dragon);
+                if (dragonPlayer != null && dragonPlayer.GetCombatHandler() != null)
+                {
+                    dragonPlayer.GetCombatHandler().OnHealthChanged -= OnPlayerHealthChanged;
+                }
+            }
             if (DragonGlobalAccessor.PlayerProgress != null)
             {
                 DragonGlobalAccessor.PlayerProgress.OnItemAdded -= OnItemAdded;
