@@ -175,7 +175,7 @@ namespace Sellaren.Dragon
                     {
                         // Relies on m_playerProgress, which is set only by DelayedInitialize after
                         // progress has loaded.
-                        m_hideComponants.SetActive(m_playerProgress.GetCurrentDragonStage() != DragonStage.Baby);
+                        m_hideComponants.SetActive(m_playerProgress != null && m_playerProgress.GetCurrentDragonStage() != DragonStage.Baby);
                         m_escapeImage.gameObject.SetActive(false);
                         m_takeOffImage.gameObject.SetActive(true);
                     }
