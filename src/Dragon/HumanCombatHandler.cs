@@ -192,9 +192,8 @@ namespace Sellaren.Dragon
             }
 
             damageInfo.ownerOfAttack = transform;
-            // This multiplies by m_status unconditionally, unlike the branches above, which check
-            // m_status for null.
-            damage = Mathf.RoundToInt(damageInFloatForm * m_status.GetModifier(ItemBonusStat.AttackStrength));
+            // Without a status component the attack strength modifier counts as 1.
+            damage = Mathf.RoundToInt(damageInFloatForm * ((m_status != null) ? m_status.GetModifier(ItemBonusStat.AttackStrength) : 1f));
         }
 
         protected override bool IsHeavyAttack()
@@ -386,10 +385,9 @@ namespace Sellaren.Dragon
                 default:
                     if (m_status != null)
                     {
-                        // With status present, the combo damage uses only the status modifier and
-                        // not GetComboDamageMultiplier, so ranged combo levels then share the same
-                        // damage.
-                        damageInFloatForm = m_RangedAttacks.baseDamage * m_status.GetModifier(ItemBonusStat.ComboDamage);
+                        // With status present, the combo damage uses both the per-level multiplier
+                        // and the status modifier.
+                        damageInFloatForm = m_RangedAttacks.baseDamage * m_RangedAttacks.GetComboDamageMultiplier(m_comboLevel) * m_status.GetModifier(ItemBonusStat.ComboDamage);
                         damageInfo = m_RangedAttacks.GetComboDamageInfo(m_comboLevel);
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
@@ -415,7 +413,7 @@ namespace Sellaren.Dragon
                     break;
             }
             damageInfo.ownerOfAttack = transform;
-            attack.SetDamageInfo(Mathf.RoundToInt(damageInFloatForm * m_status.GetModifier(ItemBonusStat.AttackStrength)), damageInfo);
+            attack.SetDamageInfo(Mathf.RoundToInt(damageInFloatForm * ((m_status != null) ? m_status.GetModifier(ItemBonusStat.AttackStrength) : 1f)), damageInfo);
 
             // The layer decides which side's colliders the projectile can hit: friendly humans
             // fire on the player-attack layer.
