@@ -75,6 +75,9 @@ namespace Sellaren.Dragon {
                 HurtByBoss = false;
                 iceRenderer.material.SetFloat(m_shaderHeatUpPropertyID, 0.0f);
                 m_icicleState = IcicleLife.Dead;
+                if( m_sndIcicleHeatLoop != null ) {
+                    m_sndIcicleHeatLoop.StopEvent();
+                }
             }
         }
 
