@@ -92,7 +92,7 @@ namespace Sellaren.Dragon
 						num++;
 					}
 				}
-				if (num < this.IciclesOnField)
+				if (num < this.IciclesOnField && num < this.Icicles.Length)
 				{
 					this.DropNewIcicle();
 					this.IcicleToSpawn--;
