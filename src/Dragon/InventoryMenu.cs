@@ -343,6 +343,8 @@ namespace Sellaren.Dragon {
             }
             this.m_currentItem = this.m_inventoryGroups[0].GetFirstItemInfo();
             this.m_currentItem.Select();
+            this.m_selectedGroup = this.m_currentItem.index;
+            this.AddActionsToInputBar();
             this.m_isSettingUp = false;
             return;
         }
