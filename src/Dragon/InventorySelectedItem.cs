@@ -37,6 +37,9 @@ namespace Sellaren.Dragon {
         }
 
         private void OnEnable() {
+            if (this.m_animator == null) {
+                this.m_animator = base.GetComponent<Animator>();
+            }
             this.m_animator.SetBool(this.m_animEquipID, this.m_isEquipped);
             return;
         }
