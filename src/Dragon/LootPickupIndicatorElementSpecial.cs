@@ -213,7 +213,7 @@ namespace Sellaren.Dragon
 				break;
 			case LootSystem.LootItem.VikingHelmet:
 			case LootSystem.LootItem.WingedHelmet:
-				playerProgress.UnlockEquipment(EquipmentType.Armour, this.Normalize((int)this.m_lootItem, 28));
+				playerProgress.UnlockEquipment(EquipmentType.Headgear, this.Normalize((int)this.m_lootItem, 27));
 				break;
 			case LootSystem.LootItem.WoodenBuckler:
 			case LootSystem.LootItem.IronParma:
