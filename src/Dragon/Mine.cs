@@ -60,6 +60,10 @@ namespace Sellaren.Dragon
 		protected override void OnDisable()
 		{
 			base.OnDisable();
+			if (RegionManager.Instance != null)
+			{
+				RegionManager.Instance.OnRegionDeactivated -= OnRegionDeactivated;
+			}
 			dmgCollider.enabled = false;
 			if (m_SndSpawn != null)
 			{
