@@ -106,10 +106,10 @@ namespace Sellaren.Dragon
         readonly int m_animJitterDirectionID = Animator.StringToHash("JitterDirection");
         float MovementProgress
         {
-            // Progress is elapsed fixed time (clamped to 0..1) scaled by block speed and track
+            // Progress is elapsed fixed time scaled by block speed and track
             // speed, so it can exceed 1. With speed 2 and track speed 1, 0.6s elapsed gives 1.2,
             // which makes OnShouldMove snap to the destination.
-            get { return Mathf.Clamp01((Time.fixedTime - m_moveStartTime) / 1f) * MoveSpeed * m_currentMoveTrack.GetMoveSpeed(); }
+            get { return ((Time.fixedTime - m_moveStartTime) / 1f) * MoveSpeed * m_currentMoveTrack.GetMoveSpeed(); }
         }
         float MoveSpeed
         {
@@ -141,8 +141,8 @@ namespace Sellaren.Dragon
         public override void ResetBlock()
         {
             base.ResetBlock();
-            m_nodeCurrent = null;
-            m_nodeDestination = null;
+            SetNode(ref m_nodeCurrent, null);
+            SetNode(ref m_nodeDestination, null);
             m_moveStartTime = 00.0f;
             m_movementState = MovementState.Idle;
             m_groundingDestination = Vector3.zero;
@@ -544,7 +544,7 @@ namespace Sellaren.Dragon
             {
                 // This re-pushes from the previous node's position, so the direction stays the
                 // same and the block slides another cell.
-                Push(currentNode.WorldPosition);
+                Push(currentNode.WorldPosition, (int)m_movementDepth);
             }
             else
             {
