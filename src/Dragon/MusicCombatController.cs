@@ -88,9 +88,13 @@ namespace Sellaren.Dragon
       if ( game != null )
       {
         // Subscribed only when the game exists. OnDestroy removes them under the same check.
+        DragonGlobalAccessor.DragonGame.OnCombatStart -= OnCombatStart;
+        DragonGlobalAccessor.DragonGame.OnCombatEnd -= OnCombatEnd;
         DragonGlobalAccessor.DragonGame.OnCombatStart += OnCombatStart;
         DragonGlobalAccessor.DragonGame.OnCombatEnd += OnCombatEnd;
 
+        RegionEvents.OnEnterBossRegion -= IncreaseBossRegionLock;
+        RegionEvents.OnExitBossRegion -= DecreaseBossRegionLock;
         RegionEvents.OnEnterBossRegion += IncreaseBossRegionLock;
         RegionEvents.OnExitBossRegion += DecreaseBossRegionLock;
       }
