@@ -40,8 +40,8 @@ namespace Sellaren.Dragon
 
         /// <summary>
         /// Setting true switches to the enter camera and raises the boss flag; false switches to
-        /// the exit camera and clears it. Bosses whose flag already matches are left untouched, but
-        /// the camera is switched on every set.
+        /// the exit camera and clears it. Bosses whose flag already matches are left untouched, and
+        /// the camera is switched only when the value changes.
         /// </summary>
         public bool CharacterInTrigger
         {
@@ -51,9 +51,14 @@ namespace Sellaren.Dragon
             }
             set
             {
+                bool changed = value != m_characterInTrigger;
+                m_characterInTrigger = value;
                 if (value)
                 {                   
-                    BossRoomCameras.Instance.TriggerCamera(m_cameraOnEnter);
+                    if (changed)
+                    {
+                        BossRoomCameras.Instance.TriggerCamera(m_cameraOnEnter);
+                    }
                     for (int I = 0; I < m_Bossspawnables.Count; I++)
                     {
                         if (!m_Bossspawnables[I].GetBossRoomInteractionBool(m_bossInteraction))
@@ -66,7 +71,10 @@ namespace Sellaren.Dragon
                 }
                 else if (!value)
                 {
-                    BossRoomCameras.Instance.TriggerCamera(m_cameraOnExit);
+                    if (changed)
+                    {
+                        BossRoomCameras.Instance.TriggerCamera(m_cameraOnExit);
+                    }
                     for (int I = 0; I < m_Bossspawnables.Count; I++)
                     {
                         if (m_Bossspawnables[I].GetBossRoomInteractionBool(m_bossInteraction))
@@ -121,10 +129,13 @@ namespace Sellaren.Dragon
             MinVec.y = (BC.center.y - BC.size.y / 2) * transform.localScale.y;
             MaxVec.z = (BC.center.z + BC.size.z / 2) * transform.localScale.z;
             MinVec.z = (BC.center.z - BC.size.z / 2) * transform.localScale.z;
-            // Only the two corners are rotated, so under rotation the min and max pair can swap or
-            // stop enclosing the box; CheckIfInside compares axes directly.
+            // Only the two corners are rotated, so under rotation the pair can stop enclosing the
+            // box; they are reordered per axis so CheckIfInside can compare axes directly.
             MaxVec = this.transform.rotation * MaxVec;
             MinVec = this.transform.rotation * MinVec;
+            Vector3 rotatedMax = MaxVec;
+            MaxVec = Vector3.Max(MaxVec, MinVec);
+            MinVec = Vector3.Min(rotatedMax, MinVec);
             MaxVec += transform.position;
             MinVec += transform.position;
         }
@@ -191,8 +202,7 @@ namespace Sellaren.Dragon
                     ScribblerInsideArea = CheckIfInside(m_scribbler.position);
                 }
                 
-                // Assigned every frame, so the camera trigger and boss flag update run each frame,
-                // not only on change.
+                // Assigned every frame; the camera switches only on change, the boss flags are kept in sync.
                 CharacterInTrigger = PatchInsideArea || ScribblerInsideArea ;
             }
         }
