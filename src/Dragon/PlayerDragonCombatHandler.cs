@@ -90,7 +90,7 @@ namespace Sellaren.Dragon
         {
            // Revival stops once the character is no longer knocked out or a trap is active; a trap
            // takes over recovery through TrapDestroyed.
-           while (IsKnockedOut() && !m_trap.isActiveAndEnabled)
+           while (IsKnockedOut() && (m_trap == null || !m_trap.isActiveAndEnabled))
            {
                 // The revive timer only advances during exploration, so it is frozen in combat but
                 // not reset.
