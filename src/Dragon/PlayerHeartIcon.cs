@@ -40,9 +40,9 @@ namespace Sellaren.Dragon
 
         public void TakeDamage()
         {
-            // Damage plays only when m_isUnlocking is set, the heart is not empty,
+            // Damage plays only when m_isUnlocking is clear, the heart is not empty,
             // CanPlayDamageAnim has allowed it, and no heart's damage animation is running.
-            if (!m_isUnlocking || m_imageIndex == 0 || !m_canPlayDamageAnim || HeartsPlayingDamageAnimation > 0) return;
+            if (m_isUnlocking || m_imageIndex == 0 || !m_canPlayDamageAnim || HeartsPlayingDamageAnimation > 0) return;
 
             if (m_parentAnimator != null)
             {
