@@ -47,6 +47,7 @@ namespace Sellaren.Dragon
         private bool m_autoTarget;
         private Vector3 m_dodgeDirection = Vector3.zero;
         private Quaternion m_autoTargetQuaternionOfDodge;
+        private bool m_hasDodgeTargetRotation;
 
         /// <summary>
         /// Hides Component.transform with a cached reference taken in Awake.
@@ -117,6 +118,7 @@ namespace Sellaren.Dragon
                     m_interactions.DestroyCollidingDestructibles();
                 }
 
+                m_hasDodgeTargetRotation = m_targetedEnemy != null;
                 if (m_targetedEnemy != null)
                 {
                     // Stores the rotation from the away-from-target vector to the dodge direction.
@@ -190,6 +192,12 @@ namespace Sellaren.Dragon
 
                 if (m_target != null)
                 {
+                    if (!m_hasDodgeTargetRotation)
+                    {
+                        m_autoTargetQuaternionOfDodge = Quaternion.FromToRotation(transform.position - m_target.position, m_dodgeDirection);
+                        m_hasDodgeTargetRotation = true;
+                    }
+
                     // Reapplies the stored offset to the current away-from-target vector. The
                     // dodge therefore curves around the target, keeping the same relative angle.
                     dodgeDirection = (m_autoTargetQuaternionOfDodge * (transform.position - m_target.position)).normalized;
