@@ -258,6 +258,7 @@ namespace Sellaren.Dragon
 				// saving at 150s adds 2 minutes, while 59 seconds adds nothing.
 				float timeInMinutes = (Time.time - m_startTime) / 60f;
 				minutesPlayed += (int)timeInMinutes;
+				m_startTime += (int)timeInMinutes * 60f;
 			}
 
 			// The save indicator is shown after base.Save is requested, and only when the UI
