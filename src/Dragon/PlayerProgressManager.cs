@@ -68,6 +68,7 @@ namespace Sellaren.Dragon
                 string dataName = "storageslot" + i;
                 // Slots get null so they use the default dialog param.
                 PlayerProgress slot = new PlayerProgress(dataName, storageManager, corruptedDataDeletionEnabled, systemDialogManager, null); // Use default dialog param for player progress
+                slot.OnLoadComplete += InternalOnLoadSlotComplete;
                 m_playerProgressSlots[i] = slot;
             }
         }
