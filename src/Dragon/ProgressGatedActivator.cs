@@ -20,7 +20,7 @@ namespace Sellaren.Dragon
 
 		private void Awake()
 		{
-			if (m_trigger == ActivatorTrigger.OnRegionActivate)
+			if (ValidTrigger(ActivatorTrigger.OnRegionActivate))
 			{
 				// Without a region or targets the activator can never do anything, so it removes
 				// its object.
@@ -51,7 +51,7 @@ namespace Sellaren.Dragon
 
 		private void OnDestroy()
 		{
-			if (RegionManager.Instance != null && m_trigger == ActivatorTrigger.OnRegionActivate)
+			if (RegionManager.Instance != null && ValidTrigger(ActivatorTrigger.OnRegionActivate))
 			{
 				RegionManager.Instance.OnRegionActivated -= OnRegionActivated;
 			}
