@@ -256,13 +256,13 @@ namespace Sellaren.Dragon
             else
             {
                 SceneSpawnPoint spawnAnchor = GetAnchorFromSpawnPoint();
-                TriggerRegionLinkEvent regionAnchor = GetAnchorFromRegionLink();
+                TriggerRegionLinkEvent regionAnchor = null;
 
                 if(spawnAnchor != null && spawnAnchor.Region != null)
                 {
                     SpawnPlayersFromSceneAnchor(spawnAnchor);
                 }
-                else if (regionAnchor != null)
+                else if ((regionAnchor = GetAnchorFromRegionLink()) != null)
                 {
                     SpawnPlayersFromRegionAnchor(regionAnchor);
                 }
