@@ -59,7 +59,7 @@ namespace Sellaren.Dragon
         public void SetHearts(bool isNewGame, int humanHearts, int dragonHearts)
         {
             m_humanHealthMainObject.SetActive(true);
-            m_dragonHealthMainObject.SetActive(true);
+            m_dragonHealthMainObject.SetActive(dragonHearts >= 0);
 
             if (!isNewGame)
             {
