@@ -44,11 +44,11 @@ namespace Sellaren.Dragon
 		protected override void OnSubPuzzleUncompleted(PuzzleBase puzzle)
 		{
 			base.OnSubPuzzleUncompleted(puzzle);
-			// Once every event set has been handed out, uncompletes no longer fire or return sets.
-			if (m_openEvents.Count > 0)
+			// Only a sub-puzzle that took an event set fires its undo and returns that set.
+			int puzzleIndex = m_puzzles.IndexOf(puzzle);
+			int eventIndex;
+			if (m_associations.TryGetValue(puzzleIndex, out eventIndex))
 			{
-				int puzzleIndex = m_puzzles.IndexOf(puzzle);
-				int eventIndex = m_associations[puzzleIndex];
 				m_associations.Remove(puzzleIndex);
 				if (eventIndex >= 0) {
 					m_openEvents.Push(eventIndex);
