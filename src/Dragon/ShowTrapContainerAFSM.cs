@@ -7,12 +7,18 @@ namespace Sellaren.Dragon
     public class ShowTrapContainerAFSM : AIStateMachineBehaviour
     {
         /// <summary>
-        /// This is never reset in the code, so on a later entry only the hide branch runs.
+        /// This is reset each time the state is entered.
         /// </summary>
         private bool m_hasStartedShowing;
 
         [SerializeField][Range(0, 1)] float m_startTime = 0;
         [SerializeField][Range(0, 1)] float m_endTime = 0.8f;
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            base.OnStateEnter(animator, stateInfo, layerIndex);
+            m_hasStartedShowing = false;
+        }
 
         public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
