@@ -553,7 +553,15 @@ namespace Sellaren.Dragon
 			m_lightCloudsVFX.StopParticleSystem();
 			m_darkCloudsVFX.StopParticleSystem();
 			
-			// Drops stale coroutine handles without stopping them.
+			// Stops any running fog fades and drops their handles.
+			if(m_fogOutEnumerator != null)
+			{
+				DragonGlobalAccessor.DragonGame.StopCoroutine(m_fogOutEnumerator);
+			}
+			if(m_fogInEnumerator != null)
+			{
+				DragonGlobalAccessor.DragonGame.StopCoroutine(m_fogInEnumerator);
+			}
 			m_fogOutEnumerator = null;
 			m_fogInEnumerator = null;
 			
@@ -603,7 +611,10 @@ namespace Sellaren.Dragon
 				m_fogOutEnumerator = null;
 			}
 			
-			RenderSettings.fogDensity = m_startingFogDensity;
+			if(m_startingFogDensity != -1)
+			{
+				RenderSettings.fogDensity = m_startingFogDensity;
+			}
 			
 			if ( m_skydomeFollower )
 			{
