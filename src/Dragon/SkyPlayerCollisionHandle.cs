@@ -65,6 +65,7 @@ namespace Sellaren.Dragon
 		/// </summary>
 		void OnTriggerStay(Collider col)
 		{
+			ReleaseLostCollider();
 			if(m_currentCollider == null)
 			{
 				if(col != null && col.gameObject != null)
@@ -75,6 +76,23 @@ namespace Sellaren.Dragon
 						AddColliderToTheList(col);
 					}
 				}
+			}
+		}
+		
+		public override void DoUpdate()
+		{
+			base.DoUpdate();
+			ReleaseLostCollider();
+		}
+		
+		// A tracked collider that was destroyed or disabled sends no exit event, so release it here.
+		void ReleaseLostCollider()
+		{
+			if(!object.ReferenceEquals(m_currentCollider, null) &&
+			   (m_currentCollider == null || !m_currentCollider.enabled || !m_currentCollider.gameObject.activeInHierarchy))
+			{
+				m_controller.RemoveLandCollider(m_currentCollider);
+				m_currentCollider = null;
 			}
 		}
 		
