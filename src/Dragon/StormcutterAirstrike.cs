@@ -32,6 +32,7 @@ namespace Sellaren.Dragon
                 // A knocked-out target ends the whole strike, not just this beam.
                 if (m_targetEnemy.IsKnockedOut())
                 {
+                    m_targetEnemy = null;
                     AirstrikeComplete();
                 }
             }
@@ -67,8 +68,8 @@ namespace Sellaren.Dragon
 
         public override void AirstrikeComplete()
         {
-            // Delayed until the beam has returned to the pool; may run more than once if Update
-            // sees a knocked-out target on several frames.
+            // Delayed until the beam has returned to the pool; Update clears a knocked-out target
+            // first, so it starts this only once.
             StartCoroutine(AirStrikeCompleting());
         }
 
