@@ -37,7 +37,7 @@ namespace Sellaren.Dragon
 				// A NavMeshAgent's baseOffset raises the visual model; negating it moves the ray
 				// origin down to match, and the ray is lengthened by the same amount.
 				m_agentBaseOffset = -navAgent.baseOffset;
-				m_rayDistance += m_agentBaseOffset;
+				m_rayDistance += Mathf.Abs(m_agentBaseOffset);
 			}
 
 			m_capsuleCollider = GetComponent<CapsuleCollider>();
