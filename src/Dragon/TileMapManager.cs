@@ -410,7 +410,7 @@ namespace Sellaren.Dragon
 			// which is the centre of the content.
 			if (currentRegionUI)
 			{
-				if (m_playerIndicator != null)
+				if (m_playerIndicator != null && (!m_hasLevels || fromOpenMenu))
 					m_playerIndicator.localPosition = playerPosition;
 
 				//This only happens when the map is open, we need to center and find in which level are we
