@@ -106,8 +106,9 @@ namespace Sellaren.Dragon {
                 m_timerGUIDs = new List<int>(m_timerMapping.Keys);
                 for (var i = m_timerGUIDs.Count - 1; i >= 0; i--) {
                     // Paused timers are skipped here as well as in their own Update.
-                    if (!m_timerMapping[m_timerGUIDs[i]].timer.Paused) {
-                        m_timerMapping[m_timerGUIDs[i]].updateCallback.DynamicInvoke();
+                    TimerInstance instance;
+                    if (m_timerMapping.TryGetValue(m_timerGUIDs[i], out instance) && !instance.timer.Paused) {
+                        instance.updateCallback.DynamicInvoke();
                     }
                 }
             }
