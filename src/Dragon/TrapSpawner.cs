@@ -97,8 +97,12 @@ namespace Sellaren.Dragon
 
 		public virtual void ThrowTrap(bool homing = false, Transform target = null)
 		{
-			// If no pool exists this is null, and the throw below dereferences it.
+			// If no pool exists or it hands back nothing this is null, and nothing is thrown.
 			ISpawnable spawnable = SpawnTrap(m_startPos, base.transform);
+			if (spawnable == null)
+			{
+				return;
+			}
 			float num = 0f;
 			float num2 = 0f;
 			// Fault offsets shift the aim point by up to ±m_maxOffsetFaultX/Z to make throws miss
