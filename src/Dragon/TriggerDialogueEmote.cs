@@ -20,8 +20,8 @@ namespace Sellaren.Dragon
 
         public override void Trigger(Collider collider, GameObject sender)
         {
-            // An empty name or an unknown participant plays nothing, and Complete is never passed
-            // on.
+            // An empty name or an unknown participant plays nothing, and the event completes at
+            // once.
             if (!string.IsNullOrEmpty(m_participant))
             {
                 DialogueParticipant participant =
@@ -33,8 +33,11 @@ namespace Sellaren.Dragon
                     // the emote finishing.
                     participant.TriggerEmote(
                         m_emote, Complete, this);
+                    return;
                 }
             }
+
+            Complete(this);
         }
     }
 }
