@@ -197,6 +197,8 @@ namespace Sellaren.Dragon
                     character.MoveSkyDialoguePlayerFromStartPointToDestination(m_startingPoint, m_destination, m_isMoving);
                 }
             }
+
+            Complete(this);
         }
     }
 }
