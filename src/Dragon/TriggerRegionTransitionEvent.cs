@@ -44,17 +44,27 @@ namespace Sellaren.Dragon
 				// Let the leader head to the exit.
 				if (m_autoTraversal)
 				{
-					// The leader walks to the exit straight away; idle subscription is added here
-					// so auto traversal also moves both characters on arrival.
+					// The leader walks to the exit straight away; idle subscription is added below
+					// so every transition also moves both characters on arrival.
 					DragonGlobalAccessor.DragonGame.SetCharacterDestination(0f, ExplorationCharacterRole.Leader, m_originAnchor.ExitDestination, AIMovement.State.LeavingRegion);
-					TransitionLibrary.OnTransitionIdle += OnTransitionIdle;
 				}
+				TransitionLibrary.OnTransitionIdle += OnTransitionIdle;
 
 				return base.StartTransition();
 			}
 
-			// A null enumerator returned here is still handed to StartCoroutine by the base class.
-			return null;
+			// No transition runs, so the handlers the base class subscribed are removed again, and
+			// an empty enumerator is returned so the base class can still hand it to StartCoroutine.
+			TransitionLibrary.OnTransitionShouldStart -= OnTransitionShouldStart;
+			TransitionLibrary.OnTransitionShouldIdle -= OnTransitionShouldIdle;
+			TransitionLibrary.OnTransitionShouldFinish -= OnTransitionShouldFinish;
+			TransitionLibrary.OnTransitionFinished -= OnTransitionFinished;
+			return EmptyTransition();
+		}
+
+		private IEnumerator EmptyTransition()
+		{
+			yield break;
 		}
 
 		protected override void OnTransitionShouldIdle(TransitionProfile profile)
