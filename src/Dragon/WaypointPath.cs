@@ -26,6 +26,10 @@ namespace Sellaren.Dragon
         /// </summary>
         public Waypoint Next (Waypoint position)
         {
+            if (m_continuations == null)
+            {
+                return null;
+            }
             if (m_continuations.ContainsKey(position))
             {
                 return m_continuations[position];
