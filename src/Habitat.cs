@@ -152,7 +152,7 @@ namespace Sellaren
 
 			Vector3 ab = (1f - a) * v1 + a * v2;
 			Vector3 abc = (1f - Mathf.Sqrt(b)) * v3 + Mathf.Sqrt(b) * ab;
-			return abc + transform.position;
+			return m_useNavMesh ? abc : abc + transform.position;
 		}
 
 		int[] Triangulate(ref Vector3[] vertices)
