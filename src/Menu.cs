@@ -327,6 +327,7 @@ namespace Sellaren
 			// SetDefaultOptionIndex after rebuilding.
 			m_defaultIndex = new MenuOptionIndex(0);
 			m_selectedIndex = m_defaultIndex;
+			m_activeIndex = m_defaultIndex;
 		}
 
 		protected void SetOptionsEnabled(bool enabled)
@@ -403,9 +404,9 @@ namespace Sellaren
 			FrontendMenuOption newOption = GetSelectedOption();
         
 			var previousOption = (m_optionsList[m_activeIndex] as ITwoStepMenuOption);
-			// The option that was active before is only deactivated when it reports it is not
+			// The option that was active before is only deactivated when it reports it is still
 			// active.
-			if (previousOption != null && !previousOption.IsActive())
+			if (previousOption != null && previousOption.IsActive())
 			{
 				previousOption.Deactivate();
 			}
