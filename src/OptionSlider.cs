@@ -110,6 +110,10 @@ namespace Sellaren
 
         private void UpdateInputBarDisplay()
         {
+            if (!m_active)
+            {
+                return;
+            }
             // With the keyboard the input bar shows this slider's actions; other controllers use
             // the menu's normal bar.
             if (GlobalAccessor.InputManager.currentControllerType == Rewired.ControllerType.Keyboard)
