@@ -792,7 +792,7 @@ namespace Sellaren
 
         public bool WasActionPressed(string actionTag)
         {
-            return this.IsActionPressed(this.GetActionIDFromTag(actionTag));
+            return this.WasActionPressed(this.GetActionIDFromTag(actionTag));
         }
 
         protected bool IsAnyActionPressed()
