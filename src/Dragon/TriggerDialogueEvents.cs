@@ -111,8 +111,11 @@ namespace Sellaren.Dragon
                     // Passes Complete as the callback so the yieldable event finishes when the
                     // character arrives.
                     characterTrans.MoveCharacterToDestination(m_destination, Complete, this);
+                    return;
                 }
             }
+
+            Complete(this);
         }
     }
 
@@ -138,8 +141,11 @@ namespace Sellaren.Dragon
                     // Complete runs when the look-at finishes, which releases anything waiting on
                     // this event.
                     character.LookAt(m_lookAtPoint, Complete, this);
+                    return;
                 }
             }
+
+            Complete(this);
         }
     }
 
