@@ -2058,7 +2058,7 @@ namespace Sellaren.Dragon
         /// </summary>
         public bool RemoveLandCollider(Collider col)
         {
-            if (col != null)
+            if (!ReferenceEquals(col, null))
             {
                 int foundIndex = -1;
                 for (int i = 0; i < m_landColliders.Count; i++)
