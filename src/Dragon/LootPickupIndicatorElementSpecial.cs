@@ -218,7 +218,7 @@ namespace Sellaren.Dragon
 			case LootSystem.LootItem.WoodenBuckler:
 			case LootSystem.LootItem.IronParma:
 			case LootSystem.LootItem.KiteScale:
-				playerProgress.UnlockEquipment(EquipmentType.Armour, this.Normalize((int)this.m_lootItem, 38));
+				playerProgress.UnlockEquipment(EquipmentType.Shield, this.Normalize((int)this.m_lootItem, 38));
 				break;
 			default:
 				return;
