@@ -66,6 +66,16 @@ namespace Sellaren.Dragon
             }
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (m_statsToFollow != null)
+            {
+                m_statsToFollow.OnHealthChanged -= UpdateHealthCount;
+                m_statsToFollow.OnMaxHealthChanged -= OnMaxHeartsChanged;
+            }
+        }
+
         public void RegisterWithPlayer()
         {
             m_statsToFollow = DragonGlobalAccessor.DragonGame.GetExplorationPlayerOfType(m_characterType).GetCombatHandler();
