@@ -401,6 +401,11 @@ namespace Sellaren.Dragon
 
         protected override float GetElementalResistance(DamageInfo damageInfo)
         {
+            if (m_currentDefenceStats == null)
+            {
+                return 1f;
+            }
+
             // Poison is always resisted, whatever the current element.
             if (damageInfo.elementalType == ElementalType.Poison)
             {
