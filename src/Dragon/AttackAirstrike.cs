@@ -30,7 +30,7 @@ namespace Sellaren.Dragon
         private int m_enemyLayerMask;
         private float m_lifeTimer;
         private float m_shotTimer;
-        private bool m_startFiring = false;
+        protected bool m_startFiring = false;
         /// <summary>
         /// Layer index, assigned straight to spawned projectiles.
         /// </summary>

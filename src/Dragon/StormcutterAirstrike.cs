@@ -33,6 +33,7 @@ namespace Sellaren.Dragon
                 if (m_targetEnemy.IsKnockedOut())
                 {
                     m_targetEnemy = null;
+                    m_startFiring = false;
                     AirstrikeComplete();
                 }
             }
