@@ -205,7 +205,8 @@ namespace Sellaren.Dragon
         {
             // Clears only the current sub-dialogue's queue, which makes Finished true. The other
             // sub-dialogues keep their nodes.
-            m_nodeQueue.Clear ();
+            if (m_nodeQueue != null)
+                m_nodeQueue.Clear ();
         }
 
         private void ImportDialogue ()

@@ -673,7 +673,7 @@ namespace Sellaren.Dragon
             DialogueNode node = m_dialogue.PeekNextNode();
             // CameraID values at or above the mounted camera count leave the current camera
             // unchanged.
-            if (node.CameraID < m_mountedCameras.Count)
+            if (node != null && node.CameraID < m_mountedCameras.Count)
             {
                 CameraTransition(m_mountedCameras[node.CameraID].camera, node.CameraTransitionDuration);
             }
@@ -915,6 +915,14 @@ namespace Sellaren.Dragon
                 // clock before the next node runs, so stale yields never hold up later lines.
                 FlushYields();
                 m_currentNode = m_dialogue.GetNextNode();
+                // A dialogue with no lines ends at once, as one with no finish transition does.
+                if (m_currentNode == null)
+                {
+                    ExecutorState = DialogueExecutorState.Idle;
+                    CleanExecutor();
+                    FinalizeDialogue();
+                    return;
+                }
 
                 if (m_currentNode.CameraID < m_mountedCameras.Count)
                 {
