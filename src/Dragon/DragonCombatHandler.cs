@@ -150,12 +150,12 @@ namespace Sellaren.Dragon
             {
                 case AttackType.Combo:
                 default:
-                    // With a status component, the combo multiplier is taken from the ComboDamage
-                    // modifier rather than from the stats' per-level multiplier.
+                    // With a status component, the per-level multiplier and the ComboDamage
+                    // modifier both apply.
                     if (m_status != null)
                     {
                         //Buff Damage
-                        rawDamage = m_currentAttackStats.baseDamage * m_status.GetModifier(ItemBonusStat.ComboDamage);
+                        rawDamage = m_currentAttackStats.baseDamage * m_currentAttackStats.GetComboDamageMultiplier(m_comboLevel) * m_status.GetModifier(ItemBonusStat.ComboDamage);
 
                         //Fix Damage Info
                         damageInfo = m_currentAttackStats.GetComboDamageInfo(m_comboLevel);
