@@ -224,6 +224,13 @@ namespace Sellaren.Dragon
                 return;
             }
 
+            // A running dialogue rejects Execute; mounting first would overwrite its data.
+            if (m_startDelayed <= 0 && Singleton<DialogueExecutor>.Instance.Executing)
+            {
+                Debug.LogWarning("A dialogue was triggered whilst another was already executing.");
+                return;
+            }
+
             // All the data must be mounted before Execute or InitializeDialogAI reads it.
             Singleton<DialogueExecutor>.Instance.MountObjects(m_audioIDs, DialogueExecutor.MountType.Audio);
             Singleton<DialogueExecutor>.Instance.MountObjects(m_events, DialogueExecutor.MountType.Events);
