@@ -144,6 +144,55 @@ namespace Dragon.Tests
         }
 
         /// <summary>
+        /// With dialogue boxes that show no portraits, a trigger of the tutorial style shows its dialogue on the tutorial
+        /// board: each line goes on by confirm and the dialogue ends, leaving the board hidden.
+        /// </summary>
+        [Fact]
+        public void ATutorialDialogueOnABoardWithoutPortraitsGoesOnByConfirmAndEnds()
+        {
+            var (_, pad) = GameRig.InputWithPad();
+            DragonGame game = GameRig.Game();
+            GameRig.LoadProgress(game);
+            game.SetCurrentSaveSlot(0);
+            Set(game, "m_gameState", GameState.Exploration);
+            Make<Sellaren.EventManager>();
+            Make<MusicCombatController>();
+            GameRig.Hud();
+            var executorObject = new GameObject("[DialogueExecutor]");
+            executorObject.SetActive(false);
+            DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
+            Set(executor, "m_dialogueLocator", executorObject.transform);
+            Set(executor, "m_dialoguePrefab", BoxPrefab("DialogueBox"));
+            Set(executor, "m_tutorialBoardPrefab", BoxPrefab("TutorialBoard"));
+            executorObject.SetActive(true);
+
+            var triggerObject = new GameObject("DialogueTrigger_Tutorial");
+            triggerObject.SetActive(false);
+            TriggerDialogueEvent trigger = triggerObject.AddComponent<TriggerDialogueEvent>();
+            Set(trigger, "m_dialogueID", "DLG_HH_INTRO");
+            Set(trigger, "m_style", DialogueExecutor.DialogueStyle.Tutorial);
+            Set(trigger, "m_participants", new List<string>());
+            Set(trigger, "m_onDialogueStartedEvents", new List<TriggerEvent>());
+            Set(trigger, "m_onDialogueFinishedEvents", new List<TriggerEvent>());
+            Set(trigger, "m_spawners", new AISpawner[0]);
+            Set(trigger, "m_transitionParameters", new List<DialogueTransitionParameters> { new DialogueTransitionParameters() });
+            triggerObject.SetActive(true);
+            Run(3);
+
+            trigger.Trigger(null, null);
+            Assert.True(executor.Executing);
+            GameObject board = Get<GameObject>(Get<DialogueUI>(executor, "m_tutorialBoardUI"), "m_box");
+            Assert.True(board.activeSelf);
+            for (int line = 0; line < 4 && executor.Executing; line++)
+            {
+                Run(400);
+                Press(pad, RewiredConsts.Action.Confirm);
+            }
+            Assert.False(executor.Executing, GameRig.Errors);
+            Assert.False(board.activeSelf);
+        }
+
+        /// <summary>
         /// The hero walks into a banter volume: each character with a banter receiver performs its actions of the
         /// sequence (its sound event from the character) at each action's delay after the one before; walking in again
         /// during the library's cooldown plays nothing.
