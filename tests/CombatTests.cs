@@ -228,6 +228,29 @@ namespace Dragon.Tests
             Assert.Equal((int)CharacterAnimatorController.BlockAnimState.Broken, defenderGo.GetComponent<Animator>().GetInteger("Blocked Hit State"));
         }
 
+        /// <summary>
+        /// The player dragon as its prefab holds it, with no armour and no trap: a poison hit lands at full damage,
+        /// and once knocked out it revives by itself when the revive timer runs out in exploration.
+        /// </summary>
+        [Fact]
+        public void PlayerDragonTakesPoisonAndRevivesByItself()
+        {
+            var (game, _) = Heroes.Game();
+            game.playerProgress.SetLastObjectiveCompleted(PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss);
+            var (_, dragon) = Heroes.Spawn(game, Vector3.zero, new Vector3(3f, 0f, 0f));
+            CombatHandler handler = dragon.GetCombatHandler();
+            Run(2);
+            int health = handler.CurrentHealth;
+
+            handler.OnHit(null, 2, new DamageInfo { elementalType = ElementalType.Poison });
+            Assert.Equal(health - 2, handler.CurrentHealth);
+
+            dragon.KnockOut();
+            Assert.True(dragon.IsKnockedOut);
+            Assert.True(RunUntil(() => !dragon.IsKnockedOut, 60 * 12), GameRig.Errors);
+            Assert.Equal(game.ReviveHealth, handler.CurrentHealth);
+        }
+
         /// <summary>The attack state begins the attack; the animation's strike event opens the blade, its end closes it.</summary>
         private static void Swing(GameObject attacker)
         {
