@@ -123,5 +123,42 @@ namespace Dragon.Tests
             Assert.True(lamp1.activeSelf);
             Assert.False(lamp2.activeSelf);
         }
+
+        /// <summary>
+        /// A movable block on a plain track (block and track speed 1) pushed one cell arrives there and takes the next
+        /// push, for its full depth; a breakable block hit down to no health completes its puzzle.
+        /// </summary>
+        [Fact]
+        public void PushedBlockArrivesAndTakesTheNextPushAndABlockHitToNoHealthCompletesItsPuzzle()
+        {
+            GameRig.Game();
+            var track = new GameObject("Track");
+            track.SetActive(false);
+            BoxCollider area = track.AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.center = new Vector3(4, 0, 0);
+            area.size = new Vector3(10, 2, 2);
+            Set(track.AddComponent<MoveTrack>(), "m_width", 5);
+            track.SetActive(true);
+            MovableBlock block = Make<MovableBlock>("MovableBlock", false);
+            block.gameObject.AddComponent<BoxCollider>();
+            block.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            Set(block, "m_moveSpeed", 1f);
+            block.gameObject.SetActive(true);
+            Run(2);
+
+            block.Push(new Vector3(-2, 0, 0));
+            Run(90);
+            Assert.Equal(new Vector3(2, 0, 0), block.transform.position);
+            block.Push(Vector3.zero, 3);
+            Run(240);
+            Assert.Equal(new Vector3(8, 0, 0), block.transform.position);
+
+            DestructableBlock crate = Make<DestructableBlock>("Crate", false);
+            Set(crate, "m_maxHealth", 3);
+            crate.gameObject.SetActive(true);
+            crate.OnHit(block.transform, 3);
+            Assert.Equal(PuzzleBase.PuzzleState.PuzzleComplete, crate.PuzzleStatus);
+        }
     }
 }
