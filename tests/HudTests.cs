@@ -1,5 +1,6 @@
 using Dragon.Host;
 using Sellaren.Dragon;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -151,6 +152,46 @@ namespace Dragon.Tests
             Assert.True(animator.GetBool("ForceHide"));
             Run(90);
             Assert.False(vmBoss.activeSelf);
+        }
+
+        /// <summary>
+        /// The HUD (the quick-use heal button and both heroes' hearts) goes, as on a scene change, while the heroes live
+        /// on: it leaves no health handler behind on them, so the next hit no longer calls into the destroyed HUD.
+        /// </summary>
+        [Fact]
+        public void TheDestroyedHudLeavesNoHealthHandlerOnTheHeroes()
+        {
+            var (game, _) = Heroes.Game();
+            var (human, dragon) = Heroes.Spawn(game, Vector3.zero, new Vector3(3f, 0f, 0f));
+            GameObject hud = new GameObject("HUD_ItemQuickUse");
+            hud.SetActive(false);
+            HUD_ItemQuickUse quickUse = hud.AddComponent<HUD_ItemQuickUse>();
+            Set(quickUse, "m_inventory", ScriptableObject.CreateInstance<PlayerInventoryAsset>());
+            Set(quickUse, "m_image", hud.AddComponent<Image>());
+            GameObject button = Child(hud, "Button", typeof(Image), typeof(TextMeshProUGUI));
+            PlatformButtonFillImage fill = button.AddComponent<PlatformButtonFillImage>();
+            Set(fill, "m_fillImage", button.GetComponent<Image>());
+            Set(fill, "m_fillImageBG", button.GetComponent<Image>());
+            Set(fill, "m_buttonImageText", button.GetComponent<TextMeshProUGUI>());
+            Set(quickUse, "m_buttonObject", button);
+            DisplayItemAmmount amount = Child(hud, "Amount", typeof(TextMeshProUGUI)).AddComponent<DisplayItemAmmount>();
+            Set(amount, "m_ammountText", amount.GetComponent<TextMeshProUGUI>());
+            Set(amount, "m_ammountObject", amount.gameObject);
+            Set(quickUse, "m_itemAmmount", amount);
+            hud.SetActive(true);
+            Run(2);
+
+            Object.Destroy(hud);
+            foreach (PlayerHeartsDisplay hearts in Object.FindObjectsOfType<PlayerHeartsDisplay>())
+            {
+                Object.Destroy(hearts.gameObject);
+            }
+            Run(1);
+            foreach (CombatHandler health in new[] { human.GetCombatHandler(), dragon.GetCombatHandler() })
+            {
+                Assert.All(health.OnHealthChanged?.GetInvocationList() ?? new System.Delegate[0],
+                    handler => Assert.False(handler.Target is Object owner && owner == null, handler.Method.DeclaringType.Name));
+            }
         }
     }
 }
