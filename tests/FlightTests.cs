@@ -65,7 +65,8 @@ namespace Dragon.Tests
         }
 
         /// <summary>
-        /// The sky hub's rider-on-dragon prefab: the root with its kinematic body, capsule, SkyPlayer and flight controller;
+        /// The sky hub's rider-on-dragon prefab: the root with its kinematic body, capsule, SkyPlayer, flight controller and
+        /// collision handle;
         /// the dragon model (broadwing and titanwing, each with a seat and animator) under it, the rider, the camera mount,
         /// the cloud effects, the flight sounds and the wing trail and map prefabs.
         /// </summary>
@@ -77,6 +78,9 @@ namespace Dragon.Tests
             root.AddComponent<CapsuleCollider>();
             SkyPlayer sky = root.AddComponent<SkyPlayer>();
             DragonFlightController flight = root.AddComponent<DragonFlightController>();
+            SkyPlayerCollisionHandle collisions = root.AddComponent<SkyPlayerCollisionHandle>();
+            Set(collisions, "m_controller", flight);
+            Set(collisions, "m_collider", root.GetComponent<CapsuleCollider>());
 
             GameObject dragon = Child(root, "Dragon");
             GameObject body = Child(dragon, "DragonBody");
@@ -189,6 +193,34 @@ namespace Dragon.Tests
             float gliding = player.position.z - z;
             Assert.InRange(boosted, 21f, 23.4f);
             Assert.InRange(gliding, 14.9f, 15.1f);
+
+            // A sky enemy in its path brakes the dragon to a hover; the enemy goes back to its pool (or is destroyed) while
+            // the dragon is inside it, with no exit event, and the dragon boosts off again.
+            foreach (bool pooled in new[] { true, false })
+            {
+                var enemy = new GameObject("SkyEnemy");
+                enemy.layer = LayerMask.NameToLayer("Enemy");
+                enemy.transform.position = player.position + player.forward * 40f;
+                BoxCollider hitBox = enemy.AddComponent<BoxCollider>();
+                hitBox.isTrigger = true;
+                hitBox.size = new Vector3(10f, 10f, 10f);
+                Assert.True(RunUntil(() => Get<float>(flight, "m_frontSpeed") < 1f, 60), GameRig.Errors);
+                if (pooled)
+                {
+                    enemy.SetActive(false);
+                }
+                else
+                {
+                    Object.Destroy(enemy);
+                }
+                pad.Press(RewiredConsts.Action.Boost);
+                Run(60);
+                z = player.position.z;
+                Run(10);
+                Assert.InRange(player.position.z - z, 14f, 23.4f);
+                pad.Release(RewiredConsts.Action.Boost);
+                Run(300);
+            }
 
             // Stick right: the dragon banks round to the right.
             pad.SetAxis(RewiredConsts.Action.MoveHorizontal, 1f);
