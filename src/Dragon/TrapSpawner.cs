@@ -103,27 +103,27 @@ namespace Sellaren.Dragon
 			{
 				return;
 			}
-			float num = 0f;
-			float num2 = 0f;
+			float offsetX = 0f;
+			float offsetZ = 0f;
 			// Fault offsets shift the aim point by up to ±m_maxOffsetFaultX/Z to make throws miss
 			// slightly.
 			if (m_shouldBeFaulty)
 			{
-				num = UnityEngine.Random.Range(0f - m_maxOffsetFaultX, m_maxOffsetFaultX);
-				num2 = UnityEngine.Random.Range(0f - m_maxOffsetFaultZ, m_maxOffsetFaultZ);
+				offsetX = UnityEngine.Random.Range(-m_maxOffsetFaultX, m_maxOffsetFaultX);
+				offsetZ = UnityEngine.Random.Range(-m_maxOffsetFaultZ, m_maxOffsetFaultZ);
 			}
 			if (target != null)
 			{
-				Vector3 eulerAngles = Quaternion.LookRotation(target.position - m_startPos.position + new Vector3(num, 0f, num2)).eulerAngles;
+				Vector3 eulerAngles = Quaternion.LookRotation(target.position - m_startPos.position + new Vector3(offsetX, 0f, offsetZ)).eulerAngles;
 				// Yaw faces the target; pitch is negated so the forward vector points upward by
 				// AngleOfThrow.
-				m_startPos.rotation = Quaternion.Euler(0f - AngleOfThrow, eulerAngles.y, 0f);
+				m_startPos.rotation = Quaternion.Euler(-AngleOfThrow, eulerAngles.y, 0f);
 			}
 			else
 			{
-				Vector3 eulerAngles2 = m_startPos.eulerAngles;
+				Vector3 startAngles = m_startPos.eulerAngles;
 				// Without a target only the pitch changes; current yaw and roll are kept.
-				m_startPos.rotation = Quaternion.Euler(0f - AngleOfThrow, eulerAngles2.y, eulerAngles2.z);
+				m_startPos.rotation = Quaternion.Euler(-AngleOfThrow, startAngles.y, startAngles.z);
 			}
 			// Non-homing throws use a fixed impulse regardless of distance.
 			if (!homing)
@@ -133,19 +133,19 @@ namespace Sellaren.Dragon
 			}
 			if (target != null)
 			{
-				float num3 = target.position.x - m_startPos.position.x;
-				float num4 = target.position.z - m_startPos.position.z;
-				num3 += num;
-				num4 += num2;
-				Vector2 vector = new Vector2(num3, num4);
-				float x = vector.magnitude;
+				float distanceX = target.position.x - m_startPos.position.x;
+				float distanceZ = target.position.z - m_startPos.position.z;
+				distanceX += offsetX;
+				distanceZ += offsetZ;
+				Vector2 flatDistance = new Vector2(distanceX, distanceZ);
+				float range = flatDistance.magnitude;
 				// Flat-ground range formula R = v²·sin(2θ)/g solved for v. Example: θ=30°, R=10,
 				// g=9.81 gives sin60≈0.866 and v≈√(113.3)≈10.6.
-				float num5 = Mathf.Sin(2f * AngleOfThrow * ((float)Math.PI / 180f));
+				float sinOfDoubleAngle = Mathf.Sin(2f * AngleOfThrow * Mathf.Deg2Rad);
 				// Ignores height difference between start and target, and impulse equals velocity
 				// only for unit mass; m_powerAddapter scales the result.
-				float num6 = Mathf.Sqrt(x * Physics.gravity.magnitude / num5);
-				((BaseObject)spawnable).GetComponent<Rigidbody>().AddForce(m_startPos.forward * num6 * m_powerAddapter, ForceMode.Impulse);
+				float throwSpeed = Mathf.Sqrt(range * Physics.gravity.magnitude / sinOfDoubleAngle);
+				((BaseObject)spawnable).GetComponent<Rigidbody>().AddForce(m_startPos.forward * throwSpeed * m_powerAddapter, ForceMode.Impulse);
 			}
 		}
 
