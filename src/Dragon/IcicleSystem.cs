@@ -84,15 +84,15 @@ namespace Sellaren.Dragon
 			this.m_timePassed += Time.deltaTime;
 			if (this.IcicleToSpawn > 0 && this.m_timePassed >= this.m_timebetweenIcicleSpawn)
 			{
-				int num = 0;
+				int aliveCount = 0;
 				for (int i = 0; i < this.Icicles.Length; i++)
 				{
 					if (this.Icicles[i].CurrentIcicleState != Icicle.IcicleLife.Dead)
 					{
-						num++;
+						aliveCount++;
 					}
 				}
-				if (num < this.IciclesOnField && num < this.Icicles.Length)
+				if (aliveCount < this.IciclesOnField && aliveCount < this.Icicles.Length)
 				{
 					this.DropNewIcicle();
 					this.IcicleToSpawn--;
@@ -109,16 +109,16 @@ namespace Sellaren.Dragon
 
 		public void DropNewIcicle()
 		{
-			bool flag = false;
-			int num = 0;
+			bool dropped = false;
+			int index = 0;
 			// Retries random slots until one is Dead, so callers must ensure a Dead icicle exists.
-			while (!flag)
+			while (!dropped)
 			{
-				num = global::UnityEngine.Random.Range(0, this.Icicles.Length);
-				if (this.Icicles[num].CurrentIcicleState == Icicle.IcicleLife.Dead)
+				index = global::UnityEngine.Random.Range(0, this.Icicles.Length);
+				if (this.Icicles[index].CurrentIcicleState == Icicle.IcicleLife.Dead)
 				{
-					flag = true;
-					this.Icicles[num].Fall();
+					dropped = true;
+					this.Icicles[index].Fall();
 				}
 			}
 		}

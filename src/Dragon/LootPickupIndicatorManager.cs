@@ -108,19 +108,19 @@ namespace Sellaren.Dragon
 		private bool IsGroupInRange(Vector3 origin, out int index)
 		{
 			// Starts at float.MaxValue, so any in-range group is closer.
-			float num = 3.40282347E+38f;
-			int num2 = -1;
+			float closestSqrDistance = float.MaxValue;
+			int closestIndex = -1;
 			for (int i = 0; i < this.m_activeGroups.Count; i++)
 			{
-				float num3 = 0f;
-				if (this.m_activeGroups[i].IsWithinRange(origin, this.m_sqrGroupRange, out num3) && num3 < num)
+				float sqrDistance = 0f;
+				if (this.m_activeGroups[i].IsWithinRange(origin, this.m_sqrGroupRange, out sqrDistance) && sqrDistance < closestSqrDistance)
 				{
-					num2 = i;
-					num = num3;
+					closestIndex = i;
+					closestSqrDistance = sqrDistance;
 				}
 			}
-			index = num2;
-			return num2 != -1;
+			index = closestIndex;
+			return closestIndex != -1;
 		}
 
 		public LootPickupIndicator Unpool()
