@@ -12,7 +12,7 @@ using Xunit;
 namespace Dragon.Tests
 {
     /// <summary>
-    /// J1, the boot: the launch as the host does it (the Intro scene, the boot prefab from the asset bundle and the
+    /// The boot: the launch as the host does it (the Intro scene, the boot prefab from the asset bundle and the
     /// core manager prefabs), run through the player loop with a key pressed at the title.
     /// </summary>
     public class BootTests : EngineTest

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Dragon.Tests
 {
-    /// <summary>J19, the HUD of the game UI prefab.</summary>
+    /// <summary>The HUD of the game UI prefab.</summary>
     public class HudTests : EngineTest
     {
         /// <summary>The enemy bar prefab (a human, dragon and turret bar, each a red (damage) and a green (health) fill) and the patch trap bar prefab.</summary>

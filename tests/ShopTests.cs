@@ -11,7 +11,7 @@ using Xunit;
 namespace Dragon.Tests
 {
     /// <summary>
-    /// J14, the shop: Gobber's shop opened by its dialogue, the armour crafting page, and a purchase made by holding
+    /// The shop: Gobber's shop opened by its dialogue, the armour crafting page, and a purchase made by holding
     /// confirm on the pad.
     /// </summary>
     public class ShopTests : EngineTest

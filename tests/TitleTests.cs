@@ -7,7 +7,7 @@ using Xunit;
 namespace Dragon.Tests
 {
     /// <summary>
-    /// J2, the title screen of the FrontEnd scene as the launch reaches it: "press any button" loads the player's
+    /// The title screen of the FrontEnd scene as the launch reaches it: "press any button" loads the player's
     /// progress under a fade and makes way for the game.
     /// </summary>
     public class TitleTests : EngineTest
