@@ -49,14 +49,8 @@ namespace Dragon.Tests
             return go;
         }
 
-        /// <summary>
-        /// A dialogue trigger in the scene fires: the executor shows each line in the box, typed out letter by letter
-        /// with the speaker's portrait; the player's confirm goes on (and picks the first option at the branch); the
-        /// AI participant stands in dialogue meanwhile; at the end everything is released and the dialogue is saved
-        /// as seen, so the trigger does not play it again.
-        /// </summary>
-        [Fact]
-        public void ATriggeredDialogueTypesItsLinesGoesOnByConfirmAndIsSavedAsSeenAtTheEnd()
+        /// <summary>The game in exploration with its progress loaded and the HUD; returns the player's pad.</summary>
+        private static Rewired.Joystick ExplorationWithHud()
         {
             var (_, pad) = GameRig.InputWithPad();
             DragonGame game = GameRig.Game();
@@ -66,6 +60,36 @@ namespace Dragon.Tests
             Make<Sellaren.EventManager>();
             Make<MusicCombatController>();
             GameRig.Hud();
+            return pad;
+        }
+
+        /// <summary>A dialogue trigger in the scene that plays the intro dialogue in the given style.</summary>
+        private static TriggerDialogueEvent IntroTrigger(string name, DialogueExecutor.DialogueStyle style)
+        {
+            var triggerObject = new GameObject(name);
+            triggerObject.SetActive(false);
+            TriggerDialogueEvent trigger = triggerObject.AddComponent<TriggerDialogueEvent>();
+            Set(trigger, "m_dialogueID", "DLG_HH_INTRO");
+            Set(trigger, "m_style", style);
+            Set(trigger, "m_participants", new List<string>());
+            Set(trigger, "m_onDialogueStartedEvents", new List<TriggerEvent>());
+            Set(trigger, "m_onDialogueFinishedEvents", new List<TriggerEvent>());
+            Set(trigger, "m_spawners", new AISpawner[0]);
+            Set(trigger, "m_transitionParameters", new List<DialogueTransitionParameters> { new DialogueTransitionParameters() });
+            triggerObject.SetActive(true);
+            return trigger;
+        }
+
+        /// <summary>
+        /// A dialogue trigger in the scene fires: the executor shows each line in the box, typed out letter by letter
+        /// with the speaker's portrait; the player's confirm goes on (and picks the first option at the branch); the
+        /// AI participant stands in dialogue meanwhile; at the end everything is released and the dialogue is saved
+        /// as seen, so the trigger does not play it again.
+        /// </summary>
+        [Fact]
+        public void ATriggeredDialogueTypesItsLinesGoesOnByConfirmAndIsSavedAsSeenAtTheEnd()
+        {
+            Rewired.Joystick pad = ExplorationWithHud();
 
             var executorObject = new GameObject("[DialogueExecutor]");
             executorObject.SetActive(false);
@@ -93,16 +117,7 @@ namespace Dragon.Tests
                 heroObject.SetActive(true);
             }
 
-            var triggerObject = new GameObject("DialogueTrigger_Intro");
-            triggerObject.SetActive(false);
-            TriggerDialogueEvent trigger = triggerObject.AddComponent<TriggerDialogueEvent>();
-            Set(trigger, "m_dialogueID", "DLG_HH_INTRO");
-            Set(trigger, "m_participants", new List<string>());
-            Set(trigger, "m_onDialogueStartedEvents", new List<TriggerEvent>());
-            Set(trigger, "m_onDialogueFinishedEvents", new List<TriggerEvent>());
-            Set(trigger, "m_spawners", new AISpawner[0]);
-            Set(trigger, "m_transitionParameters", new List<DialogueTransitionParameters> { new DialogueTransitionParameters() });
-            triggerObject.SetActive(true);
+            TriggerDialogueEvent trigger = IntroTrigger("DialogueTrigger_Intro", DialogueExecutor.DialogueStyle.Dialogue);
             Run(3);
             Assert.Equal(AIStateMachineBody.AIState.Patrol, elder.GetCurrentState());
 
@@ -150,14 +165,7 @@ namespace Dragon.Tests
         [Fact]
         public void ATutorialDialogueOnABoardWithoutPortraitsGoesOnByConfirmAndEnds()
         {
-            var (_, pad) = GameRig.InputWithPad();
-            DragonGame game = GameRig.Game();
-            GameRig.LoadProgress(game);
-            game.SetCurrentSaveSlot(0);
-            Set(game, "m_gameState", GameState.Exploration);
-            Make<Sellaren.EventManager>();
-            Make<MusicCombatController>();
-            GameRig.Hud();
+            Rewired.Joystick pad = ExplorationWithHud();
             var executorObject = new GameObject("[DialogueExecutor]");
             executorObject.SetActive(false);
             DialogueExecutor executor = executorObject.AddComponent<DialogueExecutor>();
@@ -166,17 +174,7 @@ namespace Dragon.Tests
             Set(executor, "m_tutorialBoardPrefab", BoxPrefab("TutorialBoard"));
             executorObject.SetActive(true);
 
-            var triggerObject = new GameObject("DialogueTrigger_Tutorial");
-            triggerObject.SetActive(false);
-            TriggerDialogueEvent trigger = triggerObject.AddComponent<TriggerDialogueEvent>();
-            Set(trigger, "m_dialogueID", "DLG_HH_INTRO");
-            Set(trigger, "m_style", DialogueExecutor.DialogueStyle.Tutorial);
-            Set(trigger, "m_participants", new List<string>());
-            Set(trigger, "m_onDialogueStartedEvents", new List<TriggerEvent>());
-            Set(trigger, "m_onDialogueFinishedEvents", new List<TriggerEvent>());
-            Set(trigger, "m_spawners", new AISpawner[0]);
-            Set(trigger, "m_transitionParameters", new List<DialogueTransitionParameters> { new DialogueTransitionParameters() });
-            triggerObject.SetActive(true);
+            TriggerDialogueEvent trigger = IntroTrigger("DialogueTrigger_Tutorial", DialogueExecutor.DialogueStyle.Tutorial);
             Run(3);
 
             trigger.Trigger(null, null);
