@@ -65,7 +65,6 @@ namespace Sellaren.Dragon
 		/// </summary>
 		void OnTriggerStay(Collider col)
 		{
-			ReleaseLostCollider();
 			if(m_currentCollider == null)
 			{
 				if(col != null && col.gameObject != null)
