@@ -66,6 +66,25 @@ namespace Dragon.Tests
             AssertBooted(errors);
         }
 
+        /// <summary>
+        /// Another program holds the save slot index at the next launch: the slots are reset and the launch still
+        /// reaches the frontend with progress loaded.
+        /// </summary>
+        [Fact]
+        public void AnUnreadableSaveSlotIndexIsResetAndTheLaunchGoesOn()
+        {
+            AssertBooted(Boot(() => { }));
+            EngineLoop.Reset();
+            ClearStaticEvents();
+            List<string> errors;
+            using (new FileStream(Path.Combine(DataPath, "progressmanager.dat"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                errors = Boot(() => { });
+            }
+            Assert.Equal(1, errors.RemoveAll(e => e.StartsWith("LoadAllSlots PlayerProgressManager load failed with result: LoadError")));
+            AssertBooted(errors);
+        }
+
         private static List<string> Boot(Action eachFrame)
         {
             List<string> errors = new List<string>();

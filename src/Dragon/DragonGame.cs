@@ -413,11 +413,11 @@ namespace Sellaren.Dragon
                                 Debug.LogWarning("DragonGame.InitAndLoadProgressAndConfig PlayerProgressManager load failed with result: " + resultConfig.type + " " + resultConfig.info);
                         }
 
-                        // First-time setup is rewritten only when progress loaded successfully (or
-                        // config was missing) and the manager reports a first run; any other
-                        // result except LoadError falls through to finishing the load, so a
-                        // LoadError leaves onComplete and OnPlayerProgressLoadComplete uninvoked.
-                        if ((resultProgress.type == StorageResult.Type.Loaded || resultConfig.type == StorageResult.Type.LoadNotFound ) && playerProgressManager.isFirstTime)
+                        // First-time setup is rewritten when progress loaded successfully, was
+                        // reset after a LoadError, or config was missing, and the manager reports a
+                        // first run; any other result except LoadError falls through to finishing
+                        // the load.
+                        if ((resultProgress.type == StorageResult.Type.Loaded || resultProgress.type == StorageResult.Type.LoadError || resultConfig.type == StorageResult.Type.LoadNotFound ) && playerProgressManager.isFirstTime)
                         {
                             SaveAllInitialFiles(onComplete);
                         }
