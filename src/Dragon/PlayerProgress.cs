@@ -66,7 +66,7 @@ namespace Sellaren.Dragon
 		public const int MAX_WEAPON_LEVEL 			= 3;
 		public const int NUMBER_OF_SHIELDS 			= 3;
 		public const int NUMBER_OF_ARMOURS 			= 4;
-		public const int NUMBER_OF_AIRSTRIKES 		= 5;
+		public const int NUMBER_OF_AIRSTRIKES 		= 6;
 		public const int NUMBER_OF_ITEMS 			= 6;
 		public const int NUMBER_OF_RESOURCES 		= 6;
 
