@@ -186,9 +186,8 @@ namespace Sellaren.Dragon
             {
                 Weapon weapon = m_playerInventory.currentWeapons[i];
                 if(weapon != null) {
-                    // Key is type times level, so different pairs can share a key, e.g. type 2
-                    // level 1 and type 1 level 2 both give 2, and type 0 always gives 0.
-                    int dialogueParam = (int)weapon.Stats.weaponType * weapon.Stats.weaponLevel;
+                    // One key per type and upgradable level (1 or 2): 0 to 5.
+                    int dialogueParam = (int)weapon.Stats.weaponType * 2 + weapon.Stats.weaponLevel - 1;
                     ItemLibraryEntry item = m_itemLibrary.GetItem(weapon.Stats.lootItemType);
                     if(weapon.Stats.weaponLevel < 3 && playerProgress.CanBuyItem(item.Cost, true) && !playerProgress.HaveSeenWeaponUpgradeDialogue(dialogueParam)) {
                         // Level 1 upgrades need only money; later ones also need the special
