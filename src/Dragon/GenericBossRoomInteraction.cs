@@ -13,11 +13,9 @@ namespace Sellaren.Dragon
 
         public override void Trigger()
         {
-            // The flip sits inside the loop, so with two bosses they receive opposite values and
-            // the stored state ends unchanged.
+            m_currentState = !m_currentState;
             for (int i = 0; i < m_Bossspawnables.Count; i++)
             {
-                m_currentState = !m_currentState;
                 m_Bossspawnables[i].SetBossRoomInteractionBool(m_currentState, m_bossRoomInteraction);
             }
         }
