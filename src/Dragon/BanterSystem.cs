@@ -116,12 +116,12 @@ namespace Sellaren.Dragon
 
         /// <summary>
         /// Every character in the sequence needs a receiver, or the dictionary lookup in
-        /// ExecuteSequence would throw. A sequence with no actions passes.
+        /// ExecuteSequence would throw. A sequence with no actions fails, as it has none to queue.
         /// </summary>
         private bool VerifyBindings()
         {
             List<string> participants = m_sequence.GetParticipants();
-            bool allSatisfied = true;
+            bool allSatisfied = participants.Count > 0;
 
             for (int i = 0; i < participants.Count; i++)
             {
