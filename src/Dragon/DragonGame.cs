@@ -1812,8 +1812,8 @@ namespace Sellaren.Dragon
                 StartCoroutine(InitializeHeartDisplays());
                 
                 // Before the Dragon objective is complete, the dragon is hidden right after
-                // spawning. Here playerProgress must not be null.
-                if (m_dragonPlayer != null && playerProgress.GetLastObjectiveCompleted() < PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss)
+                // spawning.
+                if (m_dragonPlayer != null && playerProgress != null && playerProgress.GetLastObjectiveCompleted() < PlayerProgress.ObjectiveCompleted.HavenholmeDungeonAndBoss)
                 {
                     HidePatch();
                 }
