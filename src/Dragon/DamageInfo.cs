@@ -48,5 +48,13 @@ namespace Sellaren.Dragon
         {
             get { return elementalType != ElementalType.None; }
         }
+
+        /// <summary>
+        /// A copy that a hit can scale without changing the stats it was taken from.
+        /// </summary>
+        public DamageInfo Copy()
+        {
+            return (DamageInfo)MemberwiseClone();
+        }
     }
 }

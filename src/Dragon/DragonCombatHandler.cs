@@ -158,7 +158,7 @@ namespace Sellaren.Dragon
                         rawDamage = m_currentAttackStats.baseDamage * m_currentAttackStats.GetComboDamageMultiplier(m_comboLevel) * m_status.GetModifier(ItemBonusStat.ComboDamage);
 
                         //Fix Damage Info
-                        damageInfo = m_currentAttackStats.GetComboDamageInfo(m_comboLevel);
+                        damageInfo = m_currentAttackStats.GetComboDamageInfo(m_comboLevel).Copy();
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
                     else
@@ -174,7 +174,7 @@ namespace Sellaren.Dragon
                         rawDamage = m_currentAttackStats.chargeAttackDamage * m_status.GetModifier(ItemBonusStat.ChargeAttackDamage);
 
                         //Fix Damage Info
-                        damageInfo = m_currentAttackStats.chargeAttackDamageInfo;
+                        damageInfo = m_currentAttackStats.chargeAttackDamageInfo.Copy();
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
                     else

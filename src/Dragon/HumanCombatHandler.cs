@@ -159,7 +159,7 @@ namespace Sellaren.Dragon
                     if (m_status != null)
                     {
                         damageInFloatForm = m_currentWeapon.GetDamage(m_comboLevel) * m_status.GetModifier(ItemBonusStat.ComboDamage);
-                        damageInfo = m_currentWeapon.Stats.GetComboDamageInfo(m_comboLevel);
+                        damageInfo = m_currentWeapon.Stats.GetComboDamageInfo(m_comboLevel).Copy();
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
                     else
@@ -173,7 +173,7 @@ namespace Sellaren.Dragon
                     if (m_status != null)
                     {
                         damageInFloatForm = m_currentWeapon.Stats.chargeAttackDamage * m_status.GetModifier(ItemBonusStat.ChargeAttackDamage);
-                        damageInfo = m_currentWeapon.Stats.chargeAttackDamageInfo;
+                        damageInfo = m_currentWeapon.Stats.chargeAttackDamageInfo.Copy();
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
                     else
@@ -388,7 +388,7 @@ namespace Sellaren.Dragon
                         // With status present, the combo damage uses both the per-level multiplier
                         // and the status modifier.
                         damageInFloatForm = m_RangedAttacks.baseDamage * m_RangedAttacks.GetComboDamageMultiplier(m_comboLevel) * m_status.GetModifier(ItemBonusStat.ComboDamage);
-                        damageInfo = m_RangedAttacks.GetComboDamageInfo(m_comboLevel);
+                        damageInfo = m_RangedAttacks.GetComboDamageInfo(m_comboLevel).Copy();
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
                     else
@@ -402,7 +402,7 @@ namespace Sellaren.Dragon
                     if (m_status != null)
                     {
                         damageInFloatForm = m_RangedAttacks.chargeAttackDamage * m_status.GetModifier(ItemBonusStat.ChargeAttackDamage);
-                        damageInfo = m_RangedAttacks.chargeAttackDamageInfo;
+                        damageInfo = m_RangedAttacks.chargeAttackDamageInfo.Copy();
                         damageInfo.chanceForStatusEffect *= m_status.GetModifier(ItemBonusStat.StatusEffectChance);
                     }
                     else
