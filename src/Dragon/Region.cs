@@ -117,7 +117,10 @@ namespace Sellaren.Dragon
 				PlayMusic();
 
 				// Entering a region records it visited, which unlocks it and its checkpoints on the map.
-				DragonGlobalAccessor.PlayerProgress.SetRegionVisited(new MapRegionStorage { regionName = name, scene = SceneLoader.GetSceneFromSceneName(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name) });
+				if (DragonGlobalAccessor.PlayerProgress != null)
+				{
+					DragonGlobalAccessor.PlayerProgress.SetRegionVisited(new MapRegionStorage { regionName = name, scene = SceneLoader.GetSceneFromSceneName(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name) });
+				}
 
 				if (m_isBossRegion)
 				{
