@@ -94,5 +94,35 @@ namespace Dragon.Tests
             Assert.True(RunUntil(() => Vector3.Distance(leader.transform.position, new Vector3(8f, 0f, 0f)) < 0.5f, 600), GameRig.Errors);
             Assert.Same(anchors[1], Get<TriggerRegionLinkEvent>(game, "m_currentRegionLinkEvent"));
         }
+
+        /// <summary>
+        /// A region scene entered before any progress is loaded still spawns the heroes at its main anchor and makes
+        /// the anchor's region the active one.
+        /// </summary>
+        [Fact]
+        public void TheHeroesSpawnInARegionSceneBeforeAnyProgressIsLoaded()
+        {
+            var (game, _) = Heroes.Game();
+            game.playerProgress = null;
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(100f, 0f, 100f);
+            GameObject managerObject = new GameObject("RegionManager");
+            managerObject.SetActive(false);
+            Region camp = Child(managerObject, "Camp", typeof(Region)).GetComponent<Region>();
+            Set(managerObject.AddComponent<RegionLinker>(), "m_regionLinks", new List<RegionLink>());
+            SceneSpawnPoint main = Child(camp.gameObject, "Main", typeof(SceneSpawnPoint)).GetComponent<SceneSpawnPoint>();
+            Set(main, "m_region", camp);
+            main.LeaderSpawn = Child(main.gameObject, "Leader").transform;
+            main.FollowerSpawn = Child(main.gameObject, "Follower").transform;
+            main.FollowerSpawn.position = new Vector3(0f, 0f, 2f);
+            RegionManager manager = managerObject.AddComponent<RegionManager>();
+            Set(manager, "m_defaultAnchor", new TriggerRegionLinkEvent[0]);
+            Set(manager, "m_mainAnchor", new[] { main });
+            managerObject.SetActive(true);
+
+            Set(game, "m_destinationSpawnPoint", SceneLoader.SpawnPoint.Main);
+            Assert.True(game.ArePlayersCreated(), GameRig.Errors);
+            Assert.Equal(new Vector3(0f, 0f, 2f), game.GetNonCurrentExplorationPlayer().transform.position);
+            Assert.Same(camp, manager.ActiveRegion);
+        }
     }
 }
