@@ -8,9 +8,11 @@ namespace Dragon.Tests
     public class AirstrikeTests : EngineTest
     {
         /// <summary>
-        /// In a fight, calling an attack airstrike locks player switching and greys the cooldown; the hero's
-        /// animation triggers it at the hero, where it gathers the enemies around. With none left standing when
-        /// it fires it completes, and the cooldown restarts and runs down while switching is allowed again.
+        /// With the progress loaded, an unlock event gives the player the Goregutter's airstrike and frees the
+        /// Crimson Goregutter. In a fight, calling an attack airstrike locks player switching and greys the
+        /// cooldown; the hero's animation triggers it at the hero, where it gathers the enemies around. With none
+        /// left standing when it fires it completes, and the cooldown restarts and runs down while switching is
+        /// allowed again.
         /// </summary>
         [Fact]
         public void AttackAirstrikeIsCalledTriggeredAndCoolsDown()
@@ -23,6 +25,12 @@ namespace Dragon.Tests
                 Set(manager, "m_cooldownTimer", cooldown);
                 Set(manager, "m_cooldownTime", 2f);
             });
+            GameRig.LoadProgress(game);
+            UnlockAirstrikeEvent unlock = Make<UnlockAirstrikeEvent>();
+            Set(unlock, "m_airstrikeType", AirstrikeType.Goregutter);
+            unlock.Trigger(null, unlock.gameObject);
+            Assert.True(game.playerProgress.IsAirstrikeUnlocked(AirstrikeType.Goregutter));
+            Assert.True(game.playerProgress.IsDragonFreed(FreedDragons.CrimsonGoregutter));
 
             // The hero: the current exploration player, its companion body watching for enemies.
             AIStateMachineBodyCompanion heroBody = EnemyAITests.Enemy<AIStateMachineBodyCompanion, CompanionAISight>("Hero", new Vector3(5f, 0f, 0f));

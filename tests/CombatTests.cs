@@ -195,7 +195,8 @@ namespace Dragon.Tests
 
         /// <summary>
         /// A shield block holds only within the blocking angle of the facing and not against a heavy attack,
-        /// which breaks the block.
+        /// which breaks the block. The attacker's armour raises the chance of a status effect on each hit it
+        /// lands, while the sword's own chance stays as the sword has it.
         /// </summary>
         [Fact]
         public void BlockFailsFromBehindAndAgainstHeavyHits()
@@ -209,8 +210,11 @@ namespace Dragon.Tests
             Set(defender, "m_stats", Fighters.Stats(hearts: 10, heavyHitThreshold: 0.9f));
             attackerGo.SetActive(true);
             defenderGo.SetActive(true);
-            Weapon sword = Fighters.Weapon(attackerGo.transform, 2f);
+            Weapon sword = Fighters.Weapon(attackerGo.transform, 2f, statusChance: 0.4f);
             attacker.SetEquipment(EquipmentType.Weapon, sword, true);
+            ArmourStats armour = ScriptableObject.CreateInstance<ArmourStats>();
+            armour.bonusEffects = new[] { new ItemBonusEffect { effect = ItemBonusStat.StatusEffectChance, modifier = 1.5f } };
+            attacker.SetEquipment(EquipmentType.Armour, armour, true);
             defender.SetEquipment(EquipmentType.Shield, Fighters.Shield(), true);
             defender.BeginBlocking();
             Run(2);
@@ -226,6 +230,7 @@ namespace Dragon.Tests
             Fighters.Strike(attacker);
             Assert.Equal(6, defender.CurrentHealth);
             Assert.Equal((int)CharacterAnimatorController.BlockAnimState.Broken, defenderGo.GetComponent<Animator>().GetInteger("Blocked Hit State"));
+            Assert.Equal(0.4f, sword.Stats.GetComboDamageInfo(1).chanceForStatusEffect);
         }
 
         /// <summary>
