@@ -58,9 +58,10 @@ namespace Dragon.Tests
         }
 
         /// <summary>
-        /// A boss room as it runs: the room's spawner takes the chained boss dragon from the AI pool when enabled and
-        /// the room hands it to its interactions; the hero stepping on the room's switch breaks the boss's left chain
-        /// (chain hidden, its VFX on, the boss animator told), the right chain holds.
+        /// A boss room as it runs: the room's spawner takes two chained boss dragons from the AI pool when enabled and
+        /// the room hands them to its interactions; the hero stepping on the room's switch breaks the boss's left chain
+        /// (chain hidden, its VFX on, the boss animator told), the right chain holds. The room's generic interaction,
+        /// triggered once, tells both bosses' animators true, and triggered again, false.
         /// </summary>
         [Fact]
         public void TheRoomsSwitchBreaksAChainOfTheSpawnedBoss()
@@ -71,25 +72,28 @@ namespace Dragon.Tests
             prefab.transform.SetParent(BootScene.PrefabRoot.transform, false);
             Animator prefabAnimator = prefab.GetComponent<Animator>();
             prefabAnimator.AddParameter("Boss Room Interaction 1", AnimatorControllerParameterType.Bool);
+            prefabAnimator.AddParameter("Boss Room Interaction 2", AnimatorControllerParameterType.Bool);
             prefabAnimator.AddParameter("Chain Broke", AnimatorControllerParameterType.Trigger);
             Set(prefab, "m_spawnType", AIPool.SpawnableType.CrimsonGoregutterBoss);
             Set(prefab, "m_chainLeft", Child(prefab.gameObject, "ChainLeft"));
             Set(prefab, "m_chainRight", Child(prefab.gameObject, "ChainRight"));
             Set(prefab, "m_specialVFXs", new[] { Child(prefab.gameObject, "VFX_ChainLeft"), Child(prefab.gameObject, "VFX_ChainRight") });
             prefab.gameObject.SetActive(true);
-            GameRig.Pool(AIPool.SpawnableType.CrimsonGoregutterBoss, prefab, 1);
+            GameRig.Pool(AIPool.SpawnableType.CrimsonGoregutterBoss, prefab, 2);
 
             var room = new GameObject("BossRoom");
             room.SetActive(false);
             AISpawner spawner = Child(room, "BossSpawner").AddComponent<AISpawner>();
             spawner.maxRandomSpawnOffset = Vector3.zero;
-            Set(spawner, "m_spawnSettings", new AISpawnSettings { count = 1 });
+            Set(spawner, "m_spawnSettings", new AISpawnSettings { count = 2, delayBetweenSpawns = 0f });
             Set(spawner, "m_spawnType", AIPool.SpawnableType.CrimsonGoregutterBoss);
             Set(spawner, "m_spawnTrigger", AISpawner.SpawnTrigger.OnEnable);
             var breakLeft = Child(room, "BreakChainLeft").AddComponent<BreakChainInteraction>();
+            var generic = Child(room, "Generic").AddComponent<GenericBossRoomInteraction>();
+            Set(generic, "m_bossRoomInteraction", 1);
             var interactions = room.AddComponent<BossRoomInteractions>();
             Set(interactions, "m_bossSpawner", spawner);
-            Set(interactions, "m_interactions", new BossRoomInteraction[] { breakLeft });
+            Set(interactions, "m_interactions", new BossRoomInteraction[] { breakLeft, generic });
             GameObject lever = Child(room, "ChainSwitch");
             lever.transform.position = new Vector3(8f, 0f, 0f);
             lever.AddComponent<BoxCollider>().isTrigger = true;
@@ -100,7 +104,9 @@ namespace Dragon.Tests
             room.SetActive(true);
             Run(5);
 
-            var boss = (AIStateMachineBodyBossDragon)Assert.Single(AISpawner.GetLiveSpawnables());
+            var bosses = AISpawner.GetLiveSpawnables().ConvertAll(b => (AIStateMachineBodyBossDragon)b);
+            Assert.Equal(2, bosses.Count);
+            AIStateMachineBodyBossDragon boss = bosses[0];
             Assert.NotSame(prefab, boss);
             Assert.True(boss.gameObject.activeSelf);
             GameObject chainLeft = Get<GameObject>(boss, "m_chainLeft");
@@ -115,6 +121,11 @@ namespace Dragon.Tests
             Assert.True(Get<GameObject[]>(boss, "m_specialVFXs")[0].activeSelf);
             Assert.True(boss.GetBossRoomInteractionBool(0));
             Assert.True(boss.GetComponent<Animator>().GetBool("Chain Broke"));
+
+            interactions.TriggerInteraction(1);
+            Assert.All(bosses, b => Assert.True(b.GetBossRoomInteractionBool(1)));
+            interactions.TriggerInteraction(1);
+            Assert.All(bosses, b => Assert.False(b.GetBossRoomInteractionBool(1)));
         }
 
         private static PoisonVial Vial(DragonBossCombatHandler boss, Vector3 position)

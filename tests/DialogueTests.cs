@@ -193,7 +193,8 @@ namespace Dragon.Tests
         /// <summary>
         /// The hero walks into a banter volume: each character with a banter receiver performs its actions of the
         /// sequence (its sound event from the character) at each action's delay after the one before; walking in again
-        /// during the library's cooldown plays nothing.
+        /// during the library's cooldown plays nothing. A sequence of the library with no actions, asked for first, plays
+        /// nothing and does not hold the volume's sequence off.
         /// </summary>
         [Fact]
         public void ABanterVolumePlaysItsSequenceByTheRightCharactersAtTheirDelaysAndNothingDuringTheCooldown()
@@ -212,8 +213,11 @@ namespace Dragon.Tests
             Set(sequence, "m_actions", actions);
             BanterLibrary library = ScriptableObject.CreateInstance<BanterLibrary>();
             Set(library, "m_cooldown", 10f);
-            Set(library, "m_sequences", new List<BanterSequence> { sequence });
-            GameRig.Game(go => Set(go.GetComponent<DragonGame>(), "m_banterLibrary", library));
+            var empty = new BanterSequence();
+            Set(empty, "m_identifier", "BANTER_EMPTY");
+            Set(empty, "m_actions", new List<BanterAction>());
+            Set(library, "m_sequences", new List<BanterSequence> { empty, sequence });
+            DragonGame game = GameRig.Game(go => Set(go.GetComponent<DragonGame>(), "m_banterLibrary", library));
             Make<Sellaren.EventManager>();
 
             var characters = new Dictionary<string, GameObject>();
@@ -230,6 +234,11 @@ namespace Dragon.Tests
             Volume(volumeObject, new Vector3(4f, 4f, 4f), banter);
             GameObject hero = Walker(new Vector3(20f, 0f, 0f));
             Run(3);
+
+            // A sequence with no actions is turned down: nothing plays and the volume's sequence still plays after it.
+            game.BanterSystem.TriggerSequence("BANTER_EMPTY");
+            Run(60);
+            Assert.Empty(Fabric.EventManager.PostedEvents.FindAll(e => e.EventName.StartsWith("VO/Banter")));
 
             hero.transform.position = Vector3.zero;
             Run(1);
